@@ -307,7 +307,7 @@ namespace Zennetia.Tdc
 
         public override bool Equals(object obj)
         {
-            return Equals(this, obj);
+            return base.Equals(obj);
         }
 
         public override int GetHashCode()
