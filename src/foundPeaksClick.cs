@@ -8,13 +8,8 @@ using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Zennetia.UsbComm;
-using MailBee;
 using System.Management;
 using System.Runtime.Serialization.Json;
-using Zennetia.Tdc.WebServices.Api;
-using ServiceReference;
-using Zennetia.Tdc.Fcc;
 
 namespace Zennetia.Tdc
 {
@@ -95,12 +90,12 @@ namespace Zennetia.Tdc
             int heightDiff;
 
             // If there are newly created, unconverted files in the data folder (other than those chosen), then offer the option for them to convert them all
-            if ((!otherNewerFiles) && txType == TxParametersType.Vhf && (Directory.GetFiles(dataFolder, "*.ds").Length > 0))
+            if ((!otherNewerFiles) && txType == TxParametersType.Argos && (Directory.GetFiles(dataFolder, "*.ds").Length > 0))
                 otherNewerFiles = true;
 
             // Each check runs only while nothing has been found yet, so the first match skips all
             // the later directory scans.
-            if ((!otherNewerFiles) && (txType == TxParametersType.Vhf || txType == TxParametersType.Globalstar))
+            if ((!otherNewerFiles) && (txType == TxParametersType.Argos || txType == TxParametersType.Globalstar))
                 foreach (string path in Directory.GetFiles(dataFolder, "*.txt"))
                     if (Path.GetExtension(path).Length == ".txt".Length)
                     {
@@ -108,7 +103,7 @@ namespace Zennetia.Tdc
                         break;
                     }
 
-            if ((!otherNewerFiles) && txType == TxParametersType.Vhf)
+            if ((!otherNewerFiles) && txType == TxParametersType.Argos)
                 foreach (string path in Directory.GetFiles(dataFolder, "*.aws"))
                     if (Path.GetExtension(path).Length == ".aws".Length)
                     {
@@ -271,7 +266,7 @@ namespace Zennetia.Tdc
 
             // If the user only has one conversion option, then return it without displaying this dialog
             if (buttonCount == 1)
-                convertResult = ConvertFilesSelection.AllDownloadedFiles;
+                convertResult = (selectedFile.Length > 0 || downloadedFiles.Length == 1) ? ConvertFilesSelection.SelectedFile : ConvertFilesSelection.AllDownloadedFiles;
             else
                 convertResult = ConvertFilesSelection.Cancel;
         }
@@ -337,7 +332,7 @@ namespace Zennetia.Tdc
 
         /// <summary>
         /// The link and its picture both return AllDownloadedFiles, the same value the constructor
-        /// presets when only one option shows.
+        /// presets when this is the only option shown.
         /// </summary>
         private void convertEntireFolderLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {

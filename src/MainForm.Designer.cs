@@ -1,0 +1,6 @@
+namespace Zennetia.Tdc
+{
+    partial class MainForm
+    {
+    }
+}

@@ -1,0 +1,85 @@
+using System;
+using System.Reflection;
+using System.Windows.Forms;
+
+namespace Zennetia.Tdc.Tests
+{
+    /// <summary>
+    /// Drives forms as a user would: finds their controls by name, clicks them, and acts on a
+    /// modal window once it is open.
+    /// </summary>
+    internal static class FormDriver
+    {
+        public static T Find<T>(Control parent, string name) where T : Control
+        {
+            return (T)parent.Controls.Find(name, true)[0];
+        }
+
+        public static void Click(LinkLabel link)
+        {
+            typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) });
+        }
+
+        /// <summary>
+        /// Runs the modal call; once a form of the type is open, acts on it.
+        /// </summary>
+        public static void WhenOpen<T>(Action<T> act, Action modal) where T : Form
+        {
+            Timer timer = new Timer { Interval = 50 };
+            timer.Tick += (sender, e) =>
+            {
+                foreach (Form form in Application.OpenForms)
+                {
+                    if (form is T && form.Visible)
+                    {
+                        timer.Stop();
+                        act((T)form);
+                        return;
+                    }
+                }
+            };
+            timer.Start();
+            try
+            {
+                modal();
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// Clicks the button with the form shown; message boxes it opens are closed, and their
+        /// count is returned.
+        /// </summary>
+        public static int ClickClosingMessageBoxes(Form form, string buttonName)
+        {
+            int closed = 0;
+            Timer timer = new Timer { Interval = 50 };
+            timer.Tick += (sender, e) =>
+            {
+                foreach (Form open in Application.OpenForms)
+                {
+                    if (open != form && open.Visible && open.GetType().Name.Contains("MessageBox"))
+                    {
+                        open.Close();
+                        closed++;
+                        return;
+                    }
+                }
+            };
+            timer.Start();
+            try
+            {
+                Find<Button>(form, buttonName).PerformClick();
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+            return closed;
+        }
+    }
+}
