@@ -1,0 +1,775 @@
+/*
+ * Stand-in for tpp.dll, the maker's conversion engine and unit protocol, which cannot be had.
+ * It exports the tppdll_* functions that Zennetia.Tpp.TppSession calls and computes every answer
+ * from its input, in the plain text formats below. Built as libtpp.so, which Mono loads for
+ * [DllImport("tpp.dll")]. Strings cross as BSTRs: a malloc'ed block holding a 4-byte byte count,
+ * the UTF-16 characters and a 16-bit 0, the pointer pointing at the characters.
+ *
+ * Parameter file (.tpf): UTF-8 text, first line "ZTPF 1", then one "key=value" a line; blank
+ * lines and lines starting with '#' are skipped.
+ *   model=<name>                   product model
+ *   family=<name>                  product family
+ *   productType=<n>                product type bits (the program's ProductModelType)
+ *   parameterTime=<n>              when the parameters were programmed, Unix seconds (UTC)
+ *   ctn=<ctn>                      the unit's CTN (Globalstar, Iridium)
+ *   esn=<n>                        Globalstar ESN, decimal
+ *   imei=<n>                       Iridium IMEI
+ *   unit=<ctn>,<decimal Argos ID>  an Argos transmitter the file programs; one line each
+ *   iridiumMortalityType=<n>       which priority-message workaround the firmware needs
+ *   resolution=<fields>            a resolution-and-range line, given out as
+ *                                  "resolutionRecord,<fields>"
+ *   geofence=<name>,<lat> <lon>,<lat> <lon>,<lat> <lon>[,...]   a polygon, 3 corners or more
+ *   message=<record>,<field count>,<first type bit>,<type bits>,<type value>
+ *                                  a message layout: a payload whose type bits hold the value
+ *                                  becomes a <record> line of <field count> fields
+ *   field=<index>,<first bit>,<bits>,<scale>,<offset>
+ *                                  a field of the last message layout: the payload's bits, counted
+ *                                  from the first byte's highest bit, read as an unsigned number;
+ *                                  value = number * scale + offset, written with as many decimals
+ *                                  as scale has
+ *
+ * Decoding: a line "packedMessageRecord,<time>,<Argos ID>,,<satellite>,<hits>,<ESN>,<IMEI>,
+ * <payload as hex bytes>[,...]" becomes a line of the layout that matches its payload, with
+ * fields 1 to 7 copied and the layout's fields filled; a payload no layout matches becomes
+ * "unhandledMessageRecord" with the hex bytes and an error. Other lines pass unchanged. With an
+ * encryption key set (hex bytes), the payload is first XORed with the key, repeated.
+ *
+ * Globalstar and Iridium programming info: the parameter bytes, base64, are a parameter file.
+ *
+ * A connected unit: the folder named by ZENNETIA_TPP_UNIT answers on every port. It holds its
+ * parameter file "unit.tpf", its datalog "datalog.tdf" and its clock "clock" (the seconds its
+ * clock runs ahead of the PC); "logging" records which logging the unit has switched on.
+ *
+ * Models: the stand-in counts a model whose name starts with "FACTORY" as a factory model.
+ */
+#include <ctype.h>
+#include <math.h>
+#include <stdint.h>
+#include <stdio.h>
+#include <stdlib.h>
+#include <string.h>
+#include <time.h>
+
+#define EXPORT __attribute__((visibility("default")))
+#define MAX_SESSIONS 25
+#define MAX_ITEMS 64
+#define LINE 512
+
+typedef uint16_t *BSTR;
+typedef void (*progress_reporter)(void *state, int32_t step, int32_t totalSteps);
+
+/* ---- strings ---------------------------------------------------------------------------- */
+
+static char *from_bstr(const uint16_t *b)
+{
+    size_t n = b ? ((const uint32_t *)b)[-1] / 2 : 0, o = 0;
+    char *s = malloc(n * 3 + 1);
+    for (size_t i = 0; i < n; i++) {
+        uint16_t c = b[i];
+        if (c < 0x80) s[o++] = (char)c;
+        else if (c < 0x800) { s[o++] = (char)(0xC0 | (c >> 6)); s[o++] = (char)(0x80 | (c & 0x3F)); }
+        else { s[o++] = (char)(0xE0 | (c >> 12)); s[o++] = (char)(0x80 | ((c >> 6) & 0x3F)); s[o++] = (char)(0x80 | (c & 0x3F)); }
+    }
+    s[o] = 0;
+    return s;
+}
+
+static BSTR to_bstr(const char *s)
+{
+    size_t n = strlen(s), o = 0;
+    uint32_t *block = malloc(4 + (n + 1) * 2);
+    uint16_t *b = (uint16_t *)(block + 1);
+    for (size_t i = 0; i < n;) {
+        unsigned char c = (unsigned char)s[i];
+        if (c < 0x80) { b[o++] = c; i++; }
+        else if ((c & 0xE0) == 0xC0 && i + 1 < n) { b[o++] = (uint16_t)(((c & 0x1F) << 6) | (s[i + 1] & 0x3F)); i += 2; }
+        else if (i + 2 < n) { b[o++] = (uint16_t)(((c & 0x0F) << 12) | ((s[i + 1] & 0x3F) << 6) | (s[i + 2] & 0x3F)); i += 3; }
+        else i++;
+    }
+    b[o] = 0;
+    block[0] = (uint32_t)(o * 2);
+    return b;
+}
+
+static void free_bstr(BSTR b)
+{
+    if (b) free(((uint32_t *)b) - 1);
+}
+
+/* A growing text buffer. */
+typedef struct { char *s; size_t len, cap; } text;
+
+static void put(text *t, const char *s)
+{
+    size_t n = strlen(s);
+    if (t->len + n + 1 > t->cap) {
+        t->cap = (t->len + n + 1) * 2;
+        t->s = realloc(t->s, t->cap);
+    }
+    memcpy(t->s + t->len, s, n + 1);
+    t->len += n;
+}
+
+static char *read_file(const char *path)
+{
+    FILE *f = fopen(path, "rb");
+    if (!f) return NULL;
+    text t = {0};
+    char chunk[4096];
+    size_t n;
+    put(&t, "");
+    while ((n = fread(chunk, 1, sizeof chunk - 1, f)) > 0) { chunk[n] = 0; put(&t, chunk); }
+    fclose(f);
+    return t.s;
+}
+
+/* ---- parameter files ---------------------------------------------------------------------- */
+
+typedef struct { int index, first, bits, decimals; double scale, offset; } field_layout;
+typedef struct {
+    char record[64];
+    int fields, type_first, type_bits;
+    uint64_t type_value;
+    int count;
+    field_layout field[MAX_ITEMS];
+} message_layout;
+typedef struct { char name[64]; int corners; double lat[MAX_ITEMS], lon[MAX_ITEMS]; } geofence;
+typedef struct {
+    char *source;
+    char model[LINE], family[LINE], ctn[64], esn[64], imei[64];
+    uint32_t product_type, parameter_time;
+    int mortality_type, units, resolutions, geofences, messages;
+    char unit_ctn[MAX_ITEMS][64], unit_id[MAX_ITEMS][64];
+    char resolution[MAX_ITEMS][LINE];
+    geofence fence[16];
+    message_layout message[16];
+} parameters;
+
+static int decimals_of(const char *number)
+{
+    const char *dot = strchr(number, '.');
+    return dot ? (int)strspn(dot + 1, "0123456789") : 0;
+}
+
+static int copy_value(char *to, size_t size, const char *value)
+{
+    if (strlen(value) >= size) return 0;
+    strcpy(to, value);
+    return 1;
+}
+
+/* Reads a parameter file's text; on failure says why in error and returns NULL. */
+static parameters *parse_parameters(const char *source, char *error, size_t errorSize)
+{
+    parameters *p = calloc(1, sizeof *p);
+    char *copy = strdup(source), *save = NULL;
+    int number = 0, ok = 1;
+    p->mortality_type = -1;
+    for (char *line = strtok_r(copy, "\n", &save); line && ok; line = strtok_r(NULL, "\n", &save)) {
+        number++;
+        line[strcspn(line, "\r")] = 0;
+        if (number == 1) {
+            ok = strcmp(line, "ZTPF 1") == 0;
+            if (!ok) snprintf(error, errorSize, "Not a parameter file: the first line is not \"ZTPF 1\".");
+            continue;
+        }
+        if (line[0] == 0 || line[0] == '#') continue;
+        char *value = strchr(line, '=');
+        if (!value) { snprintf(error, errorSize, "Parameter file line %d has no '='.", number); ok = 0; break; }
+        *value++ = 0;
+        char extra;
+        if (!strcmp(line, "model")) ok = copy_value(p->model, sizeof p->model, value);
+        else if (!strcmp(line, "family")) ok = copy_value(p->family, sizeof p->family, value);
+        else if (!strcmp(line, "ctn")) ok = copy_value(p->ctn, sizeof p->ctn, value);
+        else if (!strcmp(line, "esn")) ok = copy_value(p->esn, sizeof p->esn, value);
+        else if (!strcmp(line, "imei")) ok = copy_value(p->imei, sizeof p->imei, value);
+        else if (!strcmp(line, "productType")) ok = sscanf(value, "%u%c", &p->product_type, &extra) == 1;
+        else if (!strcmp(line, "parameterTime")) ok = sscanf(value, "%u%c", &p->parameter_time, &extra) == 1;
+        else if (!strcmp(line, "iridiumMortalityType")) ok = sscanf(value, "%d%c", &p->mortality_type, &extra) == 1;
+        else if (!strcmp(line, "unit")) {
+            char *comma = strchr(value, ',');
+            ok = comma && p->units < MAX_ITEMS && comma - value < 64 && strlen(comma + 1) < 64 && strspn(comma + 1, "0123456789") == strlen(comma + 1) && comma[1];
+            if (ok) {
+                *comma = 0;
+                strcpy(p->unit_ctn[p->units], value);
+                strcpy(p->unit_id[p->units++], comma + 1);
+            }
+        }
+        else if (!strcmp(line, "resolution")) {
+            ok = p->resolutions < MAX_ITEMS && strlen(value) + 17 < LINE && strchr(value, ',');
+            if (ok) snprintf(p->resolution[p->resolutions++], LINE, "resolutionRecord,%s", value);
+        }
+        else if (!strcmp(line, "geofence")) {
+            geofence *g = &p->fence[p->geofences];
+            char *part = strtok(value, ",");
+            ok = p->geofences < 16 && part && copy_value(g->name, sizeof g->name, part);
+            while (ok && (part = strtok(NULL, ",")) != NULL)
+                ok = g->corners < MAX_ITEMS && sscanf(part, "%lf %lf%c", &g->lat[g->corners], &g->lon[g->corners], &extra) == 2 && ++g->corners;
+            ok = ok && g->corners >= 3;
+            if (ok) p->geofences++;
+        }
+        else if (!strcmp(line, "message")) {
+            message_layout *m = &p->message[p->messages];
+            char *comma = strchr(value, ',');
+            unsigned long long type;
+            ok = p->messages < 16 && comma && comma - value < 64;
+            if (ok) {
+                *comma = 0;
+                strcpy(m->record, value);
+                ok = sscanf(comma + 1, "%d,%d,%d,%llu%c", &m->fields, &m->type_first, &m->type_bits, &type, &extra) == 4
+                    && m->fields > 8 && m->type_first >= 0 && m->type_bits > 0 && m->type_bits <= 32;
+                m->type_value = type;
+                if (ok) p->messages++;
+            }
+        }
+        else if (!strcmp(line, "field")) {
+            message_layout *m = p->messages ? &p->message[p->messages - 1] : NULL;
+            char scale[64];
+            ok = m && m->count < MAX_ITEMS;
+            if (ok) {
+                field_layout *f = &m->field[m->count];
+                ok = sscanf(value, "%d,%d,%d,%63[^,],%lf%c", &f->index, &f->first, &f->bits, scale, &f->offset, &extra) == 5
+                    && f->index >= 8 && f->index < m->fields && f->first >= 0 && f->bits > 0 && f->bits <= 64
+                    && sscanf(scale, "%lf%c", &f->scale, &extra) == 1;
+                f->decimals = decimals_of(scale);
+                if (ok) m->count++;
+            }
+        }
+        else { snprintf(error, errorSize, "Parameter file line %d: unknown setting \"%s\".", number, line); ok = 0; break; }
+        if (!ok && !error[0]) snprintf(error, errorSize, "Parameter file line %d: bad value for \"%s\".", number, line);
+    }
+    free(copy);
+    if (ok && number == 0) { snprintf(error, errorSize, "The parameter file is empty."); ok = 0; }
+    if (!ok) { free(p); return NULL; }
+    p->source = strdup(source);
+    return p;
+}
+
+static void free_parameters(parameters *p)
+{
+    if (p) { free(p->source); free(p); }
+}
+
+/* ---- sessions ----------------------------------------------------------------------------- */
+
+typedef struct {
+    int used;
+    char name[128], error[1024], port[256];
+    parameters *params, *unit;
+    unsigned char key[256];
+    int key_length, port_open;
+} session;
+
+static session sessions[MAX_SESSIONS];
+
+static session *find(const uint16_t *name)
+{
+    char *n = from_bstr(name);
+    session *found = NULL;
+    for (int i = 0; i < MAX_SESSIONS && !found; i++)
+        if (sessions[i].used && !strcmp(sessions[i].name, n)) found = &sessions[i];
+    free(n);
+    return found;
+}
+
+static int fail(session *s, const char *message)
+{
+    snprintf(s->error, sizeof s->error, "%s", message);
+    return 1;
+}
+
+static int succeed(session *s)
+{
+    s->error[0] = 0;
+    return 0;
+}
+
+#define SESSION(name) session *s = find(name); if (!s) return 2
+
+static int load(session *s, const char *source)
+{
+    char error[512] = "";
+    parameters *p = parse_parameters(source, error, sizeof error);
+    if (!p) return fail(s, error);
+    free_parameters(s->params);
+    s->params = p;
+    return succeed(s);
+}
+
+static int need_parameters(session *s)
+{
+    return s->params ? 0 : fail(s, "No parameter file is loaded.");
+}
+
+EXPORT int32_t tppdll_createSession(const uint16_t *name)
+{
+    char *n = from_bstr(name);
+    int result = 1;
+    if (!find(name) && strlen(n) < sizeof sessions[0].name)
+        for (int i = 0; i < MAX_SESSIONS; i++)
+            if (!sessions[i].used) {
+                memset(&sessions[i], 0, sizeof sessions[i]);
+                sessions[i].used = 1;
+                strcpy(sessions[i].name, n);
+                result = 0;
+                break;
+            }
+    free(n);
+    return result;
+}
+
+EXPORT int32_t tppdll_destroySession(const uint16_t *name)
+{
+    SESSION(name);
+    free_parameters(s->params);
+    free_parameters(s->unit);
+    memset(s, 0, sizeof *s);
+    return 0;
+}
+
+EXPORT BSTR tppdll_getLastSessionErrorEx(const uint16_t *name, uint8_t replaceDoubleQuotesFlag)
+{
+    session *s = find(name);
+    char error[1024];
+    snprintf(error, sizeof error, "%s", s ? s->error : "No such session.");
+    if (replaceDoubleQuotesFlag)
+        for (char *c = error; *c; c++) if (*c == '"') *c = '\'';
+    return to_bstr(error);
+}
+
+EXPORT int32_t tppdll_getSecoNumber(void)
+{
+    return 100;
+}
+
+/* The stand-in's hex Argos ID is the decimal ID's value itself. */
+EXPORT int32_t tppdll_convertDecimalArgosIdToHex(int32_t decimalId, int32_t *hexArgosId)
+{
+    *hexArgosId = decimalId;
+    return decimalId < 0;
+}
+
+EXPORT int32_t tppdll_readParameterFile(const uint16_t *name, const uint16_t *fileName)
+{
+    SESSION(name);
+    char *path = from_bstr(fileName), *source = read_file(path);
+    char message[1024];
+    int result;
+    snprintf(message, sizeof message, "Cannot read the parameter file %s.", path);
+    result = source ? load(s, source) : fail(s, message);
+    free(source);
+    free(path);
+    return result;
+}
+
+EXPORT int32_t tppdll_writeParameterFile(const uint16_t *name, const uint16_t *fileName)
+{
+    SESSION(name);
+    if (need_parameters(s)) return 1;
+    char *path = from_bstr(fileName);
+    FILE *f = fopen(path, "wb");
+    int result = f && fputs(s->params->source, f) >= 0 ? succeed(s) : fail(s, "Cannot write the parameter file.");
+    if (f) fclose(f);
+    free(path);
+    return result;
+}
+
+/* Objects: model, ctn, esn, imei, parameterTime, argosUnits ("ctn,id;ctn,id"). */
+static int object_value(session *s, parameters *p, const char *object, BSTR *value)
+{
+    text t = {0};
+    char number[32];
+    put(&t, "");
+    if (!strcmp(object, "model")) put(&t, p->model);
+    else if (!strcmp(object, "ctn")) put(&t, p->ctn[0] || !p->units ? p->ctn : p->unit_ctn[0]);
+    else if (!strcmp(object, "esn")) put(&t, p->esn);
+    else if (!strcmp(object, "imei")) put(&t, p->imei);
+    else if (!strcmp(object, "parameterTime")) { snprintf(number, sizeof number, "%u", p->parameter_time); put(&t, number); }
+    else if (!strcmp(object, "argosUnits"))
+        for (int i = 0; i < p->units; i++) {
+            if (i) put(&t, ";");
+            put(&t, p->unit_ctn[i]);
+            put(&t, ",");
+            put(&t, p->unit_id[i]);
+        }
+    else { free(t.s); return fail(s, "Unknown object."); }
+    *value = to_bstr(t.s);
+    free(t.s);
+    return succeed(s);
+}
+
+EXPORT int32_t tppdll_getObject(const uint16_t *name, const uint16_t *objectName, BSTR *objectValue)
+{
+    SESSION(name);
+    *objectValue = to_bstr("");
+    if (need_parameters(s)) return 1;
+    char *object = from_bstr(objectName);
+    free_bstr(*objectValue);
+    int result = object_value(s, s->params, object, objectValue);
+    if (result) *objectValue = to_bstr("");
+    free(object);
+    return result;
+}
+
+/* The only object set is the encryption key, hex bytes; "" clears it. */
+EXPORT int32_t tppdll_setObject(const uint16_t *name, const uint16_t *objectName, const uint16_t *objectValue)
+{
+    SESSION(name);
+    char *object = from_bstr(objectName), *value = from_bstr(objectValue);
+    size_t n = strlen(value);
+    int result = 0;
+    if (strcmp(object, "encryptionKey")) result = fail(s, "Unknown object.");
+    else if (n % 2 || n / 2 > sizeof s->key || strspn(value, "0123456789abcdefABCDEF") != n) result = fail(s, "The encryption key is not hex bytes.");
+    else {
+        for (size_t i = 0; i < n / 2; i++) sscanf(value + 2 * i, "%2hhx", &s->key[i]);
+        s->key_length = (int)(n / 2);
+        succeed(s);
+    }
+    free(object);
+    free(value);
+    return result;
+}
+
+EXPORT int32_t tppdll_getParameterForModel(const uint16_t *name, const uint16_t *modelName, const uint16_t *parameterName, BSTR *parameterValue)
+{
+    SESSION(name);
+    char *model = from_bstr(modelName), *parameter = from_bstr(parameterName);
+    int result = 0;
+    if (strcmp(parameter, "factoryModel")) { result = fail(s, "Unknown model parameter."); *parameterValue = to_bstr(""); }
+    else { *parameterValue = to_bstr(strncmp(model, "FACTORY", 7) ? "0" : "1"); succeed(s); }
+    free(model);
+    free(parameter);
+    return result;
+}
+
+EXPORT int32_t tppdll_getProductFamily(const uint16_t *name, BSTR *family)
+{
+    SESSION(name);
+    if (need_parameters(s)) { *family = to_bstr(""); return 1; }
+    *family = to_bstr(s->params->family);
+    return succeed(s);
+}
+
+EXPORT int32_t tppdll_getProductType(const uint16_t *name, uint32_t *typeCode)
+{
+    SESSION(name);
+    if (need_parameters(s)) return 1;
+    *typeCode = s->params->product_type;
+    return succeed(s);
+}
+
+static int32_t resolution_and_range(const uint16_t *name, BSTR *value)
+{
+    SESSION(name);
+    text t = {0};
+    put(&t, "");
+    if (s->params)
+        for (int i = 0; i < s->params->resolutions; i++) {
+            if (i) put(&t, "\n");
+            put(&t, s->params->resolution[i]);
+        }
+    *value = to_bstr(t.s);
+    free(t.s);
+    if (need_parameters(s)) return 1;
+    return s->params->resolutions ? succeed(s) : fail(s, "The parameter file has no resolution and range.");
+}
+
+EXPORT int32_t tppdll_getArgosResolutionAndRange(const uint16_t *name, BSTR *value)
+{
+    return resolution_and_range(name, value);
+}
+
+EXPORT int32_t tppdll_getGlobalstarResolutionAndRange(const uint16_t *name, BSTR *value)
+{
+    return resolution_and_range(name, value);
+}
+
+EXPORT int32_t tppdll_getIridiumPriorityBugType(const uint16_t *name, const uint16_t *ctnValue)
+{
+    session *s = find(name);
+    if (!s) return -1;
+    if (need_parameters(s)) return -1;
+    char *ctn = from_bstr(ctnValue);
+    int found = !strcmp(ctn, s->params->ctn);
+    for (int i = 0; i < s->params->units; i++) found |= !strcmp(ctn, s->params->unit_ctn[i]);
+    free(ctn);
+    if (!found) { fail(s, "The CTN is not in the parameter file."); return -1; }
+    succeed(s);
+    return s->params->mortality_type;
+}
+
+/* ---- decoding ----------------------------------------------------------------------------- */
+
+static uint64_t bits_of(const unsigned char *payload, int length, int first, int count, int *inside)
+{
+    uint64_t value = 0;
+    *inside = first + count <= length * 8;
+    for (int i = 0; i < count && *inside; i++) {
+        int bit = first + i;
+        value = (value << 1) | ((payload[bit / 8] >> (7 - bit % 8)) & 1);
+    }
+    return value;
+}
+
+/* Splits a line on commas into at most max fields, in place. */
+static int split(char *line, char **fields, int max)
+{
+    int n = 0;
+    fields[n++] = line;
+    for (char *c = line; *c && n < max; c++)
+        if (*c == ',') { *c = 0; fields[n++] = c + 1; }
+    return n;
+}
+
+static void decode_line(session *s, const char *line, text *out)
+{
+    char *copy = strdup(line), *f[16], hex[3 * 256 + 1] = "", cell[64];
+    unsigned char payload[256];
+    int n = split(copy, f, 16), length = 0, inside;
+    for (const char *c = n > 8 ? f[8] : ""; *c && length < 256;) {
+        if (isspace((unsigned char)*c)) { c++; continue; }
+        if (!isxdigit((unsigned char)c[0]) || !isxdigit((unsigned char)c[1]) || sscanf(c, "%2hhx", &payload[length]) != 1) { length = -1; break; }
+        length++;
+        c += 2;
+    }
+    if (n < 9 || length <= 0) {
+        put(out, "unhandledMessageRecord");
+        for (int i = 1; i < 8; i++) { put(out, ","); put(out, i < n ? f[i] : ""); }
+        put(out, ",0,,,,#The packed message has no payload.");
+        free(copy);
+        return;
+    }
+    for (int i = 0; i < length; i++) {
+        if (s->key_length) payload[i] ^= s->key[i % s->key_length];
+        snprintf(hex + strlen(hex), 4, i ? " %02X" : "%02X", payload[i]);
+    }
+    message_layout *m = NULL;
+    for (int i = 0; s->params && i < s->params->messages && !m; i++) {
+        message_layout *candidate = &s->params->message[i];
+        if (bits_of(payload, length, candidate->type_first, candidate->type_bits, &inside) == candidate->type_value && inside) m = candidate;
+    }
+    put(out, m ? m->record : "unhandledMessageRecord");
+    for (int i = 1; i < 8; i++) { put(out, ","); put(out, f[i]); }
+    if (!m) {
+        put(out, ",1,");
+        put(out, hex);
+        put(out, ",,,#No message layout of the parameter file matches this payload.");
+        free(copy);
+        return;
+    }
+    for (int index = 8; index < m->fields; index++) {
+        put(out, ",");
+        for (int i = 0; i < m->count; i++)
+            if (m->field[i].index == index) {
+                field_layout *fl = &m->field[i];
+                uint64_t raw = bits_of(payload, length, fl->first, fl->bits, &inside);
+                if (!inside) { put(out, "#Payload too short"); break; }
+                snprintf(cell, sizeof cell, "%.*f", fl->decimals, (double)raw * fl->scale + fl->offset);
+                put(out, cell);
+            }
+    }
+    free(copy);
+}
+
+EXPORT int32_t tppdll_decodePackedMessageRecords(const uint16_t *name, BSTR *records, void *progressState, progress_reporter progressUpdater)
+{
+    SESSION(name);
+    if (need_parameters(s)) return 1;
+    char *input = from_bstr(*records), *save = NULL;
+    text out = {0};
+    int total = 0, step = 0;
+    put(&out, "");
+    for (char *c = input; *c; c++) total += *c == '\n';
+    for (char *line = strtok_r(input, "\n", &save); line; line = strtok_r(NULL, "\n", &save)) {
+        line[strcspn(line, "\r")] = 0;
+        if (!strncmp(line, "packedMessageRecord,", 20)) decode_line(s, line, &out);
+        else put(&out, line);
+        put(&out, "\n");
+        if (progressUpdater) progressUpdater(progressState, ++step, total + 1);
+    }
+    free_bstr(*records);
+    *records = to_bstr(out.s);
+    free(out.s);
+    free(input);
+    return succeed(s);
+}
+
+/* ---- programming info --------------------------------------------------------------------- */
+
+static char *from_base64(const char *in)
+{
+    static const char digits[] = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789+/";
+    size_t n = strlen(in), o = 0;
+    char *out = malloc(n + 1);
+    uint32_t bits = 0;
+    int count = 0;
+    for (size_t i = 0; i < n; i++) {
+        if (in[i] == '=' || isspace((unsigned char)in[i])) continue;
+        const char *d = strchr(digits, in[i]);
+        if (!d || !in[i]) { free(out); return NULL; }
+        bits = (bits << 6) | (uint32_t)(d - digits);
+        if ((count += 6) >= 8) { count -= 8; out[o++] = (char)((bits >> count) & 0xFF); }
+    }
+    out[o] = 0;
+    return out;
+}
+
+static int32_t load_programming_info(const uint16_t *name, const uint16_t *model, const uint16_t *ctn, const uint16_t *id, int esn, const uint16_t *parameterBytesBase64)
+{
+    SESSION(name);
+    char *b64 = from_bstr(parameterBytesBase64), *source = from_base64(b64);
+    int result = source ? load(s, source) : fail(s, "The parameter bytes are not base64.");
+    if (!result) {
+        char *m = from_bstr(model), *c = from_bstr(ctn), *i = from_bstr(id);
+        copy_value(s->params->model, sizeof s->params->model, m);
+        copy_value(s->params->ctn, sizeof s->params->ctn, c);
+        copy_value(esn ? s->params->esn : s->params->imei, 64, i);
+        free(m); free(c); free(i);
+    }
+    free(source);
+    free(b64);
+    return result;
+}
+
+EXPORT int32_t tppdll_loadGlobalstarProgrammingInfo(const uint16_t *name, const uint16_t *model, const uint16_t *ctn, const uint16_t *esn,
+    const uint16_t *globalstarFirmwareVersion, const uint16_t *gpsFirmwareVersion, const uint16_t *firmwareVersion, uint16_t protocolVersion,
+    const uint16_t *parameterBytesBase64, const uint16_t *factoryParameterBytesBase64)
+{
+    return load_programming_info(name, model, ctn, esn, 1, parameterBytesBase64);
+}
+
+EXPORT int32_t tppdll_loadIridiumProgrammingInfo(const uint16_t *name, const uint16_t *model, const uint16_t *ctn, const uint16_t *imei,
+    const uint16_t *iridiumFirmwareVersion, const uint16_t *gpsFirmwareVersion, const uint16_t *firmwareVersion, uint16_t protocolVersion,
+    const uint16_t *parameterBytesBase64, const uint16_t *factoryParameterBytesBase64)
+{
+    return load_programming_info(name, model, ctn, imei, 0, parameterBytesBase64);
+}
+
+/* ---- geofences ---------------------------------------------------------------------------- */
+
+EXPORT int32_t tppdll_initializeGeofenceTester(const uint16_t *name)
+{
+    SESSION(name);
+    return need_parameters(s) ? 1 : succeed(s);
+}
+
+/* Even-odd rule over the polygon's corners. */
+static int inside_fence(const geofence *g, double lat, double lon)
+{
+    int inside = 0;
+    for (int i = 0, j = g->corners - 1; i < g->corners; j = i++)
+        if ((g->lat[i] > lat) != (g->lat[j] > lat) &&
+            lon < (g->lon[j] - g->lon[i]) * (lat - g->lat[i]) / (g->lat[j] - g->lat[i]) + g->lon[i])
+            inside = !inside;
+    return inside;
+}
+
+EXPORT int32_t tppdll_testPointInsideGeofence(const uint16_t *name, double latitude, double longitude, int32_t *numberOfFences, BSTR *fenceList)
+{
+    SESSION(name);
+    text t = {0};
+    put(&t, "");
+    *numberOfFences = 0;
+    for (int i = 0; s->params && i < s->params->geofences; i++)
+        if (inside_fence(&s->params->fence[i], latitude, longitude)) {
+            if ((*numberOfFences)++) put(&t, " ");
+            put(&t, s->params->fence[i].name);
+        }
+    *fenceList = to_bstr(t.s);
+    free(t.s);
+    return need_parameters(s) ? 1 : succeed(s);
+}
+
+/* ---- the connected unit ------------------------------------------------------------------- */
+
+static int unit_file(session *s, const char *file, char *path, size_t size)
+{
+    const char *folder = getenv("ZENNETIA_TPP_UNIT");
+    if (!s->port[0]) return fail(s, "No port is set.");
+    if (!folder || !folder[0]) {
+        char message[512];
+        snprintf(message, sizeof message, "No unit answers on %s.", s->port);
+        return fail(s, message);
+    }
+    snprintf(path, size, "%s/%s", folder, file);
+    return 0;
+}
+
+EXPORT int32_t tppdll_setPort(const uint16_t *name, const uint16_t *portName)
+{
+    SESSION(name);
+    char *port = from_bstr(portName), path[1024];
+    int result = copy_value(s->port, sizeof s->port, port) ? 0 : fail(s, "The port name is too long.");
+    FILE *f = NULL;
+    if (!result && !(result = unit_file(s, "unit.tpf", path, sizeof path)) && !(f = fopen(path, "rb"))) {
+        char message[512];
+        snprintf(message, sizeof message, "No unit answers on %s.", s->port);
+        result = fail(s, message);
+    }
+    if (f) fclose(f);
+    free(port);
+    return result ? result : succeed(s);
+}
+
+EXPORT int32_t tppdll_sendTimeToUnit(const uint16_t *name)
+{
+    SESSION(name);
+    char path[1024];
+    if (unit_file(s, "clock", path, sizeof path)) return 1;
+    FILE *f = fopen(path, "w");
+    if (!f) return fail(s, "The unit did not accept the time.");
+    fputs("0\n", f);
+    fclose(f);
+    return succeed(s);
+}
+
+EXPORT int32_t tppdll_portOpenStart(const uint16_t *name)
+{
+    SESSION(name);
+    char path[1024], error[512] = "", *source;
+    if (unit_file(s, "unit.tpf", path, sizeof path)) return 1;
+    if (!(source = read_file(path))) return fail(s, "The unit does not answer.");
+    free_parameters(s->unit);
+    s->unit = parse_parameters(source, error, sizeof error);
+    free(source);
+    if (!s->unit) return fail(s, error);
+    s->port_open = 1;
+    return succeed(s);
+}
+
+EXPORT int32_t tppdll_portOpenStop(const uint16_t *name)
+{
+    SESSION(name);
+    s->port_open = 0;
+    return succeed(s);
+}
+
+EXPORT int32_t tppdll_portOpenGetObject(const uint16_t *name, const uint16_t *objectName, BSTR *objectValue, uint8_t leaveSessionOpenFlag)
+{
+    SESSION(name);
+    if (!s->port_open) { *objectValue = to_bstr(""); return fail(s, "The port is not open."); }
+    char *object = from_bstr(objectName);
+    int result = object_value(s, s->unit, object, objectValue);
+    if (result) *objectValue = to_bstr("");
+    free(object);
+    s->port_open = leaveSessionOpenFlag != 0;
+    return result;
+}
+
+/* Logging objects ("txLogging", "globalstarLogging") switch a unit's logging on ("1") or off. */
+EXPORT int32_t tppdll_portOpenSetObject(const uint16_t *name, const uint16_t *objectName, const uint16_t *objectValue, uint8_t leaveSessionOpenFlag)
+{
+    SESSION(name);
+    char *object = from_bstr(objectName), *value = from_bstr(objectValue), path[1024];
+    int result = 0;
+    FILE *f = NULL;
+    if (!s->port_open) result = fail(s, "The port is not open.");
+    else if (strcmp(object, "txLogging") && strcmp(object, "globalstarLogging")) result = fail(s, "Unknown object.");
+    else if (unit_file(s, "logging", path, sizeof path)) result = 1;
+    else if (!(f = fopen(path, "w"))) result = fail(s, "The unit did not accept the setting.");
+    else { fprintf(f, "%s=%s\n", object, value); fclose(f); succeed(s); }
+    s->port_open = leaveSessionOpenFlag != 0;
+    free(object);
+    free(value);
+    return result;
+}
