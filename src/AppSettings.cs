@@ -517,6 +517,15 @@ namespace Zennetia.Tdc
             set { values.Set(value); }
         }
 
+        /// <summary>
+        /// Where report locations are uploaded for SMART.
+        /// </summary>
+        public static string SmartIntegrateApiUrl
+        {
+            get { return values.Get("https://sensors.api.gundiservice.org/v2/observations/"); }
+            set { values.Set(value); }
+        }
+
         public static Rectangle MainFormBounds
         {
             get { return values.Get(Rectangle.Empty); }

@@ -143,7 +143,7 @@ namespace Zennetia.Tdc
                 if (!parts.Exists(part => part.Value == file))
                 {
                     parts.Add(new KeyValuePair<string, GeneratedFile>(parts.Count > 1 || subItem.Text.Length > 0 ? " " : string.Empty, null));
-                    parts.Add(new KeyValuePair<string, GeneratedFile>(file.DisplayName, file));
+                    parts.Add(new KeyValuePair<string, GeneratedFile>(System.IO.Path.GetFileName(file.DisplayName), file));
                 }
             }
             int x = bounds.X;

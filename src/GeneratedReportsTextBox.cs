@@ -49,8 +49,8 @@ namespace Zennetia.Tdc
 
         /// <summary>
         /// Splits the text into parts that are plain (no file) and parts that name a generated
-        /// file, taking each file's display name at its first place after the part before. Files
-        /// whose names the text does not hold are left out.
+        /// file, taking the file name of each file's display name at its first place after the part
+        /// before. Files whose names the text does not hold are left out.
         /// </summary>
         internal static List<KeyValuePair<string, GeneratedFile>> LinkParts(string text, GeneratedFile[] files)
         {
@@ -58,12 +58,13 @@ namespace Zennetia.Tdc
             int position = 0;
             foreach (GeneratedFile file in files ?? new GeneratedFile[0])
             {
-                int start = file.DisplayName.Length == 0 ? -1 : text.IndexOf(file.DisplayName, position, StringComparison.Ordinal);
+                string name = System.IO.Path.GetFileName(file.DisplayName);
+                int start = name.Length == 0 ? -1 : text.IndexOf(name, position, StringComparison.Ordinal);
                 if (start >= 0)
                 {
                     parts.Add(new KeyValuePair<string, GeneratedFile>(text.Substring(position, start - position), null));
-                    parts.Add(new KeyValuePair<string, GeneratedFile>(file.DisplayName, file));
-                    position = start + file.DisplayName.Length;
+                    parts.Add(new KeyValuePair<string, GeneratedFile>(name, file));
+                    position = start + name.Length;
                 }
             }
             parts.Add(new KeyValuePair<string, GeneratedFile>(text.Substring(position), null));

@@ -363,7 +363,7 @@ namespace Zennetia.Tdc
 							webClient.Headers.Add("Accept: application/json");
 							webClient.Headers.Add("Content-Disposition: attachment; filename={}");
 							webClient.Headers.Add("Content-Type: application/json");
-							string webQueryApi = "https://sensors.api.gundiservice.org/v2/observations/";
+							string webQueryApi = AppSettings.SmartIntegrateApiUrl;
 							JsonSerializerSettings jsonSettings = new JsonSerializerSettings() { NullValueHandling = NullValueHandling.Ignore };		// No point sending null values
 							string json = JsonConvert.SerializeObject(ERObservationReport, jsonSettings);
 							try {

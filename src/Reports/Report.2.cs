@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using Zennetia.Common;
-using static Zennetia.Tdc.Gen.Globals;
 
 namespace Zennetia.Tdc.Reports {
     public partial class Report {

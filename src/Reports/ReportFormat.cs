@@ -672,8 +672,6 @@ namespace Zennetia.Tdc.Reports
 
 	    private delegate void AddRecordSetDelegate(string recordSet);
 
-	    public delegate void AppendError(Report report, string[] files);
-
 	    private enum ReadFromDiskResult
         {
             OK,
@@ -687,6 +685,7 @@ namespace Zennetia.Tdc.Reports
 	    public enum WriteResult
         {
             Ok,
+            Success = Ok,
             BadPath,
             FileInUse,
             NoPermission,
