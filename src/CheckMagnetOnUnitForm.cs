@@ -342,7 +342,7 @@ namespace Zennetia.Tdc
             // checker already stopped are dropped.
             if (this.magnetChecker == magnetChecker) {
                 magnetChecker.Dispose();
-                magnetChecker = null;
+                this.magnetChecker = null;
 
                 this.startButton.Visible = true;
                 this.stopButton.Visible = false;

@@ -227,6 +227,22 @@ namespace Zennetia.Tdc
         }
 
         /// <summary>
+        /// The text with spaces added until, in the message box font, it is as wide as the
+        /// reference: after it, or before it when padLeft is set. Lines of a message box then line
+        /// up.
+        /// </summary>
+        public static string AlignStringForMessageBox(string reference, string text, bool padLeft)
+        {
+            System.Drawing.Font font = System.Drawing.SystemFonts.MessageBoxFont;
+            int width = System.Windows.Forms.TextRenderer.MeasureText(reference, font).Width;
+            while (System.Windows.Forms.TextRenderer.MeasureText(text, font).Width < width)
+            {
+                text = padLeft ? " " + text : text + " ";
+            }
+            return text;
+        }
+
+        /// <summary>
         /// A Globalstar ESN as "m-nnnnnnn": the manufacturer code (the top 9 bits) and the serial
         /// number (the low 23 bits).
         /// </summary>

@@ -11,7 +11,6 @@ using System.Windows.Forms;
 
 using SiLabsUSB;
 
-using Zennetia.Common;
 using Zennetia.Tpp;
 using Zennetia.Utils;
 using Zennetia.Windows;
@@ -826,7 +825,7 @@ namespace Zennetia.Tdc
             var operationResults = selectedCommType == CommType.DownloadDatalog ? datalogResultsTB : tpfResultsTB;
 
             // Display only the amount downloaded if the estimated remaining time is more than 1 day
-            if (timeRemaining.Days > 1 || DateTime.UtcNow.Subtract(timeFirstPageRead).Minutes < 1)
+            if (timeRemaining.Days > 1 || DateTime.UtcNow.Subtract(timeFirstPageRead).TotalMinutes < 1)
             {
                operationResults.Text = string.Format(CultureInfo.InvariantCulture, "{2}{0} of {1} KB{3}...",
                                                      (int)Math.Round(totalBytesRead / 1024.0), (int)Math.Round(totalBytes / 1024.0),

@@ -124,7 +124,7 @@ namespace Zennetia.Tdc
 
             if (portNumber.Items.Count > 0)
             {
-                portNumber.SelectedIndex = 0;
+                if (portNumber.SelectedIndex < 0) portNumber.SelectedIndex = 0;
 
                 string savedPort = AppSettings.UnitPort;
                 foreach (string port in portNumber.Items)

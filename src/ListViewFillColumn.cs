@@ -6,12 +6,18 @@ namespace Zennetia.Tdc
     /// <summary>
     /// A list view whose FillColumnIndex column takes up the width the other columns leave, but
     /// no less than FillColumnMinimumWidth. With FillColumnAfterColumnResize it fills again after
-    /// the user resizes a column.
+    /// the user resizes a column. It shows its items in columns (Details view) unless told
+    /// otherwise.
     /// </summary>
     public class ListViewFillColumn : ListView
     {
         private int fillColumnIndex = -1;
         private bool filling;
+
+        public ListViewFillColumn()
+        {
+            View = View.Details;
+        }
 
         public int FillColumnIndex
         {

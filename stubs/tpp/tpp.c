@@ -37,8 +37,15 @@
  * Globalstar and Iridium programming info: the parameter bytes, base64, are a parameter file.
  *
  * A connected unit: the folder named by ZENNETIA_TPP_UNIT answers on every port. It holds its
- * parameter file "unit.tpf", its datalog "datalog.tdf" and its clock "clock" (the seconds its
- * clock runs ahead of the PC); "logging" records which logging the unit has switched on.
+ * parameter file "unit.tpf"; its log memory, "log" for data and "events" for the event log, one
+ * entry a line as hex bytes; its clock "clock" (the seconds its clock runs ahead of the PC); its
+ * magnet sensor "magnet" ("1" when a magnet is on it); and "logging", which logging the unit has
+ * switched on. Log memory: pages of 256 bytes, data from 0x1000 to 0x41000, events from 0x41000 to
+ * 0x51000, each entry taking the next bytes of its region.
+ *
+ * Datalog file (.tdf), as a download writes it: the line "ZTDF 1", the unit's parameter file with
+ * each line after "P ", then each log entry downloaded as "L <offset> <hex bytes>" (data) or
+ * "E <offset> <hex bytes>" (event log).
  *
  * Models: the stand-in counts a model whose name starts with "FACTORY" as a factory model.
  */
@@ -772,4 +779,197 @@ EXPORT int32_t tppdll_portOpenSetObject(const uint16_t *name, const uint16_t *ob
     free(object);
     free(value);
     return result;
+}
+
+/* ---- unit commands ------------------------------------------------------------------------ */
+
+#define PAGE_SIZE 256
+#define DATA_START 0x1000
+#define DATA_END 0x41000
+#define EVENTS_START 0x41000
+#define EVENTS_END 0x51000
+
+/* One region of log memory: its entries (hex text) and the bytes they take. */
+typedef struct { char **entries; int count, bytes, bad; } region;
+
+static void read_region(session *s, const char *file, region *r)
+{
+    char path[1024], *text, *save = NULL;
+    memset(r, 0, sizeof *r);
+    if (unit_file(s, file, path, sizeof path) || !(text = read_file(path))) return;
+    for (char *line = strtok_r(text, "\n", &save); line; line = strtok_r(NULL, "\n", &save)) {
+        line[strcspn(line, "\r")] = 0;
+        size_t n = strlen(line), hex = 0;
+        for (size_t i = 0; i < n; i++) hex += isxdigit((unsigned char)line[i]) != 0;
+        if (!n) continue;
+        if (hex != n || n % 2) { r->bad++; continue; }
+        r->entries = realloc(r->entries, sizeof(char *) * (r->count + 1));
+        r->entries[r->count++] = strdup(line);
+        r->bytes += (int)(n / 2);
+    }
+    free(text);
+}
+
+static void free_region(region *r)
+{
+    for (int i = 0; i < r->count; i++) free(r->entries[i]);
+    free(r->entries);
+}
+
+static int need_unit(session *s)
+{
+    char path[1024];
+    return unit_file(s, "unit.tpf", path, sizeof path);
+}
+
+EXPORT int32_t tppdll_retrieveProductModel(const uint16_t *name, BSTR *modelName)
+{
+    SESSION(name);
+    char path[1024], error[512] = "", *source;
+    parameters *unit = NULL;
+    if (need_unit(s)) { *modelName = to_bstr(""); return 1; }
+    unit_file(s, "unit.tpf", path, sizeof path);
+    if ((source = read_file(path)) != NULL) unit = parse_parameters(source, error, sizeof error);
+    free(source);
+    *modelName = to_bstr(unit ? unit->model : "");
+    if (!unit) return fail(s, error[0] ? error : "The unit does not answer.");
+    free_parameters(unit);
+    return succeed(s);
+}
+
+/* Loads the unit's parameter file into the session. */
+EXPORT int32_t tppdll_retrieveParametersFromUnitEx(const uint16_t *name, void *progressState, progress_reporter progressUpdater)
+{
+    SESSION(name);
+    char path[1024], *source;
+    if (need_unit(s) || unit_file(s, "unit.tpf", path, sizeof path)) return 1;
+    if (!(source = read_file(path))) return fail(s, "The unit does not answer.");
+    int result = load(s, source);
+    free(source);
+    if (!result && progressUpdater) progressUpdater(progressState, 1, 1);
+    return result;
+}
+
+EXPORT int32_t tppdll_retrieveTimeFromUnit(const uint16_t *name, uint32_t *pcTime, uint32_t *unitTime)
+{
+    SESSION(name);
+    char path[1024], *text;
+    long offset = 0;
+    if (need_unit(s)) return 1;
+    if (!unit_file(s, "clock", path, sizeof path) && (text = read_file(path))) { offset = strtol(text, NULL, 10); free(text); }
+    *pcTime = (uint32_t)time(NULL);
+    *unitTime = (uint32_t)((long)*pcTime + offset);
+    return succeed(s);
+}
+
+EXPORT int32_t tppdll_retrieveLogMemoryInformation(const uint16_t *name, int32_t *sizeOfPage, int32_t *startOfData, int32_t *endOfData,
+    int32_t *startOfEventLog, int32_t *endOfEventLog, int32_t *dataPosition, int32_t *eventPosition)
+{
+    SESSION(name);
+    region data, events;
+    if (need_unit(s)) return 1;
+    read_region(s, "log", &data);
+    read_region(s, "events", &events);
+    *sizeOfPage = PAGE_SIZE;
+    *startOfData = DATA_START;
+    *endOfData = DATA_END;
+    *startOfEventLog = EVENTS_START;
+    *endOfEventLog = EVENTS_END;
+    *dataPosition = DATA_START + data.bytes;
+    *eventPosition = EVENTS_START + events.bytes;
+    free_region(&data);
+    free_region(&events);
+    return succeed(s);
+}
+
+static void write_region(FILE *f, const char *tag, region *r, int start, int from, int to, int *done, int total, void *state, progress_reporter report)
+{
+    int offset = start;
+    for (int i = 0; i < r->count; i++) {
+        int size = (int)strlen(r->entries[i]) / 2;
+        if (offset >= from && offset + size - 1 <= to) {
+            fprintf(f, "%s %d %s\n", tag, offset, r->entries[i]);
+            *done += size;
+            if (report) report(state, *done, total);
+        }
+        offset += size;
+    }
+}
+
+/* downloadType: 0 what is logged, 1 the entire log memory, 2 the data between the addresses,
+   3 the event log only. completedFlag is 0 when log memory held entries that could not be read. */
+EXPORT int32_t tppdll_retrieveLogMemoryFromUnit2(const uint16_t *name, const uint16_t *fileName, uint8_t downloadType, int32_t startAddress, int32_t endAddress,
+    uint8_t *completedFlag, void *progressState, progress_reporter progressUpdater)
+{
+    SESSION(name);
+    char path[1024], *source, *save = NULL;
+    region data, events;
+    *completedFlag = 0;
+    if (need_unit(s) || unit_file(s, "unit.tpf", path, sizeof path)) return 1;
+    if (!(source = read_file(path))) return fail(s, "The unit does not answer.");
+    char *file = from_bstr(fileName);
+    FILE *f = fopen(file, "wb");
+    free(file);
+    if (!f) { free(source); return fail(s, "Cannot write the datalog file."); }
+    read_region(s, "log", &data);
+    read_region(s, "events", &events);
+    int from = downloadType == 2 ? startAddress : DATA_START, to = downloadType == 2 ? endAddress : DATA_END - 1, done = 0;
+    int total = (downloadType == 3 ? 0 : data.bytes) + (downloadType == 2 ? 0 : events.bytes);
+    fputs("ZTDF 1\n", f);
+    for (char *line = strtok_r(source, "\n", &save); line; line = strtok_r(NULL, "\n", &save)) {
+        line[strcspn(line, "\r")] = 0;
+        fprintf(f, "P %s\n", line);
+    }
+    if (downloadType != 3) write_region(f, "L", &data, DATA_START, from, to, &done, total, progressState, progressUpdater);
+    if (downloadType != 2) write_region(f, "E", &events, EVENTS_START, EVENTS_START, EVENTS_END - 1, &done, total, progressState, progressUpdater);
+    *completedFlag = data.bad + events.bad == 0;
+    fclose(f);
+    free(source);
+    free_region(&data);
+    free_region(&events);
+    return succeed(s);
+}
+
+/* eraseType: 1 both regions, 2 data only, 3 event log only. */
+EXPORT int32_t tppdll_eraseLogMemoryOnUnit(const uint16_t *name, uint8_t eraseType, void *progressState, progress_reporter progressUpdater)
+{
+    SESSION(name);
+    char path[1024];
+    const char *files[2] = { eraseType != 3 ? "log" : NULL, eraseType != 2 ? "events" : NULL };
+    if (eraseType < 1 || eraseType > 3) return fail(s, "Unknown erase type.");
+    if (need_unit(s)) return 1;
+    for (int i = 0; i < 2; i++) {
+        FILE *f;
+        if (!files[i] || unit_file(s, files[i], path, sizeof path)) continue;
+        if (!(f = fopen(path, "w"))) return fail(s, "The unit did not erase its log memory.");
+        fclose(f);
+        if (progressUpdater) progressUpdater(progressState, i + 1, 2);
+    }
+    return succeed(s);
+}
+
+/* 0 when the erased regions hold nothing. */
+EXPORT int32_t tppdll_checkEraseResult(const uint16_t *name, uint8_t eraseType)
+{
+    SESSION(name);
+    region data, events;
+    if (need_unit(s)) return 1;
+    read_region(s, "log", &data);
+    read_region(s, "events", &events);
+    int left = (eraseType != 3 ? data.count + data.bad : 0) + (eraseType != 2 ? events.count + events.bad : 0);
+    free_region(&data);
+    free_region(&events);
+    return left ? fail(s, "The log memory was not erased.") : succeed(s);
+}
+
+/* 0: the unit answers and senses a magnet; 3: it answers without a magnet; 1: no answer. */
+EXPORT int32_t tppdll_checkConnectionToUnit(const uint16_t *name)
+{
+    SESSION(name);
+    char path[1024], *text;
+    int magnet = 0;
+    if (need_unit(s)) return 1;
+    if (!unit_file(s, "magnet", path, sizeof path) && (text = read_file(path))) { magnet = text[0] == '1'; free(text); }
+    succeed(s);
+    return magnet ? 0 : 3;
 }

@@ -94,11 +94,16 @@ namespace Zennetia.Tdc.Tests
                 FormDriver.Find<RadioButton>(form, "customPortRadioButton").Checked = true;
                 FormDriver.Find<TextBox>(form, "portTextbox").Text = "1110";
 
-                Assert.Equal(1, FormDriver.ClickClosingMessageBoxes(form, "okButton"));
-                Assert.Equal("", AppSettings.GsEmailAddress);
+                using (MessageBoxCloser messageBoxes = new MessageBoxCloser())
+                {
+                    FormDriver.Click(form, "okButton");
+                    Assert.Equal(1, messageBoxes.Closed);
+                    Assert.Equal("", AppSettings.GsEmailAddress);
 
-                FormDriver.Find<TextBox>(form, "emailTextbox").Text = "collars@example.org";
-                Assert.Equal(0, FormDriver.ClickClosingMessageBoxes(form, "okButton"));
+                    FormDriver.Find<TextBox>(form, "emailTextbox").Text = "collars@example.org";
+                    FormDriver.Click(form, "okButton");
+                    Assert.Equal(1, messageBoxes.Closed);
+                }
             }
 
             Assert.Equal(EmailType.CustomPop, AppSettings.GsEmailAccountType);

@@ -51,35 +51,43 @@ namespace Zennetia.Tdc.Tests
         }
 
         /// <summary>
-        /// Clicks the button with the form shown; message boxes it opens are closed, and their
-        /// count is returned.
+        /// Clicks the button of the form that is shown.
         /// </summary>
-        public static int ClickClosingMessageBoxes(Form form, string buttonName)
+        public static void Click(Form form, string buttonName)
         {
-            int closed = 0;
-            Timer timer = new Timer { Interval = 50 };
+            Find<Button>(form, buttonName).PerformClick();
+        }
+    }
+
+    /// <summary>
+    /// Closes every message box that opens while it lives, and counts them.
+    /// </summary>
+    internal sealed class MessageBoxCloser : IDisposable
+    {
+        private readonly Timer timer = new Timer { Interval = 50 };
+
+        public MessageBoxCloser()
+        {
             timer.Tick += (sender, e) =>
             {
                 foreach (Form open in Application.OpenForms)
                 {
-                    if (open != form && open.Visible && open.GetType().Name.Contains("MessageBox"))
+                    if (open.Visible && open.GetType().Name.Contains("MessageBox"))
                     {
                         open.Close();
-                        closed++;
+                        Closed++;
                         return;
                     }
                 }
             };
             timer.Start();
-            try
-            {
-                Find<Button>(form, buttonName).PerformClick();
-            }
-            finally
-            {
-                timer.Dispose();
-            }
-            return closed;
+        }
+
+        public int Closed { get; private set; }
+
+        public void Dispose()
+        {
+            timer.Dispose();
         }
     }
 }

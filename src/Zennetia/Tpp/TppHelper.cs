@@ -635,6 +635,10 @@ namespace Zennetia.Tpp {
       /// Takes the same erase type that was given to EraseDatalog, narrowed to a byte in the same
       /// way.
       /// </summary>
+      public static Int32 CheckConnectionToUnit(String sessionName) {
+         return tppdll_checkConnectionToUnit(sessionName);
+      }
+
       public static Int32 CheckEraseResult(String sessionName, DatalogEraseType eraseType) {
          return tppdll_checkEraseResult(sessionName, (Byte)eraseType);
       }

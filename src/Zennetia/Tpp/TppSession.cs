@@ -249,7 +249,85 @@ namespace Zennetia.Tpp
         /// </summary>
         public bool SendTime(string port)
         {
-            return TppHelper.SetPort(sessionName, port) == 0 && TppHelper.SendTime(sessionName) == 0;
+            return SetPort(port) && TppHelper.SendTime(sessionName) == 0;
+        }
+
+        /// <summary>
+        /// Chooses the port of the unit the next commands go to.
+        /// </summary>
+        public bool SetPort(string port)
+        {
+            return TppHelper.SetPort(sessionName, port) == 0;
+        }
+
+        /// <summary>
+        /// Asks the unit its model.
+        /// </summary>
+        public bool RetrieveModelName(out string modelName)
+        {
+            return TppHelper.RetrieveModelName(sessionName, out modelName) == 0;
+        }
+
+        /// <summary>
+        /// Loads the unit's parameters into the session, as a parameter file would be.
+        /// </summary>
+        public bool RetrieveParameters(TppProgressReporter progressUpdater)
+        {
+            CurrentFileInfo = null;
+            return TppHelper.RetrieveParameters(sessionName, progressUpdater) == 0;
+        }
+
+        /// <summary>
+        /// The PC's and the unit's clocks, Unix seconds.
+        /// </summary>
+        public bool RetrieveTime(out uint pcTime, out uint unitTime)
+        {
+            return TppHelper.RetrieveTime(sessionName, out pcTime, out unitTime) == 0;
+        }
+
+        /// <summary>
+        /// The unit's log memory: page size, the data and event regions, and how far each is
+        /// written.
+        /// </summary>
+        public bool RetrieveLogMemoryInformation(out int pageSize, out int startOfData, out int endOfData, out int startOfEventLog, out int endOfEventLog,
+            out int dataPosition, out int eventPosition)
+        {
+            return TppHelper.RetrieveLogMemoryInformation(sessionName, out pageSize, out startOfData, out endOfData, out startOfEventLog, out endOfEventLog,
+                out dataPosition, out eventPosition) == 0;
+        }
+
+        /// <summary>
+        /// Downloads the unit's log memory into a datalog file; completed is false when some of it
+        /// could not be read.
+        /// </summary>
+        public bool RetrieveDatalog(string fileName, DatalogSize size, int startAddress, int endAddress, out bool completed, TppProgressReporter progressUpdater)
+        {
+            byte completedFlag;
+            bool ok = TppHelper.RetrieveDatalog(sessionName, fileName, (TppHelper.DatalogDownloadType)size, startAddress, endAddress, out completedFlag, progressUpdater) == 0;
+            completed = completedFlag != 0;
+            return ok;
+        }
+
+        public bool EraseDatalog(LogMemoryType memoryType, TppProgressReporter progressUpdater)
+        {
+            return TppHelper.EraseDatalog(sessionName, (TppHelper.DatalogEraseType)memoryType, progressUpdater) == 0;
+        }
+
+        /// <summary>
+        /// Whether the erased log memory now holds nothing.
+        /// </summary>
+        public bool CheckEraseResult(LogMemoryType memoryType)
+        {
+            return TppHelper.CheckEraseResult(sessionName, (TppHelper.DatalogEraseType)memoryType) == 0;
+        }
+
+        /// <summary>
+        /// 0 when the unit answers and senses a magnet, 3 when it answers without one; any other
+        /// value when it does not answer.
+        /// </summary>
+        public int CheckConnectionToUnit()
+        {
+            return TppHelper.CheckConnectionToUnit(sessionName);
         }
 
         /// <summary>
