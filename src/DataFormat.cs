@@ -243,6 +243,14 @@ namespace Zennetia.Tdc
         }
 
         /// <summary>
+        /// Bytes as two upper-case hex digits each, one space between: "0A 1B 2C".
+        /// </summary>
+        public static string FormatArrayHex(byte[] bytes)
+        {
+            return string.Join(" ", bytes.Select(b => b.ToString("X2", CultureInfo.InvariantCulture)));
+        }
+
+        /// <summary>
         /// A Globalstar ESN as "m-nnnnnnn": the manufacturer code (the top 9 bits) and the serial
         /// number (the low 23 bits).
         /// </summary>

@@ -5,7 +5,8 @@ namespace Zennetia.Tdc
     /// <summary>
     /// One transmitter the user keeps in My Transmitters: its IDs, parameter file and decoding
     /// state, stored with the settings. Each change is saved and raises PttParametersChanged, once
-    /// for a group of changes between BeginUpdate and EndUpdate.
+    /// for a group of changes between BeginUpdate and EndUpdate. Parameters found in a file but not
+    /// kept (no collection owns them) are changed in memory only.
     /// </summary>
     public class PttParameters
     {
@@ -15,7 +16,7 @@ namespace Zennetia.Tdc
         internal PttParameters(XElement element, PttParametersCollection owner)
         {
             this.owner = owner;
-            values = new SettingsValues(element, () => owner.OnChanged(this));
+            values = new SettingsValues(element, () => owner?.OnChanged(this));
         }
 
         internal XElement Element
@@ -137,7 +138,7 @@ namespace Zennetia.Tdc
         /// </summary>
         public void Delete()
         {
-            owner.Remove(this);
+            owner?.Remove(this);
         }
     }
 }
