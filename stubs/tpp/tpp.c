@@ -491,6 +491,11 @@ EXPORT int32_t tppdll_getGlobalstarResolutionAndRange(const uint16_t *name, BSTR
     return resolution_and_range(name, value);
 }
 
+EXPORT int32_t tppdll_getIridiumResolutionAndRange(const uint16_t *name, BSTR *value)
+{
+    return resolution_and_range(name, value);
+}
+
 EXPORT int32_t tppdll_getIridiumPriorityBugType(const uint16_t *name, const uint16_t *ctnValue)
 {
     session *s = find(name);

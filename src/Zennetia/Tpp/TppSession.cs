@@ -105,6 +105,14 @@ namespace Zennetia.Tpp
             get { return GetObject("model"); }
         }
 
+        /// <summary>
+        /// The CTN the loaded parameters program (Globalstar, Iridium).
+        /// </summary>
+        public string Ctn
+        {
+            get { return GetObject("ctn"); }
+        }
+
         public string ProductFamily
         {
             get
@@ -179,18 +187,29 @@ namespace Zennetia.Tpp
             return TppHelper.GetGlobalstarResolutionAndRange(sessionName, out resolutionAndRange) == 0;
         }
 
+        public bool GetIridiumResolutionAndRange(out string resolutionAndRange)
+        {
+            return TppHelper.GetIridiumResolutionAndRange(sessionName, out resolutionAndRange) == 0;
+        }
+
         /// <summary>
         /// Decodes one packed message record into the record lines the reports read.
         /// </summary>
         public bool DecodeSingleMessage(string packedMessageRecord, string decimalId, out string unpackedMessageRecord)
         {
-            return DecodeGlobalstarData(packedMessageRecord, out unpackedMessageRecord);
+            return DecodePackedMessageRecords(packedMessageRecord, out unpackedMessageRecord);
+        }
+
+        public bool DecodeGlobalstarData(string packedMessageRecords, out string decodedRecords)
+        {
+            return DecodePackedMessageRecords(packedMessageRecords, out decodedRecords);
         }
 
         /// <summary>
-        /// Decodes packed message records, one a line, into the record lines the reports read.
+        /// Decodes packed message records, one a line, into the record lines the reports read;
+        /// other lines pass as they are.
         /// </summary>
-        public bool DecodeGlobalstarData(string packedMessageRecords, out string decodedRecords)
+        public bool DecodePackedMessageRecords(string packedMessageRecords, out string decodedRecords)
         {
             decodedRecords = packedMessageRecords;
             if (TppHelper.DecodePackedMessageRecords(sessionName, ref decodedRecords, null) != 0)
