@@ -251,6 +251,17 @@ namespace Zennetia.Tdc
         }
 
         /// <summary>
+        /// A transmitter's on period, UTC ticks, as "2024.01.02 10:00 to 2024.01.02 10:30 UTC", or
+        /// "on until 2024.01.02 10:30 UTC" once it has started.
+        /// </summary>
+        public static string FormatTransmitterOnTimes(long now, long startOnTime, long endOnTime)
+        {
+            const string format = "yyyy.MM.dd HH:mm";
+            string end = new DateTime(endOnTime).ToString(format, CultureInfo.InvariantCulture) + " UTC";
+            return startOnTime <= now ? "on until " + end : new DateTime(startOnTime).ToString(format, CultureInfo.InvariantCulture) + " to " + end;
+        }
+
+        /// <summary>
         /// A Globalstar ESN as "m-nnnnnnn": the manufacturer code (the top 9 bits) and the serial
         /// number (the low 23 bits).
         /// </summary>

@@ -8,7 +8,6 @@ using System.Resources;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
-using Zennetia.Streams;
 using Zennetia.Tdc.HelperClasses;
 using Zennetia.Tpp;
 using Zennetia.Utils;
@@ -1433,7 +1432,7 @@ namespace Zennetia.Tdc
                     blackoutOverrideDate.Value = DateTime.UtcNow;
 
                     blackoutPeriodCheckbox.Checked = (value != (UInt32)BlackoutPeriodType.Disabled);
-                    if (value == (UInt32)BlackoutPeriodType.Now)
+                    if (value == (UInt32)BlackoutPeriodType.Cancel)
                         blackoutTypeComboBox.SelectedIndex = 1;
                     else
                         blackoutTypeComboBox.SelectedIndex = 0; // automatic sets the date and we don't need to show and update it anymore

@@ -27,6 +27,16 @@
  *                                  from the first byte's highest bit, read as an unsigned number;
  *                                  value = number * scale + offset, written with as many decimals
  *                                  as scale has
+ *   datalog=<record>,<field count>,<bytes>,<first type bit>,<type bits>,<type value>
+ *                                  a log entry layout: an entry of <bytes> bytes whose type bits
+ *                                  hold the value becomes a <record> line; its field= lines
+ *                                  (index 2 and up) count bits from the entry's first byte
+ *   sstUnit=<ctn>,<VHF MHz>,<frequency set 1-4>   an SST unit the file programs; one line each
+ *   sstPassword=<text>             the SST units' password
+ *   sstCoding=<n>                  their coding (the program's CodingType, from 0)
+ *   blackoutDuration=<text>        their default blackout duration, as shown
+ *   schedule=<name>,<period>,<on>,<first on>   a transmitter's schedule ("sst", "vhf"): on for
+ *                                  <on> seconds every <period> seconds from <first on> (Unix)
  *
  * Decoding: a line "packedMessageRecord,<time>,<Argos ID>,,<satellite>,<hits>,<ESN>,<IMEI>,
  * <payload as hex bytes>[,...]" becomes a line of the layout that matches its payload, with
@@ -46,6 +56,14 @@
  * Datalog file (.tdf), as a download writes it: the line "ZTDF 1", the unit's parameter file with
  * each line after "P ", then each log entry downloaded as "L <offset> <hex bytes>" (data) or
  * "E <offset> <hex bytes>" (event log).
+ *
+ * SST file (.tsf), as an SST session writes it: the line "ZTSF 1", the "P " lines, then each log
+ * page as "packedDatalogRecord,<offset>,<256 hex bytes>" or "packedEventlogRecord,...".
+ * Decoding a .tdf or .tsf: each entry, or each page's entries one after the other until only
+ * 0xFF bytes are left, becomes a line "<record>,<offset>,<fields 2 and up>" of the log entry
+ * layout that matches it, else "invalidDatalogRecord,<offset>,,,<hex bytes>,#<why>"; the lines end
+ * with "endOfFileRecord". The parameters are the file's own "P " lines, or the parameter file
+ * loaded in the session when the caller asks for it.
  *
  * Models: the stand-in counts a model whose name starts with "FACTORY" as a factory model.
  */
@@ -137,7 +155,7 @@ typedef struct {
     char record[64];
     int fields, type_first, type_bits;
     uint64_t type_value;
-    int count;
+    int count, bytes;
     field_layout field[MAX_ITEMS];
 } message_layout;
 typedef struct { char name[64]; int corners; double lat[MAX_ITEMS], lon[MAX_ITEMS]; } geofence;
@@ -145,7 +163,10 @@ typedef struct {
     char *source;
     char model[LINE], family[LINE], ctn[64], esn[64], imei[64];
     uint32_t product_type, parameter_time;
-    int mortality_type, units, resolutions, geofences, messages;
+    int mortality_type, units, resolutions, geofences, messages, datalogs, sst_units, schedules, coding;
+    char sst_unit[MAX_ITEMS][LINE], password[LINE], blackout[LINE], schedule_name[8][64];
+    uint32_t schedule[8][3];
+    message_layout datalog[16], *last;
     char unit_ctn[MAX_ITEMS][64], unit_id[MAX_ITEMS][64];
     char resolution[MAX_ITEMS][LINE];
     geofence fence[16];
@@ -226,17 +247,47 @@ static parameters *parse_parameters(const char *source, char *error, size_t erro
                 ok = sscanf(comma + 1, "%d,%d,%d,%llu%c", &m->fields, &m->type_first, &m->type_bits, &type, &extra) == 4
                     && m->fields > 8 && m->type_first >= 0 && m->type_bits > 0 && m->type_bits <= 32;
                 m->type_value = type;
-                if (ok) p->messages++;
+                if (ok) p->last = &p->message[p->messages++];
             }
         }
+        else if (!strcmp(line, "datalog")) {
+            message_layout *m = &p->datalog[p->datalogs];
+            char *comma = strchr(value, ',');
+            unsigned long long type;
+            ok = p->datalogs < 16 && comma && comma - value < 64;
+            if (ok) {
+                *comma = 0;
+                strcpy(m->record, value);
+                ok = sscanf(comma + 1, "%d,%d,%d,%d,%llu%c", &m->fields, &m->bytes, &m->type_first, &m->type_bits, &type, &extra) == 5
+                    && m->fields > 2 && m->bytes > 0 && m->bytes <= 256 && m->type_first >= 0 && m->type_bits > 0 && m->type_bits <= 32
+                    && m->type_first + m->type_bits <= m->bytes * 8;
+                m->type_value = type;
+                if (ok) p->last = &p->datalog[p->datalogs++];
+            }
+        }
+        else if (!strcmp(line, "sstUnit")) {
+            int set;
+            char vhf[64];
+            ok = p->sst_units < MAX_ITEMS && strlen(value) < LINE && sscanf(value, "%*[^,],%63[^,],%d%c", vhf, &set, &extra) == 2 && set >= 1 && set <= 4;
+            if (ok) strcpy(p->sst_unit[p->sst_units++], value);
+        }
+        else if (!strcmp(line, "sstPassword")) ok = copy_value(p->password, sizeof p->password, value);
+        else if (!strcmp(line, "sstCoding")) ok = sscanf(value, "%d%c", &p->coding, &extra) == 1 && p->coding >= 0 && p->coding <= 2;
+        else if (!strcmp(line, "blackoutDuration")) ok = copy_value(p->blackout, sizeof p->blackout, value);
+        else if (!strcmp(line, "schedule")) {
+            uint32_t *t = p->schedule[p->schedules];
+            ok = p->schedules < 8 && sscanf(value, "%63[^,],%u,%u,%u%c", p->schedule_name[p->schedules], &t[0], &t[1], &t[2], &extra) == 4
+                && t[0] > 0 && t[1] > 0 && t[1] <= t[0];
+            if (ok) p->schedules++;
+        }
         else if (!strcmp(line, "field")) {
-            message_layout *m = p->messages ? &p->message[p->messages - 1] : NULL;
+            message_layout *m = p->last;
             char scale[64];
             ok = m && m->count < MAX_ITEMS;
             if (ok) {
                 field_layout *f = &m->field[m->count];
                 ok = sscanf(value, "%d,%d,%d,%63[^,],%lf%c", &f->index, &f->first, &f->bits, scale, &f->offset, &extra) == 5
-                    && f->index >= 8 && f->index < m->fields && f->first >= 0 && f->bits > 0 && f->bits <= 64
+                    && f->index >= (m->bytes ? 2 : 8) && f->index < m->fields && f->first >= 0 && f->bits > 0 && f->bits <= 64
                     && sscanf(scale, "%lf%c", &f->scale, &extra) == 1;
                 f->decimals = decimals_of(scale);
                 if (ok) m->count++;
@@ -381,7 +432,8 @@ EXPORT int32_t tppdll_writeParameterFile(const uint16_t *name, const uint16_t *f
     return result;
 }
 
-/* Objects: model, ctn, esn, imei, parameterTime, argosUnits ("ctn,id;ctn,id"). */
+/* Objects: model, ctn, esn, imei, parameterTime, argosUnits ("ctn,id;ctn,id"), sstUnits
+   ("ctn,vhf,set;..."), sstPassword, sstCoding, blackoutDuration. */
 static int object_value(session *s, parameters *p, const char *object, BSTR *value)
 {
     text t = {0};
@@ -399,6 +451,14 @@ static int object_value(session *s, parameters *p, const char *object, BSTR *val
             put(&t, ",");
             put(&t, p->unit_id[i]);
         }
+    else if (!strcmp(object, "sstUnits"))
+        for (int i = 0; i < p->sst_units; i++) {
+            if (i) put(&t, ";");
+            put(&t, p->sst_unit[i]);
+        }
+    else if (!strcmp(object, "sstPassword")) put(&t, p->password);
+    else if (!strcmp(object, "sstCoding")) { snprintf(number, sizeof number, "%d", p->coding); put(&t, number); }
+    else if (!strcmp(object, "blackoutDuration")) put(&t, p->blackout);
     else { free(t.s); return fail(s, "Unknown object."); }
     *value = to_bstr(t.s);
     free(t.s);
@@ -603,6 +663,146 @@ EXPORT int32_t tppdll_decodePackedMessageRecords(const uint16_t *name, BSTR *rec
     *records = to_bstr(out.s);
     free(out.s);
     free(input);
+    return succeed(s);
+}
+
+/* ---- datalogs and SST files --------------------------------------------------------------- */
+
+/* Reads a .tdf or .tsf; with own parameters, loads its "P " lines into the session. */
+static char *read_datalog(session *s, int useManual, const uint16_t *datalogFile)
+{
+    char *path = from_bstr(datalogFile), *source = read_file(path), *save = NULL;
+    free(path);
+    if (!source || (strncmp(source, "ZTDF 1", 6) && strncmp(source, "ZTSF 1", 6))) {
+        free(source);
+        fail(s, "Not a datalog file.");
+        return NULL;
+    }
+    if (useManual) {
+        if (need_parameters(s)) { free(source); return NULL; }
+        return source;
+    }
+    char *copy = strdup(source);
+    text t = {0};
+    put(&t, "");
+    for (char *line = strtok_r(copy, "\n", &save); line; line = strtok_r(NULL, "\n", &save))
+        if (!strncmp(line, "P ", 2)) { put(&t, line + 2); put(&t, "\n"); }
+    int result = t.len ? load(s, t.s) : fail(s, "The datalog holds no parameters: choose a parameter file.");
+    free(copy);
+    free(t.s);
+    if (result) { free(source); return NULL; }
+    return source;
+}
+
+/* The entries of a block of log bytes, one after the other, until only 0xFF bytes are left. */
+static void decode_block(session *s, const unsigned char *bytes, int length, long offset, text *out)
+{
+    int position = 0, inside;
+    char cell[128];
+    while (position < length) {
+        int rest = 0;
+        while (position + rest < length && bytes[position + rest] == 0xFF) rest++;
+        if (position + rest == length) break;
+        message_layout *m = NULL;
+        for (int i = 0; i < s->params->datalogs && !m; i++) {
+            message_layout *candidate = &s->params->datalog[i];
+            if (candidate->bytes <= length - position &&
+                bits_of(bytes + position, candidate->bytes, candidate->type_first, candidate->type_bits, &inside) == candidate->type_value && inside)
+                m = candidate;
+        }
+        if (!m) {
+            snprintf(cell, sizeof cell, "invalidDatalogRecord,%ld,,,", offset + position);
+            put(out, cell);
+            for (int i = position; i < length; i++) { snprintf(cell, sizeof cell, i > position ? " %02X" : "%02X", bytes[i]); put(out, cell); }
+            put(out, ",#No log entry layout of the parameters matches this entry.\n");
+            break;
+        }
+        snprintf(cell, sizeof cell, "%s,%ld", m->record, offset + position);
+        put(out, cell);
+        for (int index = 2; index < m->fields; index++) {
+            put(out, ",");
+            for (int i = 0; i < m->count; i++)
+                if (m->field[i].index == index) {
+                    field_layout *fl = &m->field[i];
+                    uint64_t raw = bits_of(bytes + position, m->bytes, fl->first, fl->bits, &inside);
+                    if (!inside) { put(out, "#Entry too short"); break; }
+                    snprintf(cell, sizeof cell, "%.*f", fl->decimals, (double)raw * fl->scale + fl->offset);
+                    put(out, cell);
+                }
+        }
+        put(out, "\n");
+        position += m->bytes;
+    }
+}
+
+EXPORT int32_t tppdll_decodePackedDatalogFile(const uint16_t *name, uint8_t useManuallyLoadedParameters, const uint16_t *datalogFile,
+    const uint16_t *factoryReportFile, uint8_t *geofencesInDatalogFlag, void *progressState, progress_reporter progressUpdater)
+{
+    SESSION(name);
+    char *source = read_datalog(s, useManuallyLoadedParameters, datalogFile), *save = NULL;
+    *geofencesInDatalogFlag = 0;
+    if (!source) return 1;
+    char *path = from_bstr(factoryReportFile);
+    FILE *f = fopen(path, "wb");
+    free(path);
+    if (!f) { free(source); return fail(s, "Cannot write the decoded file."); }
+    text out = {0};
+    int total = 0, step = 0;
+    put(&out, "");
+    for (char *c = source; *c; c++) total += *c == '\n';
+    for (char *line = strtok_r(source, "\n", &save); line; line = strtok_r(NULL, "\n", &save)) {
+        char *hex = NULL;
+        long offset;
+        int skip = 0;
+        line[strcspn(line, "\r")] = 0;
+        if ((line[0] == 'L' || line[0] == 'E') && sscanf(line + 1, " %ld %n", &offset, &skip) == 1 && skip) hex = line + 1 + skip;
+        else if ((!strncmp(line, "packedDatalogRecord,", 20) || !strncmp(line, "packedEventlogRecord,", 21)) &&
+                 sscanf(strchr(line, ',') + 1, "%ld,%n", &offset, &skip) == 1 && skip) hex = strchr(line, ',') + 1 + skip;
+        if (hex) {
+            unsigned char bytes[512];
+            int length = 0;
+            for (char *c = hex; *c && length < 512;) {
+                if (isspace((unsigned char)*c)) { c++; continue; }
+                if (!isxdigit((unsigned char)c[0]) || !isxdigit((unsigned char)c[1])) break;
+                sscanf(c, "%2hhx", &bytes[length++]);
+                c += 2;
+            }
+            decode_block(s, bytes, length, offset, &out);
+        }
+        if (progressUpdater) progressUpdater(progressState, ++step, total + 1);
+    }
+    put(&out, "endOfFileRecord\n");
+    int result = fputs(out.s, f) >= 0 ? succeed(s) : fail(s, "Cannot write the decoded file.");
+    fclose(f);
+    free(out.s);
+    free(source);
+    return result;
+}
+
+EXPORT int32_t tppdll_getDatalogResolutionAndRange(const uint16_t *name, uint8_t useManuallyLoadedParameters, const uint16_t *datalogFile, BSTR *value)
+{
+    session *s = find(name);
+    char *source = s ? read_datalog(s, useManuallyLoadedParameters, datalogFile) : NULL;
+    if (!source) { *value = to_bstr(""); return s ? 1 : 2; }
+    free(source);
+    return resolution_and_range(name, value);
+}
+
+/* The first on period of the schedule that ends after earliestTime. */
+EXPORT int32_t tppdll_getNextOnTimeForTransmitter(const uint16_t *name, const uint16_t *scheduleName, uint32_t earliestTime, uint32_t *startTime, uint32_t *endTime)
+{
+    SESSION(name);
+    *startTime = *endTime = 0;
+    if (need_parameters(s)) return 1;
+    char *schedule = from_bstr(scheduleName);
+    int found = -1;
+    for (int i = 0; i < s->params->schedules; i++) if (!strcmp(schedule, s->params->schedule_name[i])) found = i;
+    free(schedule);
+    if (found < 0) return fail(s, "The parameter file has no such schedule.");
+    uint64_t period = s->params->schedule[found][0], on = s->params->schedule[found][1], start = s->params->schedule[found][2];
+    if (earliestTime >= start + on) start += (earliestTime - start - on) / period * period + period;
+    *startTime = (uint32_t)start;
+    *endTime = (uint32_t)(start + on);
     return succeed(s);
 }
 

@@ -193,6 +193,34 @@ namespace Zennetia.Tpp
         }
 
         /// <summary>
+        /// The resolution and range of a datalog, from its own parameters or the loaded parameter
+        /// file.
+        /// </summary>
+        public bool GetDatalogResolutionAndRange(bool useManuallyLoadedParameters, string datalogFile, out string resolutionAndRange)
+        {
+            return TppHelper.GetDatalogResolutionAndRange(sessionName, useManuallyLoadedParameters, datalogFile, out resolutionAndRange) == 0;
+        }
+
+        /// <summary>
+        /// Decodes a datalog or SST file into a file of the record lines the reports read, with the
+        /// file's own parameters, which the session then holds, or the loaded parameter file.
+        /// </summary>
+        public bool DecodeDatalog(bool useManuallyLoadedParameters, string datalogFile, string decodedFile, TppProgressReporter progressUpdater)
+        {
+            byte geofencesInDatalog;
+            return TppHelper.DecodePackedDatalogFile(sessionName, useManuallyLoadedParameters, datalogFile, decodedFile, out geofencesInDatalog, progressUpdater) == 0;
+        }
+
+        /// <summary>
+        /// The next on period, Unix seconds, of a transmitter schedule of the loaded parameters
+        /// that ends after the earliest time.
+        /// </summary>
+        public bool GetNextOnTime(string scheduleName, uint earliestTime, out uint startTime, out uint endTime)
+        {
+            return TppHelper.GetNextOnTimeForTransmitter(sessionName, scheduleName, earliestTime, out startTime, out endTime) == 0;
+        }
+
+        /// <summary>
         /// Decodes one packed message record into the record lines the reports read.
         /// </summary>
         public bool DecodeSingleMessage(string packedMessageRecord, string decimalId, out string unpackedMessageRecord)
@@ -404,7 +432,7 @@ namespace Zennetia.Tpp
             }
         }
 
-        private string GetObject(string objectName)
+        internal string GetObject(string objectName)
         {
             string value;
             return TppHelper.GetObjectValue(sessionName, objectName, out value) == 0 ? value : string.Empty;
