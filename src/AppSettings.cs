@@ -526,6 +526,46 @@ namespace Zennetia.Tdc
             set { values.Set(value); }
         }
 
+        /// <summary>
+        /// The address of the Argos web service (DixService) that Argos data is downloaded from.
+        /// </summary>
+        public static string ArgosWebServiceUrl
+        {
+            get { return values.Get("https://ws-argos.cls.fr/argosDws/services/DixService"); }
+            set { values.Set(value); }
+        }
+
+        public static string ArgosWebServiceUsername
+        {
+            get { return values.Get(""); }
+            set { values.Set(value); }
+        }
+
+        public static string ArgosWebServicePassword
+        {
+            get { return values.Get(""); }
+            set { values.Set(value); }
+        }
+
+        /// <summary>
+        /// The folder the data downloaded from the Argos web service is saved in.
+        /// </summary>
+        public static string ArgosWebServiceDownloadFolder
+        {
+            get { return values.Get(""); }
+            set { values.Set(value); }
+        }
+
+        /// <summary>
+        /// The end (UTC ticks) of the period of the last complete download from the Argos web
+        /// service, where "new data only" starts; 0 before the first.
+        /// </summary>
+        public static long ArgosWebServiceLastDownloadTime
+        {
+            get { return values.Get(0L); }
+            set { values.Set(value); }
+        }
+
         public static Rectangle MainFormBounds
         {
             get { return values.Get(Rectangle.Empty); }
