@@ -243,6 +243,15 @@ namespace Zennetia.Tdc
         }
 
         /// <summary>
+        /// Whether a unit with the resolution and range sends QFP data (satellite pseudoranges to
+        /// be resolved into positions): it has a "resolutionRecord,qfpMessageRecord" line.
+        /// </summary>
+        public static bool TransmitsQfpData(string resolutionAndRange)
+        {
+            return resolutionAndRange.Split('\n').Any(line => (line.Trim() + ",").StartsWith("resolutionRecord,qfpMessageRecord,", StringComparison.Ordinal));
+        }
+
+        /// <summary>
         /// Bytes as two upper-case hex digits each, one space between: "0A 1B 2C".
         /// </summary>
         public static string FormatArrayHex(byte[] bytes)

@@ -212,7 +212,7 @@ namespace Zennetia.Tdc
 
                 if (report != null)
                 {
-                    if (fileMode == ReportFileMode.Overwrite)
+                    if (fileMode == ReportFileMode.AppendDataToFile)
                     {
                         report.HandleDifferentDataSource = HandleWrongDataSourceAppendError;
                         report.HandleIncompleteOrInvalidReport = HandleGenericAppendError;

@@ -892,6 +892,7 @@ namespace Zennetia.Tdc
 					this.activeStatus = activeStatus;
 					this.lowLevelEvent.Set();
 					WaitHandle.WaitAny(waitHandles);
+					result = this.requestSuccesful;
 				}
 			}
 			return result;

@@ -143,7 +143,7 @@ namespace Zennetia.Tdc
         }
 
         /// <summary>
-        /// Keeps messages from the hex ID (any case) under the decimal ID. A later mapping of the
+        /// Keeps messages from the hex ID (any case, leading zeros or not) under the decimal ID. A later mapping of the
         /// same hex ID replaces the earlier one for messages read afterwards. A null or empty ID
         /// is ignored.
         /// </summary>
@@ -156,7 +156,7 @@ namespace Zennetia.Tdc
 
             lock (syncRoot)
             {
-                hexIdToDecimalId[hexId] = decimalId;
+                hexIdToDecimalId[hexId.TrimStart('0')] = decimalId;
             }
         }
 
@@ -428,7 +428,7 @@ namespace Zennetia.Tdc
         {
             lock (syncRoot)
             {
-                return hexIdToDecimalId.TryGetValue(hexId, out decimalId);
+                return hexIdToDecimalId.TryGetValue(hexId.TrimStart('0'), out decimalId);
             }
         }
 
