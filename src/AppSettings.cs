@@ -566,6 +566,16 @@ namespace Zennetia.Tdc
             set { values.Set(value); }
         }
 
+        /// <summary>
+        /// The ZennetiaWeb sync service the Globalstar and Iridium data managers post their
+        /// requests to.
+        /// </summary>
+        public static string ZennetiaWebSyncUrl
+        {
+            get { return values.Get("https://sync.tracking-service.example/get.php"); }
+            set { values.Set(value); }
+        }
+
         public static Rectangle MainFormBounds
         {
             get { return values.Get(Rectangle.Empty); }

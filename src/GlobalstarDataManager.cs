@@ -23,11 +23,6 @@ namespace Zennetia.Tdc
     {
         #region Private Members
 
-        /// <summary>
-        /// Hashes account passwords; no real need for salting in this application
-        /// </summary>
-        private SHA256 sha256 = new SHA256Cng();
-        
         private Thread t;
         private ThreadStart refreshCallback;
         private readonly System.ComponentModel.ISynchronizeInvoke sync;
@@ -1715,7 +1710,7 @@ namespace Zennetia.Tdc
                                     }
                                 }
 
-                                report = Report.CreateGlobalstarReport(reportInfos[j].Ctn, reportTitle, DataFormat.ParseEsn(summaries[i].Esn), comment, string.Empty, DateTime.MinValue, DateTime.MinValue, gpsFormat, datumType, reportFormat, repeatUnitId, showSeparateTimeColumns, discardCondensedErrors, limitRows65k, generateGoogleEarth, showGoogleEarthLocationNames, null);
+                                report = Report.CreateGlobalstarReport(reportInfos[j].Ctn, reportInfos[j].Vhf, DataFormat.ParseEsn(summaries[i].Esn), comment, string.Empty, DateTime.MinValue, DateTime.MinValue, gpsFormat, datumType, reportFormat, repeatUnitId, showSeparateTimeColumns, discardCondensedErrors, limitRows65k, generateGoogleEarth, showGoogleEarthLocationNames, null);
                                 report.SmartIntegrateApiKey = smartIntegrateToken;
                                 report.AddRecordSet(reportInfos[j].DecodedData);
                                 report.AddResolutionAndRange(reportInfos[j].ResAndRange);
@@ -1878,7 +1873,7 @@ namespace Zennetia.Tdc
                 error = false;
                 try
                 {
-                    response = wc.UploadString("https://sync.tracking-service.example/get.php", "POST", request);
+                    response = wc.UploadString(AppSettings.ZennetiaWebSyncUrl, "POST", request);
                 }
                 catch (Exception)
                 {
@@ -1890,199 +1885,7 @@ namespace Zennetia.Tdc
 
                 if (resultCode == 0)
                 {
-                    //extract new data
-                    int index;
-                    int endIndex;
-
-                    int finger = response.IndexOf("<RowId>");
-                    int finger2 = response.IndexOf("<AccessId>");
-                    int finger3 = response.IndexOf(GDW_HEADER + "\n");
-
-                    if (finger >= 0 && finger2 >= 0 && finger3 >= 0)
-                    {
-                        finger += "<RowId>".Length;
-                        endIndex = response.IndexOf('<', finger);
-                        newestRowId = int.Parse(response.Substring(finger, endIndex - finger));
-                        
-                        finger2 += "<AccessId>".Length;
-                        endIndex = response.IndexOf('<', finger2);
-                        // Only the first page's AccessId is kept. RowId is taken from every page,
-                        // so the last page's value wins.
-                        if (count == 0)
-                        {
-                            newestAccessId = int.Parse(response.Substring(finger2, endIndex - finger2));
-                        }
-
-                        finger3 += GDW_HEADER.Length + "\n".Length;
-                        endIndex = response.IndexOf('<', finger3);
-
-                        //messages grouped by esn, esns kept in sorted order
-                        List<string> esns = new List<string>();
-                        List<int> firstRowIds = new List<int>();
-                        List<string> newestLines = new List<string>();
-                        List<StringBuilder> linesByEsn = new List<StringBuilder>();
-                        StringBuilder buff;
-
-                        // Rows lie between the GDW header and the next '<'. Each must end with
-                        // '\n'; text after the last newline is not read.
-                        while ((index = response.IndexOf('\n', finger3, endIndex - finger3)) != -1)
-                        {
-                            string messageRecord = response.Substring(finger3, index - finger3);
-                            string[] rawMsg = messageRecord.Split(',');
-
-                            // Every row counts toward the full-page test, including rows skipped
-                            // below, so a bad row does not cut paging short.
-                            rowsReceived++;
-
-                            // esns is kept sorted so BinarySearch yields the insert slot.
-                            // firstRowIds, newestLines and linesByEsn are inserted at the same
-                            // index and stay parallel to it. A first row for a new esn whose row
-                            // id does not parse is dropped, and a later row for that esn can start
-                            // the group instead.
-                            int esnIndex = esns.BinarySearch(rawMsg[1]);
-                            if (esnIndex < 0)
-                            {
-                                esnIndex = ~esnIndex;
-                                int rowId;
-                                if (!int.TryParse(rawMsg[0], NumberStyles.Any, CultureInfo.InvariantCulture, out rowId))
-                                {
-                                    finger3 = index + 1;
-                                    continue;
-                                }
-                                esns.Insert(esnIndex, rawMsg[1]);
-                                firstRowIds.Insert(esnIndex, rowId);
-                                newestLines.Insert(esnIndex, messageRecord);
-                                buff = new StringBuilder();
-                                linesByEsn.Insert(esnIndex, buff);
-                            }
-                            else
-                            {
-                                buff = linesByEsn[esnIndex];
-                                // Rows arrive in row order, so the last row seen for an esn is its
-                                // newest.
-                                newestLines[esnIndex] = messageRecord;
-                            }
-                            // Each row is preceded by '\n' rather than followed by one. Appending
-                            // therefore supplies the line break the file lacks at its end, and a
-                            // new file gets the header as its first line.
-                            buff.Append('\n');
-                            buff.Append(messageRecord);
-
-                            finger3 = index + 1;
-                        }
-
-                        //save the raw messages to disk
-                        for (int i = 0; i < esns.Count; ++i)
-                        {
-                            string savePath = GetGdwPath(esns[i]);
-                            if (savePath == null)
-                            {
-                                continue;
-                            }
-                            int lastFileRowId = 0;
-
-                            if (System.IO.File.Exists(savePath))
-                            {
-                                string[] lastLine = ReadLastLine(savePath).Split(',');
-
-                                // The file's last row id decides between appending and merging. An
-                                // unreadable last line, or a file whose last line is the header,
-                                // gives int.MaxValue, which forces the merge.
-                                if (lastLine.Length == 0 || !(int.TryParse(lastLine[0], NumberStyles.Any, CultureInfo.InvariantCulture, out lastFileRowId)))
-                                {
-                                    lastFileRowId = int.MaxValue;
-                                }
-                            }
-                            else
-                            {
-                                linesByEsn[i].Insert(0, GDW_HEADER);
-                            }
-
-                            // Append only when every row of this page for the esn is newer than
-                            // the file's last row.
-                            if (firstRowIds[i] > lastFileRowId)
-                            {
-                                //all new messages come after the messages in the file
-                                System.IO.File.AppendAllText(savePath, linesByEsn[i].ToString());
-                            }
-                            else
-                            {
-                                //merge the new messages into the file, ordered by row id
-                                List<string> fileLines = new List<string>(System.IO.File.ReadAllLines(savePath));
-                                // tempLines[0] is empty or the header; both fail the row id parse
-                                // and are skipped. The merge walks the file once and relies on
-                                // both the file and the new rows being in ascending row id order.
-                                // Example: with file rows 10, 20, 30 and new rows 15, 20, row 15
-                                // is inserted before 20 and the file's 20 is replaced, giving 10,
-                                // 15, 20, 30. A file line whose id does not parse reads as 0.
-                                string[] tempLines = linesByEsn[i].ToString().Split('\n');
-
-                                int fileRowId = 0;
-                                int fileIndex = -1;
-
-                                for (int j = 0; j < tempLines.Length; ++j)
-                                {
-                                    int newId;
-                                    if (!int.TryParse(tempLines[j].Split(',')[0], NumberStyles.Any, CultureInfo.InvariantCulture, out newId))
-                                    {
-                                        continue;
-                                    }
-                                    while (fileRowId < newId)
-                                    {
-                                        fileIndex++;
-
-                                        // Past the last file line, int.MaxValue makes every
-                                        // remaining new row insert at the end.
-                                        if (fileIndex == fileLines.Count)
-                                        {
-                                            fileRowId = int.MaxValue;
-                                        }
-                                        else
-                                        {
-                                            int.TryParse(fileLines[fileIndex].Split(',')[0], NumberStyles.Any, CultureInfo.InvariantCulture, out fileRowId);
-                                        }
-                                    }
-                                    if (fileRowId == newId)
-                                    {
-                                        fileLines[fileIndex] = tempLines[j];
-                                    }
-                                    else
-                                    {
-                                        fileLines.Insert(fileIndex, tempLines[j]);
-                                        fileIndex++;
-                                    }
-                                }
-
-                                // fileLines[0] is taken to be the header and is rewritten as
-                                // GDW_HEADER. The file is written without a trailing newline,
-                                // which the append path above expects.
-                                buff = new StringBuilder();
-                                buff.Append(GDW_HEADER);
-                                for (int j = 1; j < fileLines.Count; ++j)
-                                {
-                                    buff.Append('\n');
-                                    buff.Append(fileLines[j]);
-                                }
-
-                                System.IO.File.WriteAllText(savePath, buff.ToString());
-                            }
-                        }
-
-                        //remember the newest message of each esn
-                        for (int i = 0; i < esns.Count; ++i)
-                        {
-                            // Later pages overwrite earlier ones, so each esn ends the sync with
-                            // its newest row across all pages.
-                            if (newestMessagesByEsn.ContainsKey(esns[i]))
-                            {
-                                newestMessagesByEsn[esns[i]] = newestLines[i];
-                            }
-                            else
-                            {
-                                newestMessagesByEsn.Add(esns[i], newestLines[i]);
-                            }
-                        }
-                    }
+                    rowsReceived = SaveDataPage(response, GDW_HEADER, GetGdwPath, count, ref newestRowId, ref newestAccessId, newestMessagesByEsn);
                 }
                 count += rowsReceived;
             }
@@ -2095,7 +1898,7 @@ namespace Zennetia.Tdc
 
                 try
                 {
-                    response = wc.UploadString("https://sync.tracking-service.example/get.php", "POST", request);
+                    response = wc.UploadString(AppSettings.ZennetiaWebSyncUrl, "POST", request);
                 }
                 catch (Exception)
                 {
@@ -2119,7 +1922,7 @@ namespace Zennetia.Tdc
 
                         try
                         {
-                            response = wc.UploadString("https://sync.tracking-service.example/get.php", "POST", requestUpdatedTransmitters);
+                            response = wc.UploadString(AppSettings.ZennetiaWebSyncUrl, "POST", requestUpdatedTransmitters);
                         }
                         catch (Exception)
                         {
@@ -2190,13 +1993,217 @@ namespace Zennetia.Tdc
         }
 
         /// <summary>
+        /// Saves the rows of one data page (reply 8, or its Iridium counterpart with its own
+        /// header) to the transmitters' files and notes each transmitter's newest row. Returns the
+        /// number of rows the page held.
+        /// </summary>
+        internal static int SaveDataPage(string response, string GDW_HEADER, Func<string, string> GetGdwPath, int count, ref int newestRowId, ref int newestAccessId, Dictionary<string, string> newestMessagesByEsn)
+        {
+            int rowsReceived = 0;
+            //extract new data
+            int index;
+            int endIndex;
+
+            int finger = response.IndexOf("<RowId>");
+            int finger2 = response.IndexOf("<AccessId>");
+            int finger3 = response.IndexOf(GDW_HEADER + "\n");
+
+            if (finger >= 0 && finger2 >= 0 && finger3 >= 0)
+            {
+                finger += "<RowId>".Length;
+                endIndex = response.IndexOf('<', finger);
+                newestRowId = int.Parse(response.Substring(finger, endIndex - finger));
+                
+                finger2 += "<AccessId>".Length;
+                endIndex = response.IndexOf('<', finger2);
+                // Only the first page's AccessId is kept. RowId is taken from every page,
+                // so the last page's value wins.
+                if (count == 0)
+                {
+                    newestAccessId = int.Parse(response.Substring(finger2, endIndex - finger2));
+                }
+
+                finger3 += GDW_HEADER.Length + "\n".Length;
+                endIndex = response.IndexOf('<', finger3);
+
+                //messages grouped by esn, esns kept in sorted order
+                List<string> esns = new List<string>();
+                List<int> firstRowIds = new List<int>();
+                List<string> newestLines = new List<string>();
+                List<StringBuilder> linesByEsn = new List<StringBuilder>();
+                StringBuilder buff;
+
+                // Rows lie between the GDW header and the next '<'. Each must end with
+                // '\n'; text after the last newline is not read.
+                while ((index = response.IndexOf('\n', finger3, endIndex - finger3)) != -1)
+                {
+                    string messageRecord = response.Substring(finger3, index - finger3);
+                    string[] rawMsg = messageRecord.Split(',');
+
+                    // Every row counts toward the full-page test, including rows skipped
+                    // below, so a bad row does not cut paging short.
+                    rowsReceived++;
+
+                    // esns is kept sorted so BinarySearch yields the insert slot.
+                    // firstRowIds, newestLines and linesByEsn are inserted at the same
+                    // index and stay parallel to it. A first row for a new esn whose row
+                    // id does not parse is dropped, and a later row for that esn can start
+                    // the group instead.
+                    int esnIndex = esns.BinarySearch(rawMsg[1]);
+                    if (esnIndex < 0)
+                    {
+                        esnIndex = ~esnIndex;
+                        int rowId;
+                        if (!int.TryParse(rawMsg[0], NumberStyles.Any, CultureInfo.InvariantCulture, out rowId))
+                        {
+                            finger3 = index + 1;
+                            continue;
+                        }
+                        esns.Insert(esnIndex, rawMsg[1]);
+                        firstRowIds.Insert(esnIndex, rowId);
+                        newestLines.Insert(esnIndex, messageRecord);
+                        buff = new StringBuilder();
+                        linesByEsn.Insert(esnIndex, buff);
+                    }
+                    else
+                    {
+                        buff = linesByEsn[esnIndex];
+                        // Rows arrive in row order, so the last row seen for an esn is its
+                        // newest.
+                        newestLines[esnIndex] = messageRecord;
+                    }
+                    // Each row is preceded by '\n' rather than followed by one. Appending
+                    // therefore supplies the line break the file lacks at its end, and a
+                    // new file gets the header as its first line.
+                    buff.Append('\n');
+                    buff.Append(messageRecord);
+
+                    finger3 = index + 1;
+                }
+
+                //save the raw messages to disk
+                for (int i = 0; i < esns.Count; ++i)
+                {
+                    string savePath = GetGdwPath(esns[i]);
+                    if (savePath == null)
+                    {
+                        continue;
+                    }
+                    int lastFileRowId = 0;
+
+                    if (System.IO.File.Exists(savePath))
+                    {
+                        string[] lastLine = ReadLastLine(savePath).Split(',');
+
+                        // The file's last row id decides between appending and merging. An
+                        // unreadable last line, or a file whose last line is the header,
+                        // gives int.MaxValue, which forces the merge.
+                        if (lastLine.Length == 0 || !(int.TryParse(lastLine[0], NumberStyles.Any, CultureInfo.InvariantCulture, out lastFileRowId)))
+                        {
+                            lastFileRowId = int.MaxValue;
+                        }
+                    }
+                    else
+                    {
+                        linesByEsn[i].Insert(0, GDW_HEADER);
+                    }
+
+                    // Append only when every row of this page for the esn is newer than
+                    // the file's last row.
+                    if (firstRowIds[i] > lastFileRowId)
+                    {
+                        //all new messages come after the messages in the file
+                        System.IO.File.AppendAllText(savePath, linesByEsn[i].ToString());
+                    }
+                    else
+                    {
+                        //merge the new messages into the file, ordered by row id
+                        List<string> fileLines = new List<string>(System.IO.File.ReadAllLines(savePath));
+                        // tempLines[0] is empty or the header; both fail the row id parse
+                        // and are skipped. The merge walks the file once and relies on
+                        // both the file and the new rows being in ascending row id order.
+                        // Example: with file rows 10, 20, 30 and new rows 15, 20, row 15
+                        // is inserted before 20 and the file's 20 is replaced, giving 10,
+                        // 15, 20, 30. A file line whose id does not parse reads as 0.
+                        string[] tempLines = linesByEsn[i].ToString().Split('\n');
+
+                        int fileRowId = 0;
+                        int fileIndex = -1;
+
+                        for (int j = 0; j < tempLines.Length; ++j)
+                        {
+                            int newId;
+                            if (!int.TryParse(tempLines[j].Split(',')[0], NumberStyles.Any, CultureInfo.InvariantCulture, out newId))
+                            {
+                                continue;
+                            }
+                            while (fileRowId < newId)
+                            {
+                                fileIndex++;
+
+                                // Past the last file line, int.MaxValue makes every
+                                // remaining new row insert at the end.
+                                if (fileIndex == fileLines.Count)
+                                {
+                                    fileRowId = int.MaxValue;
+                                }
+                                else
+                                {
+                                    int.TryParse(fileLines[fileIndex].Split(',')[0], NumberStyles.Any, CultureInfo.InvariantCulture, out fileRowId);
+                                }
+                            }
+                            if (fileRowId == newId)
+                            {
+                                fileLines[fileIndex] = tempLines[j];
+                            }
+                            else
+                            {
+                                fileLines.Insert(fileIndex, tempLines[j]);
+                                fileIndex++;
+                            }
+                        }
+
+                        // fileLines[0] is taken to be the header and is rewritten as
+                        // GDW_HEADER. The file is written without a trailing newline,
+                        // which the append path above expects.
+                        buff = new StringBuilder();
+                        buff.Append(GDW_HEADER);
+                        for (int j = 1; j < fileLines.Count; ++j)
+                        {
+                            buff.Append('\n');
+                            buff.Append(fileLines[j]);
+                        }
+
+                        System.IO.File.WriteAllText(savePath, buff.ToString());
+                    }
+                }
+
+                //remember the newest message of each esn
+                for (int i = 0; i < esns.Count; ++i)
+                {
+                    // Later pages overwrite earlier ones, so each esn ends the sync with
+                    // its newest row across all pages.
+                    if (newestMessagesByEsn.ContainsKey(esns[i]))
+                    {
+                        newestMessagesByEsn[esns[i]] = newestLines[i];
+                    }
+                    else
+                    {
+                        newestMessagesByEsn.Add(esns[i], newestLines[i]);
+                    }
+                }
+            }
+            return rowsReceived;
+        }
+
+        /// <summary>
         /// Attempts to extract the server response code, returns -2 if there was an exception at the HTTP layer, or -1 on a parse error
         /// Returns the result code and the tpfUpdateTime
         /// </summary>
         /// <param name="response"></param>
         /// <param name="webException"></param>
         /// <returns></returns>
-        private int ExtractResultCode(string response, bool webException, out DateTime tpfUpdateTime)
+        internal static int ExtractResultCode(string response, bool webException, out DateTime tpfUpdateTime)
         {
             // -2 takes precedence whenever the call threw. A missing <ResultCode> tag gives -1.
             // tpfUpdateTime stays MinValue when <TpfTime> is absent or unparsable.
@@ -2215,7 +2222,7 @@ namespace Zennetia.Tdc
             {
                 index += resultCodeHead.Length;
                 int endIndex = response.IndexOf('<', index);
-                if (endIndex != 0)
+                if (endIndex != -1)
                 {
                     int.TryParse(response.Substring(index, endIndex - index), NumberStyles.Any, CultureInfo.InvariantCulture, out resultCode);
                 }
@@ -2227,7 +2234,7 @@ namespace Zennetia.Tdc
             {
                 index += updateTimeHead.Length;
                 int endIndex = response.IndexOf('<', index);
-                if (endIndex != 0)
+                if (endIndex != -1)
                 {
                     DateTime.TryParse(response.Substring(index, endIndex - index), CultureInfo.InvariantCulture, DateTimeStyles.None, out tpfUpdateTime);
                 }
@@ -2620,7 +2627,7 @@ namespace Zennetia.Tdc
         /// comes back cut at the front. Trailing blank lines are dropped. If the tail holds no
         /// newline, the whole tail is returned untrimmed.
         /// </summary>
-        private string ReadLastLine(string filename)
+        private static string ReadLastLine(string filename)
         {
             string retVal = string.Empty;
 
@@ -3332,11 +3339,14 @@ namespace Zennetia.Tdc
         /// <remarks>
         /// Passwords are hashed with SHA-256 before they are sent to the web server.
         /// </remarks>
-        private string HashPassword(string passwordText)
+        internal static string HashPassword(string passwordText)
         {
             // SHA-256 gives 32 bytes, which is 44 Base64 characters ending in one '='; trimming
             // leaves 43. Encoding.ASCII turns each non-ASCII character into '?' before hashing.
-            return Convert.ToBase64String(sha256.ComputeHash(Encoding.ASCII.GetBytes(passwordText))).TrimEnd('=');
+            using (SHA256 sha256 = new SHA256Cng())
+            {
+                return Convert.ToBase64String(sha256.ComputeHash(Encoding.ASCII.GetBytes(passwordText))).TrimEnd('=');
+            }
         }
 
         /// <summary>

@@ -20,6 +20,19 @@ the program's code expects:
                            the period (by bestMsgDate, else the location or message dates),
                            "<errors><error code="4">no data</error></errors>" when none are.
   GET  /<path>             a file of the data folder (update and alert files).
+  POST /get.php            ZennetiaWeb sync (a DownloadRequestXml body, any content type),
+                           answered from zennetiaweb/<user>.json: {"password": ..., "globalstar":
+                           {"messages": [[rowId, esn, unixTime, "HEX"], ...], "transmitters":
+                           [{"AccessId": n, "TransmitterId": n, "UpdateTime": "yyyy-MM-dd
+                           HH:mm:ss", "Esn": ..., "Model": ..., "Ctn": ..., "TPPProgrammingTime":
+                           n, ... every child of a reply-10 Transmitter}]}, "iridium": the same
+                           with "Imei" for "Esn"}. Requests 8/9/10 read the Globalstar part,
+                           11/12/13 the Iridium part: 8/11 the message rows after RowId plus all
+                           rows of transmitters shared after AccessId, paged by LimitOffset and
+                           LimitRows; 9/12 the list of programming records; 10/13 the records
+                           updated since TransmitterUpdateTime or shared after AccessId, paged.
+                           ResultCode 2 for an unknown user, 3 for a wrong password (the password
+                           is compared as base64 SHA-256 without '=').
 The program's service addresses are settings whose defaults are the real addresses; a try points
 them here, e.g. AppSettings.SmartIntegrateApiUrl = http://127.0.0.1:<port>/v2/observations/.
 
@@ -27,6 +40,8 @@ Usage: server.py [--port N] [--data FOLDER]
 """
 import argparse
 import datetime
+import base64
+import hashlib
 import json
 import os
 import re
@@ -54,6 +69,8 @@ class Handler(BaseHTTPRequestHandler):
             self.smart_observations()
         elif self.path.split("?")[0].rstrip("/") == "/argosDws/services/DixService":
             self.argos_dix_service()
+        elif self.path.split("?")[0] == "/get.php":
+            self.zennetiaweb_sync()
         else:
             self.reply(404, {"error": "no such service"})
 
@@ -148,6 +165,58 @@ class Handler(BaseHTTPRequestHandler):
             code, escape(text))), "text/xml; charset=utf-8")
 
 
+    def zennetiaweb_sync(self):
+        try:
+            request = {e.tag: (e.text or "") for e in ET.fromstring(self.body())}
+            kind, reply = {8: ("globalstar", 0), 9: ("globalstar", 1), 10: ("globalstar", 2),
+                           11: ("iridium", 0), 12: ("iridium", 1), 13: ("iridium", 2)}[int(request["RequestType"])]
+        except (ET.ParseError, KeyError, ValueError):
+            self.reply(400, b"<DownloadResponse><ResultCode>1</ResultCode></DownloadResponse>", "text/xml")
+            return
+        id_name = "Esn" if kind == "globalstar" else "Imei"
+        name = request.get("Username", "")
+        path = os.path.join(self.data, "zennetiaweb", name + ".json")
+        account = None
+        if re.fullmatch(r"[A-Za-z0-9_.@-]+", name) and os.path.isfile(path):
+            with open(path) as f:
+                account = json.load(f)
+        if account is None:
+            code = 2
+        else:
+            digest = hashlib.sha256(account.get("password", "").encode("ascii", "replace")).digest()
+            code = 0 if base64.b64encode(digest).decode().rstrip("=") == request.get("Password") else 3
+        if code:
+            self.reply(200, ("<DownloadResponse><ResultCode>%d</ResultCode></DownloadResponse>" % code).encode(), "text/xml")
+            return
+        data = account.get(kind, {})
+        transmitters = data.get("transmitters", [])
+        messages = sorted(data.get("messages", []), key=lambda m: m[0])
+        access = {}
+        for t in transmitters:
+            access[str(t[id_name])] = min(access.get(str(t[id_name]), t["AccessId"]), t["AccessId"])
+        number = lambda key: int(request.get(key) or 0)
+        offset, limit = number("LimitOffset"), number("LimitRows")
+        if reply == 0:
+            rows = [m for m in messages if m[0] > number("RowId") or access.get(str(m[1]), 0) > number("AccessId")]
+            text = "".join("%d,%s,%d,%s\n" % tuple(m) for m in rows[offset:offset + limit])
+            tpf_time = max([t["UpdateTime"] for t in transmitters] or ["2013-01-01 00:00:00"])
+            body = ("<DownloadResponse><ResultCode>0</ResultCode><TpfTime>%s</TpfTime><RowId>%d</RowId><AccessId>%d</AccessId>"
+                    "<Data>RowId,%s,UnixTime,Payload\n%s</Data></DownloadResponse>") % (
+                tpf_time, max([m[0] for m in messages] or [0]), max(access.values() or [0]), id_name, text)
+        elif reply == 1:
+            listed = sorted(transmitters, key=lambda t: (str(t[id_name]), t["TPPProgrammingTime"]))
+            body = "<DownloadResponse><ResultCode>0</ResultCode><Data>AccessId,%s,TransmitterId,UpdateTime,TPPProgrammingTime\n%s</Data></DownloadResponse>" % (
+                id_name, "".join("%d,%s,%d,%s,%d\n" % (t["AccessId"], t[id_name], t["TransmitterId"], t["UpdateTime"], t["TPPProgrammingTime"]) for t in listed))
+        else:
+            since = request.get("TransmitterUpdateTime", "")
+            records = sorted((t for t in transmitters if t["UpdateTime"] >= since or t["AccessId"] > number("AccessId")),
+                             key=lambda t: (t["UpdateTime"], t["TransmitterId"]))
+            body = "<DownloadResponse>%s</DownloadResponse>" % "".join(
+                "<Transmitter>%s</Transmitter>" % "".join("<%s>%s</%s>" % (k, escape(str(v)), k) for k, v in t.items() if k != "AccessId")
+                for t in records[offset:offset + limit])
+        self.reply(200, body.encode(), "text/xml")
+
+
 ARGOS_TYPES = "http://service.dataxmldistribution.argos.cls.fr/types"
 
 
@@ -164,8 +233,6 @@ def argos_time(text):
     """A UTC time of the Argos XML ("2024-01-31T10:00:00", optionally with ".000" and "Z"), or None."""
     match = re.match(r"\s*(\d{4}-\d\d-\d\dT\d\d:\d\d:\d\d)", text or "")
     return datetime.datetime.strptime(match.group(1), "%Y-%m-%dT%H:%M:%S") if match else None
-
-
 def main():
     parser = argparse.ArgumentParser()
     parser.add_argument("--port", type=int, default=8750)
