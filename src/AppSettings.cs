@@ -567,12 +567,31 @@ namespace Zennetia.Tdc
         }
 
         /// <summary>
+        /// Where the update list (TdcUpdates.txt: "version,link") is read from.
+        /// </summary>
+        public static string UpdateFileUrl
+        {
+            get { return values.Get("https://updates.example/software/TdcUpdates.txt"); }
+            set { values.Set(value); }
+        }
+
+        /// <summary>
         /// The ZennetiaWeb sync service the Globalstar and Iridium data managers post their
         /// requests to.
         /// </summary>
         public static string ZennetiaWebSyncUrl
         {
             get { return values.Get("https://sync.tracking-service.example/get.php"); }
+            set { values.Set(value); }
+        }
+
+        /// <summary>
+        /// Where the alerts list (TdcAlerts.txt, XML) is read from, in the same web folder as the
+        /// update list.
+        /// </summary>
+        public static string AlertsFileUrl
+        {
+            get { return values.Get("https://updates.example/software/TdcAlerts.txt"); }
             set { values.Set(value); }
         }
 

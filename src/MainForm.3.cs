@@ -569,7 +569,7 @@ namespace Zennetia.Tdc {
                 w.DownloadStringCompleted += DownloadStringCompleted;
                 // startupFlag travels as UserState so the completion handler knows whether to stay
                 // quiet.
-                w.DownloadStringAsync(new Uri(UPDATE_FILE_URL), startupFlag);
+                w.DownloadStringAsync(new Uri(AppSettings.UpdateFileUrl), startupFlag);
             }
         }
 
@@ -673,7 +673,7 @@ namespace Zennetia.Tdc {
         private void BeginDownloadingAlerts() {
             WebClient w = new WebClient();
             w.DownloadStringCompleted += DownloadAlertStringCompleted;
-            w.DownloadStringAsync(new Uri(ALERTS_FILE_URL));
+            w.DownloadStringAsync(new Uri(AppSettings.AlertsFileUrl));
         }
 
         private void DownloadAlertStringCompleted(object sender, DownloadStringCompletedEventArgs e) {

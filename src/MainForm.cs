@@ -107,15 +107,10 @@ namespace Zennetia.Tdc
     const string UNAUTHORIZED_MODEL_MSG = "Unauthorized model.";
 
     /// <summary>
-    /// The update list can be read from a mapped network drive path or from the web URL below. Both
-    /// name the same file, TdcUpdates.txt.
+    /// The update list can be read from a mapped network drive path or from the web address
+    /// AppSettings.UpdateFileUrl. Both name the same file, TdcUpdates.txt.
     /// </summary>
     const string UPDATE_FILE_NETWORK_PATH = @"N:\Latest SECO\Updates\TdcUpdates.txt";
-    const string UPDATE_FILE_URL = "https://updates.example/software/TdcUpdates.txt";
-    /// <summary>
-    /// The alerts list is a separate file in the same web folder as the update list.
-    /// </summary>
-    const string ALERTS_FILE_URL = "https://updates.example/software/TdcAlerts.txt";
     #endregion
 
     bool preparingToConvertFlag;
