@@ -82,6 +82,24 @@ namespace Zennetia.Tdc
         private static Mutex instanceMutex;
 
         /// <summary>
+        /// Takes the single-instance mutex; false when another copy of the program holds it.
+        /// </summary>
+        public static bool TakeMutex()
+        {
+            bool created;
+            Mutex mutex = new Mutex(true, "Zennetia Data Converter", out created);
+            if (created)
+            {
+                instanceMutex = mutex;
+            }
+            else
+            {
+                mutex.Close();
+            }
+            return created;
+        }
+
+        /// <summary>
         /// Releases the single-instance mutex when this process holds it.
         /// </summary>
         public static void ReleaseMutex()

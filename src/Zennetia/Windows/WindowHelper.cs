@@ -1,5 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.Drawing;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
@@ -61,6 +63,38 @@ namespace Zennetia.Windows
             }
             form.BringToFront();
             form.Activate();
+        }
+
+        [DllImport("user32.dll", CharSet = CharSet.Unicode)]
+        private static extern IntPtr SendMessage(IntPtr window, int message, IntPtr wParam, ref COPYDATASTRUCT lParam);
+
+        /// <summary>
+        /// Sends the filename to the main window of the other copy of the program that runs;
+        /// false when none takes it.
+        /// </summary>
+        public static bool SendFilename(string filename)
+        {
+            using (Process current = Process.GetCurrentProcess())
+            {
+                foreach (Process other in Process.GetProcessesByName(current.ProcessName).Where(p => p.Id != current.Id && p.MainWindowHandle != IntPtr.Zero))
+                {
+                    IntPtr text = Marshal.StringToHGlobalUni(filename + "\0");
+                    try
+                    {
+                        COPYDATASTRUCT data = new COPYDATASTRUCT { dwData = SendFilenameId, cbData = (filename.Length + 1) * 2, lpData = text };
+                        return SendMessage(other.MainWindowHandle, WM_COPYDATA, IntPtr.Zero, ref data) != IntPtr.Zero;
+                    }
+                    catch (Exception ex) when (ex is DllNotFoundException || ex is EntryPointNotFoundException)
+                    {
+                        return false;
+                    }
+                    finally
+                    {
+                        Marshal.FreeHGlobal(text);
+                    }
+                }
+            }
+            return false;
         }
 
         /// <summary>
