@@ -65,6 +65,29 @@
  * with "endOfFileRecord". The parameters are the file's own "P " lines, or the parameter file
  * loaded in the session when the caller asks for it.
  *
+ * The SST modem (pass-through calls): the local modem is always there; the unit it reaches is the
+ * connected-unit folder, when its unit.tpf has an sstUnit= line for the CTN asked for, else the
+ * unit does not answer (a lost unit). The folder may also hold "battery" ("<main volts> <VHF
+ * volts>") and "signal" (the dBm the link receives, -60 when missing; RSSI = (dBm + 120) * 2).
+ * A forwarded message is a packet as hex: its first byte a PacketType, the answer likewise:
+ *   Connect "<ctn>,<password>"  -> LinkLevel1Status <rssi>, or CommandRejected for a wrong
+ *                                  password (not checked in "diagnostic" power mode)
+ *   ReadSystemInfo              -> SystemInfoAvailable <battery mV, 2 bytes> <rssi>
+ *   ReadFile "<name>"           -> FileSizeAvailable <size, 4 bytes>: "parameters" (unit.tpf),
+ *                                  "datalog" or "events" (log pages as records of a 2-byte page
+ *                                  number and 256 bytes, the last padded with 0xFF)
+ *   ReadFileData <offset, 4 bytes> <count, 2 bytes> -> FileDataAvailable <bytes>
+ *   Ping <bytes>                -> CommandAcknowledged <the bytes, one bit flipped for each dB
+ *                                  under -100> <rssi>
+ *   MonitorCommand "password"   -> MonitorResponse <the unit's password> (diagnostic mode only)
+ *   Disconnect                  -> CommandAcknowledged
+ * Numbers are big-endian. sstDump901PacketLog writes the packets as a Link Debug Report: lines
+ * "Zennetia Debug Report", "Report Format,1", "Headers Row,4", "Time,Type,Description", then
+ * "<yyyy.MM.dd HH:mm:ss>,Sent|Received|Error,<hex or why>".
+ * TGS RX test (on a port, as unit commands): the receiver hears the unit's "signal"; each stats
+ * call gives the RSSI in dBm, carrier sense against -100 dBm (flag 1), 32 bytes and the bit
+ * errors the Ping above would have.
+ *
  * Models: the stand-in counts a model whose name starts with "FACTORY" as a factory model.
  */
 #include <ctype.h>
@@ -316,6 +339,9 @@ typedef struct {
     parameters *params, *unit;
     unsigned char key[256];
     int key_length, port_open;
+    int sst_open, sst_diagnostic, rx_frequency;     /* the SST modem and the TGS receiver */
+    char sst_ctn[64], sst_file[32];
+    text sst_log;
 } session;
 
 static session sessions[MAX_SESSIONS];
@@ -381,6 +407,7 @@ EXPORT int32_t tppdll_destroySession(const uint16_t *name)
     SESSION(name);
     free_parameters(s->params);
     free_parameters(s->unit);
+    free(s->sst_log.s);
     memset(s, 0, sizeof *s);
     return 0;
 }
@@ -1177,4 +1204,252 @@ EXPORT int32_t tppdll_checkConnectionToUnit(const uint16_t *name)
     if (!unit_file(s, "magnet", path, sizeof path) && (text = read_file(path))) { magnet = text[0] == '1'; free(text); }
     succeed(s);
     return magnet ? 0 : 3;
+}
+
+/* ---- the SST modem and the TGS receiver --------------------------------------------------- */
+
+static void sst_note(session *s, const char *type, const char *what)
+{
+    char stamp[32], line[1200];
+    time_t now = time(NULL);
+    strftime(stamp, sizeof stamp, "%Y.%m.%d %H:%M:%S", gmtime(&now));
+    snprintf(line, sizeof line, "%s,%s,%s\n", stamp, type, what);
+    put(&s->sst_log, line);
+}
+
+/* The unit's parameters when the folder holds an SST unit of that CTN, else NULL. */
+static parameters *sst_unit(const char *ctn)
+{
+    const char *folder = getenv("ZENNETIA_TPP_UNIT");
+    char path[1024], error[512], *source;
+    parameters *p = NULL;
+    if (!folder || !folder[0] || !ctn[0]) return NULL;
+    snprintf(path, sizeof path, "%s/unit.tpf", folder);
+    if ((source = read_file(path)) != NULL) p = parse_parameters(source, error, sizeof error);
+    free(source);
+    for (int i = 0; p && i < p->sst_units; i++)
+        if (!strncmp(p->sst_unit[i], ctn, strlen(ctn)) && p->sst_unit[i][strlen(ctn)] == ',') return p;
+    free_parameters(p);
+    return NULL;
+}
+
+static double unit_number(const char *file, int index, double missing)
+{
+    const char *folder = getenv("ZENNETIA_TPP_UNIT");
+    char path[1024], *text;
+    double value[2] = { missing, missing };
+    snprintf(path, sizeof path, "%s/%s", folder ? folder : "", file);
+    if ((text = read_file(path)) != NULL) { sscanf(text, "%lf %lf", &value[0], &value[1]); free(text); }
+    return value[index];
+}
+
+static int rssi_of(double dbm)
+{
+    int rssi = (int)((dbm + 120) * 2);
+    return rssi < 0 ? 0 : rssi > 240 ? 240 : rssi;
+}
+
+/* A file of the unit as bytes; its length in *size. */
+static unsigned char *sst_read(session *s, const char *name, int *size)
+{
+    const char *folder = getenv("ZENNETIA_TPP_UNIT");
+    char path[1024];
+    unsigned char *bytes = NULL;
+    *size = 0;
+    if (!strcmp(name, "parameters")) {
+        snprintf(path, sizeof path, "%s/unit.tpf", folder);
+        char *source = read_file(path);
+        if (source) { *size = (int)strlen(source); bytes = (unsigned char *)source; }
+        return bytes;
+    }
+    int start = !strcmp(name, "datalog") ? DATA_START : !strcmp(name, "events") ? EVENTS_START : -1;
+    if (start < 0) return NULL;
+    region r;
+    read_region(s, start == DATA_START ? "log" : "events", &r);
+    int pages = (r.bytes + PAGE_SIZE - 1) / PAGE_SIZE, at = 0;
+    bytes = malloc(pages * (PAGE_SIZE + 2) + 1);
+    memset(bytes, 0xFF, pages * (PAGE_SIZE + 2) + 1);
+    for (int page = 0; page < pages; page++) {
+        bytes[page * (PAGE_SIZE + 2)] = (unsigned char)((start / PAGE_SIZE + page) >> 8);
+        bytes[page * (PAGE_SIZE + 2) + 1] = (unsigned char)(start / PAGE_SIZE + page);
+    }
+    for (int i = 0; i < r.count; i++)
+        for (const char *c = r.entries[i]; *c; c += 2, at++)
+            sscanf(c, "%2hhx", &bytes[at / PAGE_SIZE * (PAGE_SIZE + 2) + 2 + at % PAGE_SIZE]);
+    free_region(&r);
+    *size = pages * (PAGE_SIZE + 2);
+    return bytes;
+}
+
+EXPORT int32_t tppdll_sstPassthroughStart(const uint16_t *name)
+{
+    SESSION(name);
+    s->sst_open = 1;
+    s->sst_ctn[0] = 0;
+    if (!s->port[0]) strcpy(s->port, "SST modem");
+    return succeed(s);
+}
+
+EXPORT int32_t tppdll_sstPassthroughStop(const uint16_t *name)
+{
+    SESSION(name);
+    s->sst_open = s->sst_diagnostic = 0;
+    s->sst_ctn[0] = 0;
+    return succeed(s);
+}
+
+EXPORT int32_t tppdll_sstPassthroughSetPowerMode(const uint16_t *name, const uint16_t *powerMode)
+{
+    SESSION(name);
+    char *mode = from_bstr(powerMode);
+    s->sst_diagnostic = !strcmp(mode, "diagnostic");
+    free(mode);
+    return s->sst_open ? succeed(s) : fail(s, "The modem is not started.");
+}
+
+EXPORT int32_t tppdll_sstPassthroughForward(const uint16_t *name, const uint16_t *message, int32_t responseTimeout, BSTR *response)
+{
+    SESSION(name);
+    char *hex = from_bstr(message), answer[2 * 1100 + 1] = "";
+    unsigned char in[600], out[1100];
+    int n = 0, m = 0;
+    (void)responseTimeout;
+    *response = NULL;
+    for (char *c = hex; c[0] && c[1] && n < (int)sizeof in - 1; c += 2) sscanf(c, "%2hhx", &in[n++]);
+    in[n] = 0;
+    sst_note(s, "Sent", hex);
+    free(hex);
+    if (!s->sst_open || n == 0) { *response = to_bstr(""); return fail(s, "The modem is not started."); }
+    char ctn[64] = "";
+    if (in[0] == 0x20) sscanf((char *)in + 1, "%63[^,]", ctn);
+    else strcpy(ctn, s->sst_ctn);
+    parameters *unit = sst_unit(ctn);
+    if (!unit) {
+        s->sst_ctn[0] = 0;
+        sst_note(s, "Error", "No response");
+        *response = to_bstr("");
+        return fail(s, "No response from the unit.");
+    }
+    double dbm = unit_number("signal", 0, -60);
+    int rssi = rssi_of(dbm), flips = dbm < -100 ? (int)(-100 - dbm) : 0;
+    if (in[0] == 0x20) {
+        const char *password = strchr((char *)in + 1, ',');
+        if (!s->sst_diagnostic && strcmp(password ? password + 1 : "", unit->password)) out[m++] = 0x58;
+        else { strcpy(s->sst_ctn, ctn); out[m++] = 0x50; out[m++] = (unsigned char)rssi; }
+    }
+    else if (!s->sst_ctn[0]) out[m++] = 0x58;
+    else if (in[0] == 0x21) { s->sst_ctn[0] = 0; out[m++] = 0x5A; }
+    else if (in[0] == 0x2E) {
+        int mv = (int)(unit_number("battery", 0, 0) * 1000 + 0.5);
+        out[m++] = 0x5D; out[m++] = (unsigned char)(mv >> 8); out[m++] = (unsigned char)mv; out[m++] = (unsigned char)rssi;
+    }
+    else if (in[0] == 0x24 && n > 1 && n < 33) {
+        int size;
+        unsigned char *bytes = sst_read(s, (char *)in + 1, &size);
+        if (!bytes) out[m++] = 0x59;
+        else {
+            strcpy(s->sst_file, (char *)in + 1);
+            out[m++] = 0x53; out[m++] = (unsigned char)(size >> 24); out[m++] = (unsigned char)(size >> 16);
+            out[m++] = (unsigned char)(size >> 8); out[m++] = (unsigned char)size;
+        }
+        free(bytes);
+    }
+    else if (in[0] == 0x25 && n == 7 && s->sst_file[0]) {
+        int size, offset = (in[1] << 24) | (in[2] << 16) | (in[3] << 8) | in[4], count = (in[5] << 8) | in[6];
+        unsigned char *bytes = sst_read(s, s->sst_file, &size);
+        if (!bytes || offset < 0 || count > 1024 || offset + count > size) out[m++] = 0x59;
+        else { out[m++] = 0x54; memcpy(out + m, bytes + offset, count); m += count; }
+        free(bytes);
+    }
+    else if (in[0] == 0x2D && n <= 513) {
+        out[m++] = 0x5A;
+        memcpy(out + m, in + 1, n - 1);
+        for (int i = 0; i < flips && n > 1; i++) { int bit = (i * 7) % ((n - 1) * 8); out[m + bit / 8] ^= (unsigned char)(0x80 >> bit % 8); }
+        m += n - 1;
+        out[m++] = (unsigned char)rssi;
+    }
+    else if (in[0] == 0x2F && s->sst_diagnostic && !strcmp((char *)in + 1, "password")) {
+        out[m++] = 0x5F;
+        memcpy(out + m, unit->password, strlen(unit->password));
+        m += (int)strlen(unit->password);
+    }
+    else out[m++] = 0x5C;
+    free_parameters(unit);
+    for (int i = 0; i < m; i++) sprintf(answer + 2 * i, "%02X", out[i]);
+    sst_note(s, "Received", answer);
+    *response = to_bstr(answer);
+    return succeed(s);
+}
+
+EXPORT int32_t tppdll_sstPassthroughReset(const uint16_t *name)
+{
+    SESSION(name);
+    s->sst_ctn[0] = 0;
+    return s->sst_open ? succeed(s) : fail(s, "The modem is not started.");
+}
+
+/* The battery of the unit the modem is connected to. */
+EXPORT int32_t tppdll_sstPassthroughMeasureVoltage(const uint16_t *name, int32_t *mainAdc, int32_t *vhfAdc, double *mainVoltage, double *vhfVoltage)
+{
+    SESSION(name);
+    parameters *unit = sst_unit(s->sst_ctn);
+    *mainAdc = *vhfAdc = 0;
+    *mainVoltage = *vhfVoltage = 0;
+    if (!unit) return fail(s, "No response from the unit.");
+    free_parameters(unit);
+    *mainVoltage = unit_number("battery", 0, 0);
+    *vhfVoltage = unit_number("battery", 1, 0);
+    *mainAdc = (int32_t)(*mainVoltage * 1000 + 0.5);
+    *vhfAdc = (int32_t)(*vhfVoltage * 1000 + 0.5);
+    return succeed(s);
+}
+
+EXPORT int32_t tppdll_sstDump901PacketLog(const uint16_t *name, const uint16_t *filename)
+{
+    SESSION(name);
+    char *path = from_bstr(filename);
+    FILE *f = fopen(path, "w");
+    free(path);
+    if (!f) return fail(s, "Cannot write the packet log.");
+    fprintf(f, "Zennetia Debug Report\nReport Format,1\nHeaders Row,4\nTime,Type,Description\n%s", s->sst_log.s ? s->sst_log.s : "");
+    fclose(f);
+    return succeed(s);
+}
+
+EXPORT int32_t tppdll_tgsStartRxTest(const uint16_t *name, int32_t rxFrequency)
+{
+    SESSION(name);
+    if (need_unit(s)) return 1;
+    if (rxFrequency <= 0) return fail(s, "Bad receive frequency.");
+    s->rx_frequency = rxFrequency;
+    return succeed(s);
+}
+
+EXPORT int32_t tppdll_tgsRxTestStats(const uint16_t *name, uint8_t *flags, int8_t *rssi, int8_t *csThreshold, int8_t *agc, int8_t *afc,
+    uint8_t *bitErrorCount, uint8_t *byteCount, BSTR *rawString)
+{
+    SESSION(name);
+    char raw[128];
+    double dbm = unit_number("signal", 0, -60);
+    int errors = dbm < -100 ? (int)(-100 - dbm) : 0;
+    *flags = *bitErrorCount = *byteCount = 0;
+    *rssi = *csThreshold = *agc = *afc = 0;
+    if (!s->rx_frequency) { *rawString = to_bstr(""); return fail(s, "The RX test is not started."); }
+    if (need_unit(s)) { *rawString = to_bstr(""); return 1; }
+    *rssi = (int8_t)(dbm < -127 ? -127 : dbm > 0 ? 0 : dbm);
+    *csThreshold = -100;
+    *flags = *rssi > *csThreshold;
+    *agc = (int8_t)(-*rssi / 2);
+    *byteCount = *flags ? 32 : 0;
+    *bitErrorCount = (uint8_t)(*flags ? (errors > 255 ? 255 : errors) : 0);
+    snprintf(raw, sizeof raw, "%d,%d,%d,%d,%d,%d,%d,%d", s->rx_frequency, *flags, *rssi, *csThreshold, *agc, *afc, *bitErrorCount, *byteCount);
+    *rawString = to_bstr(raw);
+    return succeed(s);
+}
+
+EXPORT int32_t tppdll_tgsStopRxTest(const uint16_t *name)
+{
+    SESSION(name);
+    s->rx_frequency = 0;
+    return succeed(s);
 }
