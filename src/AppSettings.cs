@@ -576,6 +576,22 @@ namespace Zennetia.Tdc
         }
 
         /// <summary>
+        /// Gmail's IMAP and SMTP servers for e-mail download and forwarding, each "host" or
+        /// "host:port" (993 and 587 when no port is given).
+        /// </summary>
+        public static string GmailImapServer
+        {
+            get { return values.Get("imap.gmail.com"); }
+            set { values.Set(value); }
+        }
+
+        public static string GmailSmtpServer
+        {
+            get { return values.Get("smtp.gmail.com"); }
+            set { values.Set(value); }
+        }
+
+        /// <summary>
         /// The ZennetiaWeb sync service the Globalstar and Iridium data managers post their
         /// requests to.
         /// </summary>
@@ -592,6 +608,21 @@ namespace Zennetia.Tdc
         public static string AlertsFileUrl
         {
             get { return values.Get("https://updates.example/software/TdcAlerts.txt"); }
+            set { values.Set(value); }
+        }
+
+        /// <summary>
+        /// The web services Iridium and Globalstar data are downloaded from (see EmailDownloader).
+        /// </summary>
+        public static string LiNCServiceUrl
+        {
+            get { return values.Get("https://linc.joubeh.com/"); }
+            set { values.Set(value); }
+        }
+
+        public static string ZennetiaWebDownloadUrl
+        {
+            get { return values.Get("https://sync.tracking-service.example/emaildownload.php"); }
             set { values.Set(value); }
         }
 

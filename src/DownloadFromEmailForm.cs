@@ -1058,6 +1058,7 @@ namespace Zennetia.Tdc
 					}
 					else if (AppSettings.IridiumEmailAccountType == EmailType.ZennetiaWeb)
 					{
+						AppSettings.IridiumEmailLastMessageTime = emailDownloader.ZennetiaWebTransmitterUpdateTime.Ticks;
 						AppSettings.IridiumEmailLastUidDownloaded = emailDownloader.ZennetiaWebLastRowId;
 						AppSettings.IridiumEmailLastInboxMessageCount = (int)emailDownloader.ZennetiaWebLastAccessId;
 					}
@@ -1292,7 +1293,7 @@ namespace Zennetia.Tdc
 			for (int i = 0; i < downloadedFileList.Count; i++)
 			{
 				if (selectedFile == downloadedFileList[i])
-					folder = selectedFile;
+					folder = downloadedFileUnitList[i];
 			}
 			switch (ConvertFilesForm.ShowDialog(this, selectedFile, downloadedFileList.ToArray(), txType))
 			{

@@ -33,18 +33,23 @@ the program's code expects:
                            updated since TransmitterUpdateTime or shared after AccessId, paged.
                            ResultCode 2 for an unknown user, 3 for a wrong password (the password
                            is compared as base64 SHA-256 without '=').
+  POST /emaildownload.php  Zennetia Web e-mail download (Globalstar/Iridium data of a web account),
+                           from zennetiaweb-email/<user>.json; see email_download below.
+  POST /linc/              LiNC (JouBeh) Iridium messages, from linc/<user>.json.
 The program's service addresses are settings whose defaults are the real addresses; a try points
 them here, e.g. AppSettings.SmartIntegrateApiUrl = http://127.0.0.1:<port>/v2/observations/.
 
 Usage: server.py [--port N] [--data FOLDER]
 """
 import argparse
-import datetime
 import base64
+import calendar
+import datetime
 import hashlib
 import json
 import os
 import re
+import time
 import xml.etree.ElementTree as ET
 from xml.sax.saxutils import escape
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
@@ -71,6 +76,8 @@ class Handler(BaseHTTPRequestHandler):
             self.argos_dix_service()
         elif self.path.split("?")[0] == "/get.php":
             self.zennetiaweb_sync()
+        elif self.path.rstrip("/") in ("/emaildownload.php", "/linc"):
+            self.email_download()
         else:
             self.reply(404, {"error": "no such service"})
 
@@ -215,6 +222,40 @@ class Handler(BaseHTTPRequestHandler):
                 "<Transmitter>%s</Transmitter>" % "".join("<%s>%s</%s>" % (k, escape(str(v)), k) for k, v in t.items() if k != "AccessId")
                 for t in records[offset:offset + limit])
         self.reply(200, body.encode(), "text/xml")
+
+
+    # ---- E-mail download web accounts (EmailDownloader: Zennetia Web and LiNC) ----
+    # An account file holds {"password": ..., "accessId": n, "updateTime": "yyyy-MM-dd HH:mm:ss",
+    # "globalstar": [{"unit": "0-1234567", "time": unix, "payload": "hex"}], "iridium": [{"unit":
+    # IMEI, ...}]} (Zennetia Web) or {"password": ..., "messages": [{"imei": ..., "time": unix,
+    # "payload": "hex"}]} (LiNC). Zennetia Web rows are numbered from 1 in file order and sent
+    # after the asked rowId; LiNC messages from "since" on, within the start and end days.
+    EMAIL_DOWNLOAD_LIMIT = 500
+
+    def email_download(self):
+        linc = self.path.startswith("/linc")
+        try:
+            request = json.loads(self.body())
+            name = re.sub(r"[^A-Za-z0-9_.@-]", "_", request["user"])
+            with open(os.path.join(self.data, "linc" if linc else "zennetiaweb-email", name + ".json")) as f:
+                account = json.load(f)
+        except (ValueError, KeyError, OSError):
+            self.reply(401, {"result": 1, "error": "unknown account"})
+            return
+        if account.get("password") != request.get("password"):
+            self.reply(401, {"result": 1, "error": "wrong password"})
+            return
+        if linc:
+            day = lambda text: calendar.timegm(time.strptime(text, "%Y-%m-%d"))
+            start, end = day(request["start"]), day(request["end"]) + 86400
+            rows = sorted((m for m in account.get("messages", [])
+                           if start <= m["time"] < end and m["time"] >= request.get("since", 0)), key=lambda m: m["time"])
+            self.reply(200, {"messages": rows[:self.EMAIL_DOWNLOAD_LIMIT], "more": len(rows) > self.EMAIL_DOWNLOAD_LIMIT})
+            return
+        rows = [dict(m, rowId=i + 1) for i, m in enumerate(account.get(request.get("type"), []))]
+        rows = [r for r in rows if r["rowId"] > request.get("rowId", 0)]
+        self.reply(200, {"result": 0, "rows": rows[:self.EMAIL_DOWNLOAD_LIMIT], "more": len(rows) > self.EMAIL_DOWNLOAD_LIMIT,
+                         "accessId": account.get("accessId", 1), "updateTime": account.get("updateTime", "2000-01-01 00:00:00")})
 
 
 ARGOS_TYPES = "http://service.dataxmldistribution.argos.cls.fr/types"
