@@ -11,27 +11,11 @@ using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml;
-using Zennetia.CommandTransmit;
-using Zennetia.DatalogMethods;
-using Zennetia.DFS.Api;
 using Zennetia.GoogleEarth;
-using Zennetia.Iridium;
-using Zennetia.IridiumNew;
-using Zennetia.IridiumNew.Forms;
-using Zennetia.SupportInfo;
-using Zennetia.Tdc.Properties;
-using Zennetia.Uplink.Globalstar;
-using Zennetia.Uplink.GlobalstarFactory;
-using Zennetia.Uplink.GlobalstarFiles;
 using Zennetia.Uplink.GlobalstarRxTest;
-using Zennetia.Uplink.LiveUplink;
-using Zennetia.Uplink.UplinkFiles;
-using Zennetia.Widgets;
 using Zennetia.Windows;
 using System.Xml.Schema;
 using System.Runtime.CompilerServices;
-using TDC.RealTimePttWorkers;
-using Zennetia.Uplink.Recon;
 using System.Linq;
 
 namespace Zennetia.Tdc {

@@ -7,14 +7,8 @@ using System.IO;
 using System.Security.AccessControl;
 using System.Text;  
 using System.Windows.Forms;
-using Zennetia.Gen2Cts;
-using Zennetia.Gen3Cts;
-using Zennetia.Gps;
-using Zennetia.RSTechnology;
 using Zennetia.Tdc.Reports;
-using Zennetia.Titan;
 using Zennetia.Tpp;
-using Zennetia.UplinkDecoding;
 using Zennetia.Windows;
 
 namespace Zennetia.Tdc
@@ -691,7 +685,7 @@ namespace Zennetia.Tdc
         d.SelectedIDs = new string[] { p.DecimalId };
         // The append-error handlers are only connected when all transmitters go into one report
         // file.
-        if (AppSettings.ReportFileMode == ReportTxMode.OneFileForAllTxs)
+        if (AppSettings.ReportFileMode == ReportFileMode.AppendDataToFile)
         {
           d.HandleWrongDataSourceAppendError = new Report.AppendError(this.HandleWrongDataSourceAppendError);
           d.HandleGenericAppendError = new Report.AppendError(this.HandleGenericAppendError);
@@ -827,7 +821,7 @@ namespace Zennetia.Tdc
             if (ps.FileTimeStamp != tpp.CurrentFileInfo.LastWriteTimeUtc.Ticks ||
                 ps.HexId.Length == 0 ||
                 ps.Model.Length == 0 ||
-                ps.ModelType == ModelType.Unknown)
+                ps.ModelType == ProductModelType.Unknown)
             {
               // The attribute changes below are applied between BeginUpdate and EndUpdate.
               ps.BeginUpdate();

@@ -5,16 +5,8 @@ using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
 using System.Globalization;
-using MailBee;
-using MailBee.Mime;
-using MailBee.SmtpMail;
 using Zennetia;
 using Zennetia.Tpp;
-using Zennetia.Etc;
-using Zennetia.TelDevice;
-using Zennetia.Tsv;
-using Zennetia.Argos;
-using Zennetia.FilesMonitoring;
 using Zennetia.Windows;
 using Newtonsoft.Json;
 

@@ -3,20 +3,13 @@ using System.Threading;
 using System.Globalization;
 using System.Windows.Forms;
 
-using Zennetia.Udc;
 using System.Drawing;
 using System.Collections.Generic;
-using Zennetia.Common;
 using System.Diagnostics.CodeAnalysis;
-using Zennetia.PtWpcsPme;
-using Zennetia.RawRbinFormat;
-using Zennetia.PttArgos;
-using ZennetiaDataStructures.Tools;
 using System.Net.Http;
 using Newtonsoft.Json;
 using System.Diagnostics;
 using System.Collections;
-using MailBee.Mime;
 using System.Collections.Concurrent;
 
 namespace Zennetia.Tdc

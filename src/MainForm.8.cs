@@ -1,9 +1,5 @@
-using MailBee;
-using MailBee.Mime;
-using MailBee.SmtpMail;
 using Microsoft.Win32;
 using Newtonsoft.Json;
-using SiUSBXp;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -599,7 +595,7 @@ namespace Zennetia.Tdc
                                                        this);
 
                     // Append error handlers are attached only in append mode.
-                    if (AppSettings.ReportFileMode == Report.ReportFileMode.Append)
+                    if (AppSettings.ReportFileMode == ReportFileMode.AppendDataToFile)
                     {
                         sstReport.HandleDifferentDataSource = new Report.AppendError(HandleWrongDataSourceAppendError);
                         sstReport.HandleIncompleteOrInvalidReport = new Report.AppendError(HandleGenericAppendError);

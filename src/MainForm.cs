@@ -6,14 +6,10 @@ using System.ServiceModel;
 using System.Net.Http;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using MailBee.ImapMail;
-using Silabs.AppLibCs;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Zennetia.Tdc.Reports;
-using Zennetia.Tsc;
-using Zennetia.TscComm.Uplink;
 
 namespace Zennetia.Tdc
 {

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.IO;
 using System.Globalization;
 using System.Windows.Forms.VisualStyles;
-using Zennetia.IridiumStreamedData;
 using System.Net;
 using Newtonsoft.Json.Linq;
 using System.Management;
