@@ -278,13 +278,13 @@ namespace Zennetia.Tdc
                     // The datalog's folder becomes the remembered datalog folder.
                     AppSettings.DatalogSourceDir = Path.GetDirectoryName(initialFile);
 
-                    BuildDatalogRecordSet();
+                    datalogRecordSet = BuildDatalogRecordSet();
                 }
                 else if (initialFile.EndsWith(".tsf", StringComparison.OrdinalIgnoreCase))
                 {
                     sourceType = SourceDataType.SstFromFile;
                     SstFile = initialFile;
-                    BuildSstRecordSet();
+                    sstRecordSet = BuildSstRecordSet();
                 }
                 else if (initialFile.EndsWith(".ds", StringComparison.OrdinalIgnoreCase) || initialFile.EndsWith(".aws", StringComparison.OrdinalIgnoreCase))
                 {
@@ -302,6 +302,8 @@ namespace Zennetia.Tdc
             genericAppendErrorsFileList = new List<string>();
 
             notOwnedForms = new List<Form>();
+            decoders = new List<MsgDecoder>();
+            datalogParameters = new List<PttParameters>();
 
             // This calculates a minimum form height based on the exact number of pixels we need beyond the textboxes 
             // at the bottom of the form (, so they never get resized to less than a single line (plus a pixel on the top and bottom)
