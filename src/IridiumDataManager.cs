@@ -366,6 +366,18 @@ namespace Zennetia.Tdc
             syncEvent.Set();
         }
 
+        /// <summary>
+        /// Whether the transmitter is converted.
+        /// </summary>
+        public void UpdateImeiCheck(long imei, bool check)
+        {
+            string text = imei.ToString(CultureInfo.InvariantCulture);
+            lock (lockedS)
+            {
+                foreach (IridiumTransmitter t in allTransmitters.Where(x => x.Imei == text)) t.CheckedFlag = check;
+            }
+        }
+
         public ZennetiaWebReportType LastReportType
         {
             get { lock (lockedS) { return lockedS.reportType; } }

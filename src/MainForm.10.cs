@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using System.Windows.Forms.VisualStyles;
 using Zennetia.Tdc.Reports;
+using Zennetia.Tpp;
 using Zennetia.Windows;
 
 namespace Zennetia.Tdc
@@ -355,6 +358,12 @@ namespace Zennetia.Tdc
                     ShowStopButton();
                     StartLiveUplinkDecoder(AppSettings.AllPttParameters.RetrieveAllActive(TxParametersType.Argos));
                     break;
+                case SourceDataType.GlobalstarFolder:
+                case SourceDataType.GlobalstarFiles:
+                case SourceDataType.IridiumFolder:
+                case SourceDataType.IridiumFiles:
+                    StartSatelliteConversion(sourceType == SourceDataType.IridiumFolder || sourceType == SourceDataType.IridiumFiles);
+                    break;
                 case SourceDataType.Recon:
                     StartGlobalstarWebConversion();
                     break;
@@ -389,6 +398,13 @@ namespace Zennetia.Tdc
                     break;
                 case SourceDataType.UplinkFromPort:
                     OnLiveUplinkStop();
+                    break;
+                case SourceDataType.GlobalstarFolder:
+                case SourceDataType.GlobalstarFiles:
+                case SourceDataType.IridiumFolder:
+                case SourceDataType.IridiumFiles:
+                    foreach (MsgDecoder decoder in decoders) decoder.AbortAsync();
+                    SatelliteConversionStopped();
                     break;
                 case SourceDataType.Recon:
                     gsDataManager.StopConversion();
@@ -572,6 +588,352 @@ namespace Zennetia.Tdc
                     break;
             }
             EnableDisableConvertButton();
+        }
+
+        private void changeGSSourceButton_Click(object sender, EventArgs e)
+        {
+            ChangeSatelliteSource(TxParametersType.Globalstar, SourceDataType.GlobalstarFolder, ref globalstarDir, globalstarFileList);
+        }
+
+        private void changeIridiumSourceButton_Click(object sender, EventArgs e)
+        {
+            ChangeSatelliteSource(TxParametersType.Iridium, SourceDataType.IridiumFolder, ref iridiumDir, iridiumFileList);
+        }
+
+        /// <summary>
+        /// The old Globalstar and Iridium tabs choose a folder or files as the Argos tab does.
+        /// </summary>
+        private void ChangeSatelliteSource(TxParametersType type, SourceDataType folderType, ref string folder, List<string> files)
+        {
+            using (DataSourceForm form = new DataSourceForm(type))
+            {
+                form.SelectedType = sourceType;
+                if (sourceType == folderType) form.SelectedFolder = folder;
+                else form.SelectedFiles = files.ToArray();
+                if (waitingForModalResponse) return;
+                waitingForModalResponse = true;
+                DialogResult result = form.ShowDialog(this);
+                waitingForModalResponse = false;
+                if (result != DialogResult.OK) return;
+                SourceDataType oldSourceType = sourceType;
+                sourceType = form.SelectedType;
+                AppSettings.LastDataSource = sourceType;
+                if (sourceType == folderType)
+                {
+                    folder = form.SelectedFolder;
+                }
+                else
+                {
+                    files.Clear();
+                    files.AddRange(form.SelectedFiles);
+                }
+                OnSourceChanged(oldSourceType, false);
+            }
+        }
+
+        private void gsMyTransmittersButton_Click(object sender, EventArgs e)
+        {
+            ShowTransmittersForm(ref myGlobalstarForm, TxParametersType.Globalstar);
+        }
+
+        private void iridiumMyTransmittersButton_Click(object sender, EventArgs e)
+        {
+            ShowTransmittersForm(ref myIridiumForm, TxParametersType.Iridium);
+        }
+
+        private void ShowTransmittersForm(ref MyTransmitters form, TxParametersType type)
+        {
+            if (form == null || form.IsDisposed)
+            {
+                form = new MyTransmitters(type);
+                form.Icon = Icon;
+                AddOwnedForm(form);
+                form.Show();
+            }
+            else
+            {
+                WindowHelper.ActivateForm(form);
+            }
+        }
+
+        private void gsSelectAllButton_Click(object sender, EventArgs e)
+        {
+            foreach (ListViewItem item in gsListView.Items) item.Checked = true;
+        }
+
+        private void gsDeselectAllButton_Click(object sender, EventArgs e)
+        {
+            foreach (ListViewItem item in gsListView.Items) item.Checked = false;
+        }
+
+        private void iridiumSelectAllButton_Click(object sender, EventArgs e)
+        {
+            foreach (ListViewItem item in iridiumListView.Items) item.Checked = true;
+        }
+
+        private void iridiumDeselectAllButton_Click(object sender, EventArgs e)
+        {
+            foreach (ListViewItem item in iridiumListView.Items) item.Checked = false;
+        }
+
+        private void satelliteListView_ItemChecked(object sender, ItemCheckedEventArgs e)
+        {
+            EnableDisableConvertButton();
+        }
+
+        private void downloadGlobalstarEmailLink_LinkClicked(object sender, EventArgs e)
+        {
+            ShowDownloadFromEmailForm(ref downloadFromGlobalstarForm, TxParametersType.Globalstar);
+        }
+
+        private void downloadIridiumEmailLink_LinkClicked(object sender, EventArgs e)
+        {
+            ShowDownloadFromEmailForm(ref downloadFromIridiumForm, TxParametersType.Iridium);
+        }
+
+        private void ShowDownloadFromEmailForm(ref DownloadFromEmailForm form, TxParametersType type)
+        {
+            if (form == null || form.IsDisposed)
+            {
+                form = new DownloadFromEmailForm(type, ConvertDownloadedEmailData);
+                form.Icon = Icon;
+                ShowUnowned(form);
+            }
+            else
+            {
+                WindowHelper.ActivateForm(form);
+            }
+        }
+
+        /// <summary>
+        /// The files the e-mail download wrote become the Globalstar or Iridium source and are
+        /// converted.
+        /// </summary>
+        private void ConvertDownloadedEmailData(DownloadFromEmailForm emailWindow, string folder, string[] fileList, string[] unitList)
+        {
+            if (BusyConvertingData)
+            {
+                MessageBox.Show(emailWindow, "TDC is busy converting other data. Please try again when it has finished.", "Zennetia Data Converter - Busy Converting",
+                    MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return;
+            }
+            bool iridium = emailWindow == downloadFromIridiumForm;
+            List<string> files = iridium ? iridiumFileList : globalstarFileList;
+            files.Clear();
+            files.AddRange(fileList.Select(file => Path.Combine(folder, file)));
+            SourceDataType oldSourceType = sourceType;
+            sourceType = iridium ? SourceDataType.IridiumFiles : SourceDataType.GlobalstarFiles;
+            AppSettings.LastDataSource = sourceType;
+            sourceTabControl.SelectedTab = iridium ? iridiumTab : globalstarTab;
+            OnSourceChanged(oldSourceType, false);
+            WindowHelper.ActivateForm(this);
+            convertButton.PerformClick();
+        }
+
+        /// <summary>
+        /// Reads the Globalstar or Iridium files and converts the checked transmitters, one
+        /// decoder a parameter file, as the Argos tab does.
+        /// </summary>
+        private void StartSatelliteConversion(bool iridium)
+        {
+            ListView view = iridium ? iridiumListView : gsListView;
+            string folder = iridium ? iridiumDir : globalstarDir;
+            string[] files = (sourceType == SourceDataType.GlobalstarFolder || sourceType == SourceDataType.IridiumFolder)
+                ? (Directory.Exists(folder) ? Directory.GetFiles(folder).Where(file => (iridium ? new[] { ".idf", ".msg" } : new[] { ".gdf", ".glf", ".txt" })
+                    .Contains(Path.GetExtension(file).ToLowerInvariant())).ToArray() : new string[0])
+                : (iridium ? iridiumFileList : globalstarFileList).ToArray();
+            PttParameters[] selected = view.CheckedItems.Cast<ListViewItem>().Select(item => (PttParameters)item.Tag).ToArray();
+            Dictionary<PttParameters, string> ids = selected.ToDictionary(p => p, p => SatelliteId(p, iridium));
+            foreach (ListViewItem item in view.Items) item.SubItems[1].Text = string.Empty;
+            decoders = new List<MsgDecoder>();
+            nextDecoderIndex = 0;
+            preparingToConvertFlag = true;
+            optionsMenu.Enabled = false;
+            ShowStopButton();
+            IMessageRecordsCreator.RecordsCreatedHandler created = (records, processed, inaccessible, badFormat) =>
+            {
+                preparingToConvertFlag = false;
+                if (inaccessible.Length > 0) OnInaccessibleSourceFiles(inaccessible);
+                foreach (PttParameters p in selected)
+                {
+                    string id = ids[p];
+                    MsgDecoder decoder = decoders.FirstOrDefault(d => string.Equals(d.TpfName, p.TpfName, StringComparison.OrdinalIgnoreCase));
+                    if (decoder != null)
+                    {
+                        decoder.SelectedIDs = decoder.SelectedIDs.Concat(new[] { id }).ToArray();
+                        continue;
+                    }
+                    decoder = new MsgDecoder(records, p.TpfName, Authorization.AuthorizationLevel, TDC.TDC_POSITION_LOG_DATA, TDC.TDC_PROCESSED_QFPS,
+                        TDC.TDC_EPHEMERIS_DATA, TDC.TDC_LEAP_SECOND_LOG_FILE, TDC.TDC_QFP_CLOCK_DRIFT_LOG_FILE, AppSettings.TransmitterComments.ToDictionary(),
+                        AppSettings.ReportDestDir, AppSettings.GpsDirectionFormat, AppSettings.GpsUTMDatumType, AppSettings.ReportFormat, AppSettings.RepeatUnitId,
+                        AppSettings.ShowSeparateTimeColumns, AppSettings.DiscardCondensedErrors, AppSettings.LimitRows65K, AppSettings.ReportFileMode,
+                        Authorization.IsFactoryUser, true, AppSettings.ShowGoogleEarthLocationNames, false, AppSettings.SmartIntegrateApiKey);
+                    decoder.SelectedIDs = new[] { id };
+                    decoder.HandleTpfLoadFailure = ArgosTpfLoadFailed;
+                    decoder.HandleDecodeFailure = (d, unit, error) => SatelliteResult(view, ids, unit, "Error: " + error, null);
+                    decoder.HandleNoMessages = (d, unit) => SatelliteResult(view, ids, unit, NO_MESSAGES_TO_CONVERT, null);
+                    decoder.HandleIdNotSupported = (d, unit) => SatelliteResult(view, ids, unit, "Not in the parameter file.", null);
+                    decoder.HandleUnauthorizedModel = (d, units, model) => Array.ForEach(units, unit => SatelliteResult(view, ids, unit, UNAUTHORIZED_MODEL_MSG, null));
+                    decoder.ReportProgress = (d, unit, progress, reports) => SatelliteResult(view, ids, unit, progress, reports);
+                    decoder.HandleSpyglassError = HandleSpyglassError;
+                    decoder.ReportFailed = HandleReportFailure;
+                    decoder.HandleDecodeFinished = SatelliteDecodeFinished;
+                    decoders.Add(decoder);
+                }
+                if (decoders.Count > 0) decoders[nextDecoderIndex++].Start(this);
+                else SatelliteConversionStopped();
+            };
+            iMessageRecordsCreator = iridium
+                ? new IMessageRecordsCreator(new IridiumDataSet(), files, this, null, created)
+                : new IMessageRecordsCreator(new GlobalstarDataSet(AppSettings.DecimalA1Mode), files, this, null, created);
+        }
+
+        /// <summary>
+        /// The IMEI of an Iridium transmitter; a Globalstar one's ESN is in its parameter file.
+        /// </summary>
+        private static string SatelliteId(PttParameters p, bool iridium)
+        {
+            if (iridium) return p.Imei;
+            using (TppSession tpp = new TppSession())
+            {
+                return tpp.LoadParameterFile(p.TpfName) ? tpp.GetObject("esn") : string.Empty;
+            }
+        }
+
+        private void SatelliteResult(ListView view, Dictionary<PttParameters, string> ids, string unit, string result, GeneratedFile[] reports)
+        {
+            foreach (ListViewItem item in view.Items)
+            {
+                string id;
+                if (ids.TryGetValue((PttParameters)item.Tag, out id) && id == unit)
+                {
+                    item.SubItems[1].Text = result;
+                    item.SubItems[1].Tag = reports;
+                }
+            }
+        }
+
+        private void SatelliteDecodeFinished(MsgDecoder decoder)
+        {
+            decoder.Dispose();
+            if (nextDecoderIndex < decoders.Count) decoders[nextDecoderIndex++].Start(this);
+            else SatelliteConversionStopped();
+        }
+
+        private void SatelliteConversionStopped()
+        {
+            DisplayAllAppendErrors();
+            iMessageRecordsCreator?.Dispose();
+            iMessageRecordsCreator = null;
+            decoders.Clear();
+            preparingToConvertFlag = false;
+            optionsMenu.Enabled = true;
+            convertButton.Show();
+            stopButton.Hide();
+            EnableDisableConvertButton();
+        }
+
+        private void newIrReportData_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            int index = newIrReportData.SelectedIndex;
+            newIrLastReportLabel.Visible = index == 1;
+            newIrDayLabel.Visible = newIrDayUpDown.Visible = index == 2;
+            newIrStartLabel.Visible = newIrStartDate.Visible = newIrEndLabel.Visible = newIrEndDate.Visible = index == 3;
+        }
+
+        /// <summary>
+        /// The Iridium list draws its header check box and status icons as the Globalstar list
+        /// does.
+        /// </summary>
+        private void newIrLV_DrawColumnHeader(object sender, DrawListViewColumnHeaderEventArgs e)
+        {
+            if (e.ColumnIndex != 0)
+            {
+                e.DrawDefault = true;
+                return;
+            }
+            newIrLVCheckHeaderRect = e.Bounds;
+            e.DrawBackground();
+            bool sawChecked = newIrLV.Items.Cast<ListViewItem>().Any(item => item.Checked);
+            bool sawUnchecked = newIrLV.Items.Cast<ListViewItem>().Any(item => !item.Checked);
+            CheckBoxState state = sawChecked && sawUnchecked ? CheckBoxState.MixedNormal : sawChecked ? CheckBoxState.CheckedNormal
+                : sawUnchecked ? CheckBoxState.UncheckedNormal : CheckBoxState.UncheckedDisabled;
+            CheckBoxRenderer.DrawCheckBox(e.Graphics, new Point(e.Bounds.Left + 4, e.Bounds.Top + 4), state);
+        }
+
+        private void newIrLV_DrawItem(object sender, DrawListViewItemEventArgs e)
+        {
+            e.DrawBackground();
+            e.DrawFocusRectangle();
+        }
+
+        private void newIrLV_DrawSubItem(object sender, DrawListViewSubItemEventArgs e)
+        {
+            IridiumDataManager.IridiumTxSummary sm = e.Item.Tag as IridiumDataManager.IridiumTxSummary;
+            if (headerIrStatus == null || e.ColumnIndex != headerIrStatus.Index || liveUplinkStatusTypeToBitmap1 == null || sm == null)
+            {
+                e.DrawDefault = true;
+                return;
+            }
+            e.DrawBackground();
+            int iconHeight = Math.Min(liveUplinkStatusTypeToBitmap1[LiveUplinkStatusTypes.LowVoltage].Height, e.Bounds.Height - 2);
+            int margin = (e.Bounds.Height - iconHeight) / 2;
+            Rectangle src = new Rectangle(e.Bounds.X + margin, e.Bounds.Y + margin, iconHeight, iconHeight);
+            if (sm.MortalityFlag == 1) e.Graphics.DrawImage(liveUplinkStatusTypeToBitmap1[LiveUplinkStatusTypes.Mortality], src);
+            else if (sm.TrapTriggeredFlag == 1) e.Graphics.DrawImage(liveUplinkStatusTypeToBitmap1[LiveUplinkStatusTypes.TrapTriggeredFlag], src);
+            src.Offset(iconHeight + margin * 4, 0);
+            if (sm.LowVoltageFlag == 1) e.Graphics.DrawImage(liveUplinkStatusTypeToBitmap1[LiveUplinkStatusTypes.LowVoltage], src);
+        }
+
+        private void newIrLV_ItemChecked(object sender, ItemCheckedEventArgs e)
+        {
+            IridiumDataManager.IridiumTxSummary sm = e.Item == null ? null : e.Item.Tag as IridiumDataManager.IridiumTxSummary;
+            if (sm != null) irDataManager.UpdateImeiCheck(sm.Imei, e.Item.Checked);
+            newIrLV.Invalidate(newIrLVCheckHeaderRect, true);
+            newIrCurrentLocationSelected.Enabled = headerIrLocation != null &&
+                newIrLV.CheckedItems.Cast<ListViewItem>().Any(item => item.SubItems[headerIrLocation.Index].Text.Length > 0);
+            EnableDisableConvertButton();
+        }
+
+        private void newIrLV_ItemCheck(object sender, ItemCheckEventArgs e)
+        {
+            if (irDataManager.BusyConverting) e.NewValue = e.CurrentValue;
+        }
+
+        /// <summary>
+        /// The check box header checks or clears every unit; the other headers up to the fix
+        /// time sort by their column, a second click reversing the order.
+        /// </summary>
+        private void newIrLV_ColumnClick(object sender, ColumnClickEventArgs e)
+        {
+            if (irDataManager == null || irDataManager.BusyConverting || headerIrCheck == null || headerIrFixTime == null) return;
+            if (e.Column == headerIrCheck.Index)
+            {
+                bool check = newIrLV.Items.Cast<ListViewItem>().Any(item => !item.Checked);
+                foreach (ListViewItem item in newIrLV.Items) item.Checked = check;
+                newIrLV.Invalidate(newIrLVCheckHeaderRect, true);
+            }
+            else if (e.Column <= headerIrFixTime.Index)
+            {
+                ColumnHeader sorted = newIrLV.Columns[newIrLVSortColumn];
+                sorted.Text = sorted.Text.Substring(0, sorted.Text.Length - "  △".Length);
+                newIrLVSortAscending = !(newIrLVSortAscending && e.Column == newIrLVSortColumn);
+                newIrLV.Columns[e.Column].Text += newIrLVSortAscending ? "  △" : "  ▽";
+                newIrLVSortColumn = e.Column;
+                RefreshIridiumInfo();
+            }
+        }
+
+        private void newIrLV_MouseMove(object sender, MouseEventArgs e)
+        {
+            if (Math.Abs(e.X - newIrLVLastHoverPos.X) > SystemInformation.MouseHoverSize.Width || Math.Abs(e.Y - newIrLVLastHoverPos.Y) > SystemInformation.MouseHoverSize.Height)
+            {
+                newIrLVLastHoverPos = e.Location;
+                newIrLVToolTipTimer.Stop();
+                tt.SetToolTip(newIrLV, string.Empty);
+                ListViewHitTestInfo hit = newIrLV.HitTest(e.X, newIrLV.TopItem != null && newIrLV.TopItem.Bounds.Top > e.Y ? newIrLV.TopItem.Bounds.Top : e.Y);
+                if (hit != null && hit.Item != null && hit.SubItem != null) newIrLVToolTipTimer.Start();
+            }
         }
 
         private void exitButton_Click(object sender, EventArgs e)

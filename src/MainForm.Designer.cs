@@ -1541,6 +1541,7 @@ namespace Zennetia.Tdc
             this.changeGSSourceButton.Anchor = AnchorStyles.Top | AnchorStyles.Right;
             this.changeGSSourceButton.Location = new Point(508, 17);
             this.changeGSSourceButton.Name = "changeGSSourceButton";
+            this.changeGSSourceButton.Click += new EventHandler(this.changeGSSourceButton_Click);
             this.changeGSSourceButton.Size = new Size(90, 23);
             this.changeGSSourceButton.Text = "Change...";
             // 
@@ -1548,6 +1549,7 @@ namespace Zennetia.Tdc
             // 
             this.globalstarEmailPicture.Location = new Point(10, 49);
             this.globalstarEmailPicture.Name = "globalstarEmailPicture";
+            this.globalstarEmailPicture.Click += new EventHandler(this.downloadGlobalstarEmailLink_LinkClicked);
             this.globalstarEmailPicture.Size = new Size(16, 16);
             // 
             // downloadGlobalstarEmailLink
@@ -1555,6 +1557,7 @@ namespace Zennetia.Tdc
             this.downloadGlobalstarEmailLink.AutoSize = true;
             this.downloadGlobalstarEmailLink.Location = new Point(32, 50);
             this.downloadGlobalstarEmailLink.Name = "downloadGlobalstarEmailLink";
+            this.downloadGlobalstarEmailLink.LinkClicked += new LinkLabelLinkClickedEventHandler(this.downloadGlobalstarEmailLink_LinkClicked);
             this.downloadGlobalstarEmailLink.Text = "Download Globalstar data from e-mail...";
             // 
             // gsTransmittersGroup
@@ -1595,6 +1598,7 @@ namespace Zennetia.Tdc
             this.gsListView.FullRowSelect = true;
             this.gsListView.Location = new Point(10, 38);
             this.gsListView.Name = "gsListView";
+            this.gsListView.ItemChecked += new ItemCheckedEventHandler(this.satelliteListView_ItemChecked);
             this.gsListView.Size = new Size(482, 322);
             this.gsListView.View = View.Details;
             this.gsListView.GeneratedFileClicked += new GeneratedFileClickedHandler(this.OnGeneratedFileClicked);
@@ -1604,6 +1608,7 @@ namespace Zennetia.Tdc
             this.gsSelectAllButton.Anchor = AnchorStyles.Top | AnchorStyles.Right;
             this.gsSelectAllButton.Location = new Point(498, 38);
             this.gsSelectAllButton.Name = "gsSelectAllButton";
+            this.gsSelectAllButton.Click += new EventHandler(this.gsSelectAllButton_Click);
             this.gsSelectAllButton.Size = new Size(100, 23);
             this.gsSelectAllButton.Text = "Select &All";
             // 
@@ -1612,6 +1617,7 @@ namespace Zennetia.Tdc
             this.gsDeselectAllButton.Anchor = AnchorStyles.Top | AnchorStyles.Right;
             this.gsDeselectAllButton.Location = new Point(498, 67);
             this.gsDeselectAllButton.Name = "gsDeselectAllButton";
+            this.gsDeselectAllButton.Click += new EventHandler(this.gsDeselectAllButton_Click);
             this.gsDeselectAllButton.Size = new Size(100, 23);
             this.gsDeselectAllButton.Text = "&Deselect All";
             // 
@@ -1620,6 +1626,7 @@ namespace Zennetia.Tdc
             this.gsMyTransmittersButton.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
             this.gsMyTransmittersButton.Location = new Point(498, 337);
             this.gsMyTransmittersButton.Name = "gsMyTransmittersButton";
+            this.gsMyTransmittersButton.Click += new EventHandler(this.gsMyTransmittersButton_Click);
             this.gsMyTransmittersButton.Size = new Size(100, 23);
             this.gsMyTransmittersButton.Text = "&My Transmitters...";
             // 
@@ -1683,6 +1690,7 @@ namespace Zennetia.Tdc
             this.changeIridiumSourceButton.Anchor = AnchorStyles.Top | AnchorStyles.Right;
             this.changeIridiumSourceButton.Location = new Point(508, 17);
             this.changeIridiumSourceButton.Name = "changeIridiumSourceButton";
+            this.changeIridiumSourceButton.Click += new EventHandler(this.changeIridiumSourceButton_Click);
             this.changeIridiumSourceButton.Size = new Size(90, 23);
             this.changeIridiumSourceButton.Text = "Change...";
             // 
@@ -1690,6 +1698,7 @@ namespace Zennetia.Tdc
             // 
             this.iridiumEmailPicture.Location = new Point(10, 49);
             this.iridiumEmailPicture.Name = "iridiumEmailPicture";
+            this.iridiumEmailPicture.Click += new EventHandler(this.downloadIridiumEmailLink_LinkClicked);
             this.iridiumEmailPicture.Size = new Size(16, 16);
             // 
             // downloadIridiumEmailLink
@@ -1697,6 +1706,7 @@ namespace Zennetia.Tdc
             this.downloadIridiumEmailLink.AutoSize = true;
             this.downloadIridiumEmailLink.Location = new Point(32, 50);
             this.downloadIridiumEmailLink.Name = "downloadIridiumEmailLink";
+            this.downloadIridiumEmailLink.LinkClicked += new LinkLabelLinkClickedEventHandler(this.downloadIridiumEmailLink_LinkClicked);
             this.downloadIridiumEmailLink.Text = "Download Iridium data from e-mail...";
             // 
             // iridiumTransmittersGroup
@@ -1737,6 +1747,7 @@ namespace Zennetia.Tdc
             this.iridiumListView.FullRowSelect = true;
             this.iridiumListView.Location = new Point(10, 38);
             this.iridiumListView.Name = "iridiumListView";
+            this.iridiumListView.ItemChecked += new ItemCheckedEventHandler(this.satelliteListView_ItemChecked);
             this.iridiumListView.Size = new Size(482, 322);
             this.iridiumListView.View = View.Details;
             this.iridiumListView.GeneratedFileClicked += new GeneratedFileClickedHandler(this.OnGeneratedFileClicked);
@@ -1746,6 +1757,7 @@ namespace Zennetia.Tdc
             this.iridiumSelectAllButton.Anchor = AnchorStyles.Top | AnchorStyles.Right;
             this.iridiumSelectAllButton.Location = new Point(498, 38);
             this.iridiumSelectAllButton.Name = "iridiumSelectAllButton";
+            this.iridiumSelectAllButton.Click += new EventHandler(this.iridiumSelectAllButton_Click);
             this.iridiumSelectAllButton.Size = new Size(100, 23);
             this.iridiumSelectAllButton.Text = "Select &All";
             // 
@@ -1754,6 +1766,7 @@ namespace Zennetia.Tdc
             this.iridiumDeselectAllButton.Anchor = AnchorStyles.Top | AnchorStyles.Right;
             this.iridiumDeselectAllButton.Location = new Point(498, 67);
             this.iridiumDeselectAllButton.Name = "iridiumDeselectAllButton";
+            this.iridiumDeselectAllButton.Click += new EventHandler(this.iridiumDeselectAllButton_Click);
             this.iridiumDeselectAllButton.Size = new Size(100, 23);
             this.iridiumDeselectAllButton.Text = "&Deselect All";
             // 
@@ -1762,6 +1775,7 @@ namespace Zennetia.Tdc
             this.iridiumMyTransmittersButton.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
             this.iridiumMyTransmittersButton.Location = new Point(498, 337);
             this.iridiumMyTransmittersButton.Name = "iridiumMyTransmittersButton";
+            this.iridiumMyTransmittersButton.Click += new EventHandler(this.iridiumMyTransmittersButton_Click);
             this.iridiumMyTransmittersButton.Size = new Size(100, 23);
             this.iridiumMyTransmittersButton.Text = "&My Transmitters...";
             // 
@@ -2095,6 +2109,7 @@ namespace Zennetia.Tdc
             this.newIrReportData.DropDownStyle = ComboBoxStyle.DropDownList;
             this.newIrReportData.Location = new Point(90, 84);
             this.newIrReportData.Name = "newIrReportData";
+            this.newIrReportData.SelectedIndexChanged += new EventHandler(this.newIrReportData_SelectedIndexChanged);
             this.newIrReportData.Size = new Size(150, 21);
             // 
             // newIrLastReportLabel
@@ -2207,6 +2222,13 @@ namespace Zennetia.Tdc
             this.newIrLV.FullRowSelect = true;
             this.newIrLV.Location = new Point(6, 114);
             this.newIrLV.Name = "newIrLV";
+            this.newIrLV.MouseMove += new MouseEventHandler(this.newIrLV_MouseMove);
+            this.newIrLV.ColumnClick += new ColumnClickEventHandler(this.newIrLV_ColumnClick);
+            this.newIrLV.ItemCheck += new ItemCheckEventHandler(this.newIrLV_ItemCheck);
+            this.newIrLV.ItemChecked += new ItemCheckedEventHandler(this.newIrLV_ItemChecked);
+            this.newIrLV.DrawSubItem += new DrawListViewSubItemEventHandler(this.newIrLV_DrawSubItem);
+            this.newIrLV.DrawItem += new DrawListViewItemEventHandler(this.newIrLV_DrawItem);
+            this.newIrLV.DrawColumnHeader += new DrawListViewColumnHeaderEventHandler(this.newIrLV_DrawColumnHeader);
             this.newIrLV.OwnerDraw = true;
             this.newIrLV.Size = new Size(608, 376);
             this.newIrLV.View = View.Details;
