@@ -229,13 +229,14 @@ namespace Zennetia.Tdc
         /// <summary>
         /// The text with spaces added until, in the message box font, it is as wide as the
         /// reference: after it, or before it when padLeft is set. Lines of a message box then line
-        /// up.
+        /// up. Both are measured with a mark after them, so trailing spaces count also where
+        /// MeasureText leaves them out (Mono).
         /// </summary>
         public static string AlignStringForMessageBox(string reference, string text, bool padLeft)
         {
             System.Drawing.Font font = System.Drawing.SystemFonts.MessageBoxFont;
-            int width = System.Windows.Forms.TextRenderer.MeasureText(reference, font).Width;
-            while (System.Windows.Forms.TextRenderer.MeasureText(text, font).Width < width)
+            int width = System.Windows.Forms.TextRenderer.MeasureText(reference + "|", font).Width;
+            while (System.Windows.Forms.TextRenderer.MeasureText(text + "|", font).Width < width)
             {
                 text = padLeft ? " " + text : text + " ";
             }

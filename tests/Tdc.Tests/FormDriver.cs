@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 
@@ -60,13 +61,14 @@ namespace Zennetia.Tdc.Tests
     }
 
     /// <summary>
-    /// Closes every message box that opens while it lives, and counts them.
+    /// Closes every message box that opens while it lives, with the button of the given text
+    /// where it has one, and counts them.
     /// </summary>
     internal sealed class MessageBoxCloser : IDisposable
     {
         private readonly Timer timer = new Timer { Interval = 50 };
 
-        public MessageBoxCloser()
+        public MessageBoxCloser(string button = null)
         {
             timer.Tick += (sender, e) =>
             {
@@ -74,7 +76,8 @@ namespace Zennetia.Tdc.Tests
                 {
                     if (open.Visible && open.GetType().Name.Contains("MessageBox"))
                     {
-                        open.Close();
+                        Button answer = open.Controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", string.Empty) == button);
+                        if (answer != null) answer.PerformClick(); else open.Close();
                         Closed++;
                         return;
                     }

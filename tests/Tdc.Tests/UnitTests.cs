@@ -116,5 +116,28 @@ namespace Zennetia.Tdc.Tests
             }
             Assert.False(File.Exists(Path.Combine(unit, "evaluation.tdf")));
         }
+
+        [Fact]
+        public void UnitClockFiveMinutesAhead_IsSetToThePcsWhenTheUserAgrees()
+        {
+            AppSettings.Init(false);
+            // A model of no product type needs no authorization level.
+            File.WriteAllText(Path.Combine(unit, "unit.tpf"), "ZTPF 1\nmodel=TGW-4400\nctn=654321\n");
+            File.WriteAllText(Path.Combine(unit, "clock"), "300\n");
+            using (DownloadFromUnit form = new DownloadFromUnit(CommType.DownloadParameters))
+            {
+                form.Show();
+                FormDriver.Find<ComboBox>(form, "portNumber").Items.Add("COM7");
+                FormDriver.Find<ComboBox>(form, "portNumber").SelectedItem = "COM7";
+                FormDriver.Find<TextBox>(form, "tpfFileTB").Text = Path.Combine(unit, "copy.tpf");
+
+                using (MessageBoxCloser messageBoxes = new MessageBoxCloser("Yes"))
+                {
+                    FormDriver.Click(form, "downloadButton");
+                    WaitFor(() => messageBoxes.Closed == 1);
+                }
+            }
+            Assert.Equal("0", File.ReadAllText(Path.Combine(unit, "clock")).Trim());
+        }
     }
 }
