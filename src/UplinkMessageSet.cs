@@ -26,7 +26,7 @@ namespace Zennetia.Tdc
     /// <item><description>TSUR400 diagnostic: the normal line plus ",&lt;signal strength&gt;,&lt;frequency&gt;",
     /// the signal strength in dBm as a signed decimal number and the frequency in MHz as an
     /// unsigned decimal number, e.g. "2024/05/17 13:45:09,A1B2C3D,0123456789ABCDEF,-112,401.6500".
-    /// Both are checked but not kept.</description></item>
+    /// Both go into the packed record.</description></item>
     /// <item><description>TSUR-B normal: "B,&lt;unix time&gt;,&lt;hex id&gt;,&lt;payload hex&gt;", the time
     /// as decimal seconds since 1970-01-01 00:00:00 UTC, e.g. "B,1715953509,A1B2C3D,0123456789ABCDEF".</description></item>
     /// </list>
@@ -37,8 +37,9 @@ namespace Zennetia.Tdc
     /// </para>
     /// <para>
     /// Each message becomes the packed record "packedMessageRecord,&lt;unix time&gt;,&lt;decimal id&gt;,,
-    /// &lt;receiver name&gt;,1,,,&lt;payload hex bytes&gt;,,,", the receiver name being "TSUR400" or
-    /// "TSURB" and the payload bytes upper-case hex separated by single spaces.
+    /// &lt;receiver name&gt;,1,,,&lt;payload hex bytes&gt;,&lt;signal strength&gt;,&lt;frequency&gt;,", the receiver
+    /// name being "TSUR400" or "TSURB", the payload bytes upper-case hex separated by single spaces,
+    /// and signal strength and frequency empty but on diagnostic lines.
     /// </para>
     /// </summary>
     public class UplinkMessageSet : IMessageRecords
@@ -78,11 +79,11 @@ namespace Zennetia.Tdc
             private readonly string decimalId;
             private readonly string packedRecord;
 
-            public UplinkMessage(uint unixTime, string decimalId, string receiverName, byte[] payload)
+            public UplinkMessage(uint unixTime, string decimalId, string receiverName, byte[] payload, string diagnostics)
             {
                 this.unixTime = unixTime;
                 this.decimalId = decimalId;
-                this.packedRecord = UplinkMessageSet.FormatPackedRecord(unixTime, decimalId, receiverName, payload);
+                this.packedRecord = UplinkMessageSet.FormatPackedRecord(unixTime, decimalId, receiverName, payload, diagnostics);
             }
 
             public uint Unixtime
@@ -188,7 +189,8 @@ namespace Zennetia.Tdc
                     string hexId;
                     uint unixTime;
                     byte[] payload;
-                    if (!TryParseLine(s, out format, out hexId, out unixTime, out payload))
+                    string diagnostics;
+                    if (!TryParseLine(s, out format, out hexId, out unixTime, out payload, out diagnostics))
                     {
                         ++badLines;
                         continue;
@@ -197,7 +199,7 @@ namespace Zennetia.Tdc
                     string decimalId;
                     if (TryGetDecimalId(hexId, out decimalId))
                     {
-                        wanted.Add(new UplinkMessage(unixTime, decimalId, ReceiverName(format), payload));
+                        wanted.Add(new UplinkMessage(unixTime, decimalId, ReceiverName(format), payload, diagnostics));
                     }
                 }
             }
@@ -246,7 +248,8 @@ namespace Zennetia.Tdc
             string hexId;
             uint unixTime;
             byte[] payload;
-            if (!TryParseLine(line, out format, out hexId, out unixTime, out payload))
+            string diagnostics;
+            if (!TryParseLine(line, out format, out hexId, out unixTime, out payload, out diagnostics))
             {
                 format = UplinkMessageSetFormat.none;
             }
@@ -289,8 +292,9 @@ namespace Zennetia.Tdc
             string hexId;
             uint unixTime;
             byte[] payload;
+            string diagnostics;
             if (format == UplinkMessageSetFormat.none ||
-                !TryParseLine(line, out lineFormat, out hexId, out unixTime, out payload) ||
+                !TryParseLine(line, out lineFormat, out hexId, out unixTime, out payload, out diagnostics) ||
                 lineFormat != format)
             {
                 return false;
@@ -300,7 +304,7 @@ namespace Zennetia.Tdc
             if (!TryGetDecimalId(hexId, out d)) return false;
 
             decimalId = d;
-            packedRecord = FormatPackedRecord(unixTime, d, ReceiverName(lineFormat), payload);
+            packedRecord = FormatPackedRecord(unixTime, d, ReceiverName(lineFormat), payload, diagnostics);
             return true;
         }
 
@@ -359,14 +363,15 @@ namespace Zennetia.Tdc
 
         /// <summary>
         /// Reads one line of any of the formats. The time must lie in the unsigned Unix time
-        /// range.
+        /// range. diagnostics: "&lt;signal strength&gt;,&lt;frequency&gt;" of a diagnostic line, else ",".
         /// </summary>
-        private static bool TryParseLine(string line, out UplinkMessageSetFormat format, out string hexId, out uint unixTime, out byte[] payload)
+        private static bool TryParseLine(string line, out UplinkMessageSetFormat format, out string hexId, out uint unixTime, out byte[] payload, out string diagnostics)
         {
             format = UplinkMessageSetFormat.none;
             hexId = null;
             unixTime = 0;
             payload = null;
+            diagnostics = null;
 
             if (line == null) return false;
             string s = line.Trim();
@@ -418,6 +423,7 @@ namespace Zennetia.Tdc
             hexId = m.Groups[2].Value;
             unixTime = t;
             payload = bytes;
+            diagnostics = m.Groups[4].Value + "," + m.Groups[5].Value;
             return true;
         }
 
@@ -441,12 +447,12 @@ namespace Zennetia.Tdc
         }
 
         /// <summary>
-        /// "packedMessageRecord,&lt;unix time&gt;,&lt;decimal id&gt;,,&lt;receiver name&gt;,1,,,&lt;payload hex bytes&gt;,,,".
+        /// "packedMessageRecord,&lt;unix time&gt;,&lt;decimal id&gt;,,&lt;receiver name&gt;,1,,,&lt;payload hex bytes&gt;,&lt;diagnostics&gt;,".
         /// </summary>
-        private static string FormatPackedRecord(uint unixTime, string decimalId, string receiverName, byte[] payload)
+        private static string FormatPackedRecord(uint unixTime, string decimalId, string receiverName, byte[] payload, string diagnostics)
         {
-            return string.Format(CultureInfo.InvariantCulture, "packedMessageRecord,{0},{1},,{2},1,,,{3},,,",
-                unixTime.ToString(CultureInfo.InvariantCulture), decimalId, receiverName, DataFormat.FormatArrayHex(payload));
+            return string.Format(CultureInfo.InvariantCulture, "packedMessageRecord,{0},{1},,{2},1,,,{3},{4},",
+                unixTime.ToString(CultureInfo.InvariantCulture), decimalId, receiverName, DataFormat.FormatArrayHex(payload), diagnostics);
         }
     }
 }

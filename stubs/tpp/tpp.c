@@ -39,8 +39,9 @@
  *                                  <on> seconds every <period> seconds from <first on> (Unix)
  *
  * Decoding: a line "packedMessageRecord,<time>,<Argos ID>,,<satellite>,<hits>,<ESN>,<IMEI>,
- * <payload as hex bytes>[,...]" becomes a line of the layout that matches its payload, with
- * fields 1 to 7 copied and the layout's fields filled; a payload no layout matches becomes
+ * <payload as hex bytes>[,<signal strength>,...]" becomes a line of the layout that matches its
+ * payload, with fields 1 to 7 copied and the layout's fields filled (an unpackedMessageRecord's
+ * field 8 is the signal strength); a payload no layout matches becomes
  * "unhandledMessageRecord" with the hex bytes and an error. Other lines pass unchanged. With an
  * encryption key set (hex bytes), the payload is first XORed with the key, repeated.
  *
@@ -658,6 +659,7 @@ static void decode_line(session *s, const char *line, text *out)
     }
     for (int index = 8; index < m->fields; index++) {
         put(out, ",");
+        if (index == 8 && n > 9 && !strcmp(m->record, "unpackedMessageRecord")) put(out, f[9]);
         for (int i = 0; i < m->count; i++)
             if (m->field[i].index == index) {
                 field_layout *fl = &m->field[i];

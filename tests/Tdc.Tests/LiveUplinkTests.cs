@@ -27,10 +27,12 @@ namespace Zennetia.Tdc.Tests
             AppSettings.ResetToDefaults();
             Directory.CreateDirectory(folder);
             owner.Show();
-            // GPS fixes as in MessageConversionTests, for two units of one parameter file.
+            // GPS fixes as in MessageConversionTests, and status messages, for two units of one
+            // parameter file.
             string tpf = Write("units.tpf", "ZTPF 1\nmodel=TGW-4400\nfamily=GPS Argos\nproductType=3\nunit=654321,123456\nunit=654322,123457\n" +
                 "resolution=latitudes,-90,90,0.01\nresolution=longitudes,-180,180,0.01\n" +
-                "message=gpsRecord,23,0,4,1\nfield=10,4,1,1,0\nfield=12,5,32,1,0\nfield=13,37,17,0.01,-90\nfield=14,54,18,0.01,-180\n");
+                "message=gpsRecord,23,0,4,1\nfield=10,4,1,1,0\nfield=12,5,32,1,0\nfield=13,37,17,0.01,-90\nfield=14,54,18,0.01,-180\n" +
+                "message=unpackedMessageRecord,114,0,4,2\nfield=11,4,1,1,0\n");
             units.Add(Unit("654321", "123456", "001E240", tpf));
             units.Add(Unit("654322", "123457", "001E241", tpf));
             // A receiver banner, a message of each unit and one of a unit not kept between them.
@@ -101,6 +103,14 @@ namespace Zennetia.Tdc.Tests
             Assert.Equal("2023.11.14 22:14:25", messages[0].ReceiveTime);
             Assert.Equal(string.Empty, messages[1].PowerLevel);
             Assert.Contains("45.12N", messages[1].PageRows.Single());
+        }
+
+        [Fact]
+        public void DiagnosticLine_ShowsTheSignalStrength()
+        {
+            File.WriteAllText(capture, "2023/11/14 22:14:25,001E240,2B,-112,401.6500\n");
+
+            Assert.Equal("-112", Receive(1).Single().PowerLevel);
         }
 
         [Fact]
