@@ -325,7 +325,11 @@ namespace Zennetia.Tdc
                         if (aborted)
                             break;
                         for (int i = 0; i < liveUplinkMessages.Count; ++i)
+                        {
+                            // The bytes box shows the payload, field 8 of the packed record.
+                            liveUplinkMessages[i].RawMessage = item.PackedMessageRecord.Split(',')[8];
                             OnMessageReceived(liveUplinkMessages[i]);
+                        }
                     }
                 }
             }

@@ -72,7 +72,6 @@ namespace Zennetia.Tdc
             }
 
             LiveUplinkMessage message = new LiveUplinkMessage(ctn, decimalId, Time(records[0][1]), recentColumns);
-            message.RawMessage = string.Join(Environment.NewLine, records.Select(f => string.Join(",", f)));
             message.PowerLevel = string.Empty;
             message.SetPageColumns(pageColumns);
 

@@ -103,6 +103,7 @@ namespace Zennetia.Tdc.Tests
             Assert.Equal("2023.11.14 22:14:25", messages[0].ReceiveTime);
             Assert.Equal(string.Empty, messages[1].PowerLevel);
             Assert.Contains("45.12N", messages[1].PageRows.Single());
+            Assert.Equal("1B 2A 9F 89 E0 D3 20 28 CE", messages[1].RawMessage);
         }
 
         [Fact]
