@@ -407,9 +407,9 @@ namespace Zennetia.Tdc
 							{
 							}
 							streamWriter = null;
+							this.OnLogClosed();
 						}
 						this.requestSuccesful = true;
-						this.OnLogClosed();
 						break;
 					}
 					this.pendingAction = LiveUplinkCommunication.ActionType.None;

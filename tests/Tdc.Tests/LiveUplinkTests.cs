@@ -160,5 +160,31 @@ namespace Zennetia.Tdc.Tests
             Assert.True(returned);
             Assert.Equal(File.ReadAllLines(capture), File.ReadAllLines(log));
         }
+
+        [Fact]
+        public void UplinkLogThatCannotBeWritten_KeepsItsError()
+        {
+            File.WriteAllText(capture, string.Empty);
+            using (LogUplinkForm form = new LogUplinkForm(owner, port =>
+                {
+                    LiveUplinkCommunication comm = new LiveUplinkCommunication(owner, port);
+                    comm.Start();
+                    return comm;
+                }, comm => comm.Dispose()))
+            {
+                form.Show();
+                FormDriver.Find<TextBox>(form, "fileTB").Text = Path.Combine(folder, "missing", "uplink.log");
+                FormDriver.Click(form, "startButton");
+                Label status = FormDriver.Find<Label>(form, "statusLabel");
+                WaitFor(() => status.Text.Length > 0);
+                for (int i = 0; i < 20; i++)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(10);
+                }
+
+                Assert.StartsWith("Could not write the log", status.Text);
+            }
+        }
     }
 }
