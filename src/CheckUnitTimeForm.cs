@@ -1,6 +1,9 @@
 using System;
 using System.Globalization;
+using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
+using SiLabsUSB;
 using Zennetia.Tpp;
 using Zennetia.Utils;
 
@@ -8,11 +11,18 @@ namespace Zennetia.Tdc
 {
     /// <summary>
     /// Shows the clock of the unit on a port beside the PC's, and sets the unit's clock to the
-    /// PC's on request.
+    /// PC's on request. The ports are listed as the other unit windows list them: the detected
+    /// cables, by device ID when there is more than one, then the serial ports.
     /// </summary>
     public class CheckUnitTimeForm : Form
     {
         private const string UsbCable = "TSC-4/7/9 USB Cable";
+
+        /// <summary>
+        /// The cable types' labels and their detectors (product IDs of vendor 1d97).
+        /// </summary>
+        private static readonly string[] CableLabels = { "TSC-9A USB Cable", "TSC-7A USB Cable", "TSC-4A USB Cable", "TSC-4B USB Cable", "TSC-4C USB Cable" };
+        private readonly UsbDeviceDetector[] detectors = new[] { "000e", "000d", "0002", "0003", "0004" }.Select(id => new UsbDeviceDetector("1d97", id)).ToArray();
 
         private Label portLabel;
         private ComboBox portNumber;
@@ -29,18 +39,76 @@ namespace Zennetia.Tdc
         public CheckUnitTimeForm()
         {
             InitializeComponent();
-            portNumber.Items.Add(UsbCable);
-            portNumber.Items.AddRange(SerialPortHelper.GetSortedSerialPortNames());
-            portNumber.SelectedItem = AppSettings.UnitPort.StartsWith("USB", StringComparison.Ordinal) ? UsbCable : AppSettings.UnitPort;
+            foreach (UsbDeviceDetector detector in detectors)
+            {
+                detector.DeviceChanged += sender => BeginInvoke(new ThreadStart(UpdatePortList));
+            }
+            UpdatePortList();
+            // "USB<id>" picks that cable, "USB" the first cable, any other name that serial port.
+            string unitPort = AppSettings.UnitPort;
+            portNumber.SelectedItem = unitPort.StartsWith("USB", StringComparison.Ordinal) ?
+                portNumber.Items.Cast<string>().FirstOrDefault(p => p.EndsWith("(" + unitPort.Substring(3) + ")", StringComparison.Ordinal)) : unitPort;
             if (portNumber.SelectedIndex < 0)
             {
                 portNumber.SelectedIndex = 0;
             }
         }
 
+        /// <summary>
+        /// The cables first, then the sorted serial ports; the selection is kept when it is still
+        /// there.
+        /// </summary>
+        private void UpdatePortList()
+        {
+            string selected = portNumber.Text;
+            portNumber.Items.Clear();
+            int count = detectors.Sum(d => d.ConnectedDevices.Length);
+            if (count == 0)
+            {
+                portNumber.Items.Add(UsbCable);
+            }
+            for (int i = 0; i < detectors.Length; i++)
+            {
+                foreach (string deviceId in detectors[i].ConnectedDevices)
+                {
+                    portNumber.Items.Add(count == 1 ? CableLabels[i] : string.Format(CultureInfo.InvariantCulture, "{0} ({1})", CableLabels[i], deviceId));
+                }
+            }
+            portNumber.Items.AddRange(SerialPortHelper.GetSortedSerialPortNames());
+            portNumber.SelectedItem = selected;
+            if (portNumber.SelectedIndex < 0)
+            {
+                portNumber.SelectedIndex = 0;
+            }
+        }
+
+        /// <summary>
+        /// The device ID of a cable label "... (&lt;id&gt;)"; "" for a label without one; null for a
+        /// serial port.
+        /// </summary>
+        private string CableId
+        {
+            get
+            {
+                string port = portNumber.Text;
+                if (!port.StartsWith("TSC-", StringComparison.Ordinal)) return null;
+                int open = port.IndexOf('(');
+                return open < 0 ? string.Empty : port.Substring(open + 1, port.Length - open - 2);
+            }
+        }
+
         private string EnginePort
         {
-            get { return portNumber.Text == UsbCable ? "USBTSC4" : portNumber.Text; }
+            get { return CableId == null ? portNumber.Text : CableId.Length == 0 ? "USBTSC4" : UnitCommunication.GetSpecificTsc4Or7PortName(CableId); }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            foreach (UsbDeviceDetector detector in detectors)
+            {
+                detector.Dispose();
+            }
+            base.Dispose(disposing);
         }
 
         private void checkButton_Click(object sender, EventArgs e)
@@ -61,7 +129,7 @@ namespace Zennetia.Tdc
                 differenceTB.Text = (difference < TimeSpan.Zero ? "-" : string.Empty) + difference.Duration().ToString(@"d\.hh\:mm\:ss", CultureInfo.InvariantCulture);
                 setTimeButton.Enabled = true;
             }
-            AppSettings.UnitPort = portNumber.Text == UsbCable ? "USB" : portNumber.Text;
+            AppSettings.UnitPort = CableId == null ? portNumber.Text : "USB" + CableId;
         }
 
         private void setTimeButton_Click(object sender, EventArgs e)

@@ -31,6 +31,7 @@ namespace Zennetia.Tdc.Tests
         {
             owner.Dispose();
             Environment.SetEnvironmentVariable("ZENNETIA_TPP_UNIT", null);
+            Environment.SetEnvironmentVariable("SILABS_USB_DEVICES", null);
         }
 
         private static void WaitFor(Func<bool> done)
@@ -138,6 +139,25 @@ namespace Zennetia.Tdc.Tests
                 }
             }
             Assert.Equal("0", File.ReadAllText(Path.Combine(unit, "clock")).Trim());
+        }
+
+        [Fact]
+        public void CheckTime_ListsTheDetectedCablesByDeviceId()
+        {
+            File.WriteAllText(Path.Combine(unit, "devices.txt"), "1d97 000d AB12\n1d97 0002 CD34\n");
+            Environment.SetEnvironmentVariable("SILABS_USB_DEVICES", Path.Combine(unit, "devices.txt"));
+            AppSettings.Init(false);
+            AppSettings.UnitPort = "USBCD34";
+            using (CheckUnitTimeForm form = new CheckUnitTimeForm())
+            {
+                form.Show();
+                ComboBox ports = FormDriver.Find<ComboBox>(form, "portNumber");
+                Assert.Equal(new[] { "TSC-7A USB Cable (AB12)", "TSC-4A USB Cable (CD34)" }, ports.Items.Cast<string>().Take(2));
+                Assert.Equal("TSC-4A USB Cable (CD34)", ports.Text);
+
+                FormDriver.Click(form, "checkButton");
+                Assert.NotEqual(string.Empty, FormDriver.Find<TextBox>(form, "unitTimeTB").Text);
+            }
         }
     }
 }
