@@ -39,7 +39,7 @@ namespace Zennetia.Tdc
     /// Each message becomes the packed record "packedMessageRecord,&lt;unix time&gt;,&lt;decimal id&gt;,,
     /// &lt;receiver name&gt;,1,,,&lt;payload hex bytes&gt;,&lt;signal strength&gt;,&lt;frequency&gt;,", the receiver
     /// name being "TSUR400" or "TSURB", the payload bytes upper-case hex separated by single spaces,
-    /// and signal strength and frequency empty but on diagnostic lines.
+    /// and signal strength and frequency empty unless the line is a diagnostic one.
     /// </para>
     /// </summary>
     public class UplinkMessageSet : IMessageRecords
