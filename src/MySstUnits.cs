@@ -470,6 +470,7 @@ namespace Zennetia.Tdc
                 CurrentState = ImportState.Inactive;
 
                 int unitsImported = 0;
+                object selectedItem = unitsListBox.SelectedItem;
                 for (int index = 0; index < tpfDetails.Units.Length; index++)
                 {
                     // CTNs already present are skipped, not overwritten. The "Update from TPF
@@ -504,6 +505,10 @@ namespace Zennetia.Tdc
                         UpdateCurrentTpf(tpfDetails.Tpf, newUnit.Ctn);
                     }
                 }
+
+                // The selection stays on the item the panel edits, whether or not the list moved it
+                // on insert.
+                unitsListBox.SelectedItem = selectedItem;
 
                 // Shown only when nothing was added. A partial import gives no message.
                 if (unitsImported == 0)
@@ -1020,12 +1025,16 @@ namespace Zennetia.Tdc
                 thisUnit.ParametersTranfer = ParameterTransferSelection;
                 thisUnit.UploadFilePath = uploadPathAndFileTB.Text;
 
-                // Inserted just before "[Add new unit]". The selection follows that entry down one
-                // place, so the decrement lands on the new unit, which reloads the controls and
-                // sets selectedUnit.
+                // Inserted just before "[Add new unit]". Whether the selection follows that entry
+                // down differs between list implementations (Mono's stays on the new unit without
+                // an event), so the new unit is selected explicitly and loaded, which sets
+                // selectedUnit.
                 unitsListBox.Items.Insert(unitsListBox.Items.Count - 1,
                                           new StringAndTagClass<SpreadSpectrumUnit>(IdentifySSTUnit(thisUnit), thisUnit));
-                unitsListBox.SelectedIndex--;
+                if (unitsListBox.SelectedIndex == unitsListBox.Items.Count - 2)
+                    OnSelectedUnitChanged();
+                else
+                    unitsListBox.SelectedIndex = unitsListBox.Items.Count - 2;
             }
         }
 

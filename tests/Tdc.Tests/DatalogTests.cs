@@ -155,6 +155,27 @@ namespace Zennetia.Tdc.Tests
                 Assert.Equal(FrequencySetType.Set2, unit.FrequencySet);
                 Assert.True(unit.SstEndOnTime > DateTime.UtcNow.Ticks);
                 Assert.True(File.Exists(Path.Combine(TDC.TDC_SST_DATA, "123456.tpf")));
+                Assert.Equal("[Add new unit]", FormDriver.Find<ListBox>(form, "unitsListBox").SelectedItem.ToString());
+                AppSettings.AllSpreadSpectrumUnits.CancelChanges();
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void TypingACtnOnAddNewUnit_SelectsTheNewUnitForWhatIsTypedNext()
+        {
+            using (MySstUnits form = new MySstUnits())
+            {
+                form.Show();
+                ListBox list = FormDriver.Find<ListBox>(form, "unitsListBox");
+                foreach (string ctn in new[] { "111111", "222222" })
+                {
+                    list.SelectedIndex = list.Items.Count - 1;
+                    FormDriver.Find<TextBox>(form, "ctnTB").Text = ctn;
+                    FormDriver.Find<TextBox>(form, "commentTB").Text = "collar " + ctn;
+                }
+                Assert.Equal("collar 111111", AppSettings.AllSpreadSpectrumUnits["111111"].Comment);
+                Assert.Equal("collar 222222", AppSettings.AllSpreadSpectrumUnits["222222"].Comment);
                 AppSettings.AllSpreadSpectrumUnits.CancelChanges();
                 form.Close();
             }
