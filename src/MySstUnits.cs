@@ -1884,7 +1884,9 @@ namespace Zennetia.Tdc
             this.bitCodingCB.Enabled = false;
             this.bitCodingCB.FormattingEnabled = true;
             this.bitCodingCB.Items.AddRange(new object[] {
-            "Default"});
+            "Default",
+            "Reed-Solomon",
+            "Biphase-L"});
             this.bitCodingCB.Location = new System.Drawing.Point(251, 76);
             this.bitCodingCB.Name = "bitCodingCB";
             this.bitCodingCB.Size = new System.Drawing.Size(83, 21);

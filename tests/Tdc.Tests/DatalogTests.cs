@@ -162,6 +162,22 @@ namespace Zennetia.Tdc.Tests
         }
 
         [Fact]
+        public void UnitWithReedSolomonCoding_CanBeSelected()
+        {
+            SpreadSpectrumUnit unit = AppSettings.AllSpreadSpectrumUnits.Add("333333");
+            unit.Coding = CodingType.NRZReedSolomon;
+            using (MySstUnits form = new MySstUnits())
+            {
+                form.Show();
+                form.SelectUnit(unit);
+                Assert.Equal("Reed-Solomon", FormDriver.Find<ComboBox>(form, "bitCodingCB").Text);
+                Assert.Equal(CodingType.NRZReedSolomon, unit.Coding);
+                form.Close();
+            }
+            unit.Delete();
+        }
+
+        [Fact]
         public void TypingACtnOnAddNewUnit_SelectsTheNewUnitForWhatIsTypedNext()
         {
             using (MySstUnits form = new MySstUnits())
