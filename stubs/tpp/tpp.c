@@ -75,8 +75,10 @@
  *   ReadSystemInfo              -> SystemInfoAvailable <battery mV, 2 bytes> <rssi>
  *   ReadFile "<name>"           -> FileSizeAvailable <size, 4 bytes>: "parameters" (unit.tpf),
  *                                  "datalog" or "events" (log pages as records of a 2-byte page
- *                                  number and 256 bytes, the last padded with 0xFF)
- *   ReadFileData <offset, 4 bytes> <count, 2 bytes> -> FileDataAvailable <bytes>
+ *                                  number and 256 bytes, an entry that would cross a page's end
+ *                                  starting the next page, the rest padded with 0xFF)
+ *   ReadFileData <offset, 4 bytes> <count, 2 bytes, at most 1032: four page records>
+ *                               -> FileDataAvailable <bytes>
  *   Ping <bytes>                -> CommandAcknowledged <the bytes, one bit flipped for each dB
  *                                  under -100> <rssi>
  *   MonitorCommand "password"   -> MonitorResponse <the unit's password> (diagnostic mode only)
@@ -1266,16 +1268,21 @@ static unsigned char *sst_read(session *s, const char *name, int *size)
     if (start < 0) return NULL;
     region r;
     read_region(s, start == DATA_START ? "log" : "events", &r);
-    int pages = (r.bytes + PAGE_SIZE - 1) / PAGE_SIZE, at = 0;
-    bytes = malloc(pages * (PAGE_SIZE + 2) + 1);
-    memset(bytes, 0xFF, pages * (PAGE_SIZE + 2) + 1);
+    /* Each page is decoded on its own, so no entry crosses a page's end. */
+    int most = r.bytes / PAGE_SIZE + r.count + 1, at = 0;
+    bytes = malloc(most * (PAGE_SIZE + 2));
+    memset(bytes, 0xFF, most * (PAGE_SIZE + 2));
+    for (int i = 0; i < r.count; i++) {
+        int length = (int)strlen(r.entries[i]) / 2;
+        if (at % PAGE_SIZE && at % PAGE_SIZE + length > PAGE_SIZE) at += PAGE_SIZE - at % PAGE_SIZE;
+        for (const char *c = r.entries[i]; *c; c += 2, at++)
+            sscanf(c, "%2hhx", &bytes[at / PAGE_SIZE * (PAGE_SIZE + 2) + 2 + at % PAGE_SIZE]);
+    }
+    int pages = (at + PAGE_SIZE - 1) / PAGE_SIZE;
     for (int page = 0; page < pages; page++) {
         bytes[page * (PAGE_SIZE + 2)] = (unsigned char)((start / PAGE_SIZE + page) >> 8);
         bytes[page * (PAGE_SIZE + 2) + 1] = (unsigned char)(start / PAGE_SIZE + page);
     }
-    for (int i = 0; i < r.count; i++)
-        for (const char *c = r.entries[i]; *c; c += 2, at++)
-            sscanf(c, "%2hhx", &bytes[at / PAGE_SIZE * (PAGE_SIZE + 2) + 2 + at % PAGE_SIZE]);
     free_region(&r);
     *size = pages * (PAGE_SIZE + 2);
     return bytes;
@@ -1357,7 +1364,7 @@ EXPORT int32_t tppdll_sstPassthroughForward(const uint16_t *name, const uint16_t
     else if (in[0] == 0x25 && n == 7 && s->sst_file[0]) {
         int size, offset = (in[1] << 24) | (in[2] << 16) | (in[3] << 8) | in[4], count = (in[5] << 8) | in[6];
         unsigned char *bytes = sst_read(s, s->sst_file, &size);
-        if (!bytes || offset < 0 || count > 1024 || offset + count > size) out[m++] = 0x59;
+        if (!bytes || offset < 0 || count > 1032 || offset + count > size) out[m++] = 0x59;
         else { out[m++] = 0x54; memcpy(out + m, bytes + offset, count); m += count; }
         free(bytes);
     }

@@ -143,6 +143,8 @@ namespace Zennetia.Tdc.Tests
             using (MySstUnits form = new MySstUnits())
             {
                 form.Show();
+                ListBox list = FormDriver.Find<ListBox>(form, "unitsListBox");
+                list.SelectedIndex = list.Items.Count - 1;
                 Type type = typeof(MySstUnits);
                 PropertyInfo state = type.GetProperty("CurrentState", BindingFlags.NonPublic | BindingFlags.Instance);
                 // What importButton_Click does once the file is chosen.
@@ -155,7 +157,7 @@ namespace Zennetia.Tdc.Tests
                 Assert.Equal(FrequencySetType.Set2, unit.FrequencySet);
                 Assert.True(unit.SstEndOnTime > DateTime.UtcNow.Ticks);
                 Assert.True(File.Exists(Path.Combine(TDC.TDC_SST_DATA, "123456.tpf")));
-                Assert.Equal("[Add new unit]", FormDriver.Find<ListBox>(form, "unitsListBox").SelectedItem.ToString());
+                Assert.Equal("[Add new unit]", list.SelectedItem.ToString());
                 AppSettings.AllSpreadSpectrumUnits.CancelChanges();
                 form.Close();
             }

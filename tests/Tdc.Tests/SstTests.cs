@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 using Zennetia.Sst;
@@ -64,6 +65,31 @@ namespace Zennetia.Tdc.Tests
             Assert.Equal(DatalogConversionOption.AutoOnly, new DatalogRecordSet(downloaded).ConversionOption);
             Assert.Contains("packedDatalogRecord,4096,18 65 53 F1 00 1A 64 05 19 C0 FF ", File.ReadAllText(downloaded));
             Assert.Equal(downloaded, sstUnit.Results.DownloadDataPath);
+        }
+
+        [Fact]
+        public void LogOfMoreThanAKilobyte_IsTransferredAndEachPageDecodesWhole()
+        {
+            File.WriteAllText(Path.Combine(unit, "log"), string.Concat(Enumerable.Repeat("186553F1001A640519C0\n", 120)));
+            string tsf = Path.Combine(unit, "big.tsf");
+            using (SstCommunicator communicator = new SstCommunicator(Ctn, "secret1"))
+            {
+                Assert.Equal(SstCommResult.Success, communicator.ConnectToUnit());
+                Assert.Equal(SstCommResult.Success, communicator.DownloadOrAcquireData(tsf, false));
+            }
+
+            bool completed = false;
+            using (Form owner = new Form())
+            using (DatalogDecoder decoder = new DatalogDecoder(tsf, null, ProductModelType.GpsSob))
+            {
+                owner.Show();
+                decoder.HandleDecodeCompletion = d => completed = true;
+                decoder.Start(owner);
+                WaitFor(() => completed);
+                string[] records = File.ReadAllLines(decoder.GetDecodedFile());
+                Assert.Equal(120, records.Count(line => line.StartsWith("gpsDatalogRecord,", StringComparison.Ordinal)));
+                Assert.DoesNotContain(records, line => line.StartsWith("invalid", StringComparison.Ordinal));
+            }
         }
 
         [Fact]
