@@ -2257,7 +2257,8 @@ namespace Zennetia.Tdc
             this.downloadUploadCombobox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.downloadUploadCombobox.FormattingEnabled = true;
             this.downloadUploadCombobox.Items.AddRange(new object[] {
-            "Download"});
+            "Download",
+            "Upload"});
             this.downloadUploadCombobox.Location = new System.Drawing.Point(132, 175);
             this.downloadUploadCombobox.Name = "downloadUploadCombobox";
             this.downloadUploadCombobox.Size = new System.Drawing.Size(106, 21);

@@ -4,6 +4,7 @@ using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using Zennetia.Sst;
+using Zennetia.Utils;
 
 namespace Zennetia.Tdc
 {
@@ -17,6 +18,11 @@ namespace Zennetia.Tdc
         public delegate void DisplayUnitSettingsHandler(SpreadSpectrumUnit unit);
         public delegate void SessionStatusHandler(bool isActive);
         public delegate void DownloadedFileHandler(SstTransferForm transferWindow, string fileName);
+
+        /// <summary>
+        /// The bytes of each DownloadTestFileType: none, then small, medium and large, read and written.
+        /// </summary>
+        private static readonly int[] TestFileSizes = { 0, 200, 1600, 32000, 200, 1600, 32000 };
 
         private readonly DisplayUnitSettingsHandler displayUnitSettings;
         private readonly CloseMySstUnitsForm closeUnitSettings;
@@ -82,8 +88,17 @@ namespace Zennetia.Tdc
             string stamp = DateTime.Now.ToString("yyyy.MM.dd HH.mm.ss", CultureInfo.InvariantCulture);
             string tsfFile = Path.Combine(folder, unit.Ctn + " " + stamp + ".tsf");
             string linkLogFile = Path.Combine(TDC.TDC_SST_DATA, unit.Ctn + " " + stamp + " Link Debug Report.csv");
-            bool download = unit.DownloadData != DownloadDataType.None;
+            string testFile = Path.Combine(folder, unit.Ctn + " " + stamp + " Test File.bin");
+            string tpfFile = unit.ParametersTranfer == ParameterTranferType.Upload ? unit.UploadFilePath : Path.Combine(folder, unit.Ctn + " " + stamp + ".tpf");
+            string dataRange = unit.DownloadData == DownloadDataType.None ? null : unit.DownloadData == DownloadDataType.All ? string.Empty
+                : unit.DownloadData == DownloadDataType.Unreported ? "unreported"
+                : UnixTime.ConvertDateTimeEx(new DateTime(unit.DownloadFromDate).Date) + "," + (UnixTime.ConvertDateTimeEx(new DateTime(unit.DownloadToDate).Date.AddDays(1)) - 1);
             bool systemEvents = unit.DownloadSystemEvents;
+            bool download = dataRange != null || systemEvents;
+            DownloadTestFileType testFileType = unit.DownloadTestFile;
+            bool acquireGps = unit.AcquireNewPosition;
+            uint blackout = unit.BlackoutPeriodEndTime;
+            ParameterTranferType tpfTransfer = unit.ParametersTranfer;
             string password = unit.Password;
             DateTime start = DateTime.UtcNow;
 
@@ -112,7 +127,38 @@ namespace Zennetia.Tdc
                         });
                         result = communicator.ConnectToUnit();
                         if (result == SstCommResult.Success) result = communicator.GetSystemStatus(out battery);
-                        if (result == SstCommResult.Success && download) result = communicator.DownloadOrAcquireData(tsfFile, systemEvents);
+                        if (result == SstCommResult.Success && testFileType != DownloadTestFileType.None)
+                        {
+                            result = communicator.StartFileTestPhase(TestFileSizes[(int)testFileType], testFileType >= DownloadTestFileType.SmallWrite, testFile);
+                            if (result == SstCommResult.Success) callbacks.Post(() => { unit.Results.TestFilePath = testFile; unit.Results.TestFileType = testFileType; });
+                        }
+                        if (result == SstCommResult.Success && download) result = communicator.DownloadOrAcquireData(tsfFile, dataRange, systemEvents);
+                        if (result == SstCommResult.Success && acquireGps)
+                        {
+                            double[] fix;
+                            result = communicator.AcquireGpsFix(out fix);
+                            if (result == SstCommResult.Success) callbacks.Post(() => SetCurrentLocation(unit.Results, fix));
+                        }
+                        if (result == SstCommResult.Success && blackout != (uint)BlackoutPeriodType.Disabled)
+                        {
+                            uint now = UnixTime.ConvertDateTimeEx(DateTime.UtcNow), blackoutStart, blackoutEnd;
+                            result = communicator.SetBlackoutPeriod(now, blackout == (uint)BlackoutPeriodType.Default ? 0 : blackout == (uint)BlackoutPeriodType.Cancel ? now : blackout, out blackoutStart, out blackoutEnd);
+                            if (result == SstCommResult.Success) callbacks.Post(() =>
+                            {
+                                unit.Results.BlackoutStartTime = UnixTime.ConvertUnixTimeEx(blackoutStart).Ticks;
+                                unit.Results.BlackoutEndTime = UnixTime.ConvertUnixTimeEx(blackoutEnd).Ticks;
+                            });
+                        }
+                        if (result == SstCommResult.Success && tpfTransfer != ParameterTranferType.None)
+                        {
+                            result = communicator.TransferParameters(tpfFile, tpfTransfer == ParameterTranferType.Upload);
+                            if (result == SstCommResult.Success) callbacks.Post(() =>
+                            {
+                                unit.Results.TransferTpfPath = tpfFile;
+                                unit.Results.TransferTpfSize = (int)new FileInfo(tpfFile).Length;
+                                unit.Results.TransferTpfType = tpfTransfer;
+                            });
+                        }
                         if (!communicator.DumpPacketLog(linkLogFile)) linkLogFile = null;
                     }
                 }
@@ -140,6 +186,8 @@ namespace Zennetia.Tdc
                     results.DownloadDataPath = tsfFile;
                     results.DownloadDataSize = (int)new FileInfo(tsfFile).Length;
                     results.DownloadType = unit.DownloadData;
+                    results.DownloadFromDate = unit.DownloadFromDate;
+                    results.DownloadToDate = unit.DownloadToDate;
                 }
                 statusLabel.Text = string.Format(CultureInfo.InvariantCulture, "Session complete. Battery: {0:0.00} V.", battery);
                 progressBar.Value = 100;
@@ -152,6 +200,22 @@ namespace Zennetia.Tdc
             SetSessionActive(false);
             if (linkLogFile != null) linkLogReader.LinkLogFile = linkLogFile;
             if (result == SstCommResult.Success && tsfFile != null) fileDownloaded(this, tsfFile);
+        }
+
+        /// <summary>
+        /// The unit's fix: its time (Unix seconds), latitude, longitude, altitude, horizontal error
+        /// and PDOP; null when it got none.
+        /// </summary>
+        private static void SetCurrentLocation(SessionResults results, double[] fix)
+        {
+            results.CurrentFixStatus = fix == null ? CurrentLocationFixStatusType.NoFix : CurrentLocationFixStatusType.Fix;
+            if (fix == null) return;
+            results.CurrentFixTime = UnixTime.ConvertUnixTimeEx((uint)fix[0]).Ticks;
+            results.CurrentLatitude = fix[1];
+            results.CurrentLongitude = fix[2];
+            results.CurrentAltitude = (int)fix[3];
+            results.CurrentHorizontalError = fix[4];
+            results.CurrentPDOP = fix[5];
         }
 
         private void SetSessionActive(bool active)

@@ -68,17 +68,35 @@
  * The SST modem (pass-through calls): the local modem is always there; the unit it reaches is the
  * connected-unit folder, when its unit.tpf has an sstUnit= line for the CTN asked for, else the
  * unit does not answer (a lost unit). The folder may also hold "battery" ("<main volts> <VHF
- * volts>") and "signal" (the dBm the link receives, -60 when missing; RSSI = (dBm + 120) * 2).
+ * volts>"), "signal" (the dBm the link receives, -60 when missing; RSSI = (dBm + 120) * 2) and
+ * "gps" ("<latitude> <longitude> <altitude m> <horizontal error m> <PDOP>", the fix the unit gets;
+ * none when missing). The unit keeps in it "reported" (how many "log" entries it has reported),
+ * "blackout" ("<start> <end>", Unix seconds) and "test" (the last test file written to it).
  * A forwarded message is a packet as hex: its first byte a PacketType, the answer likewise:
  *   Connect "<ctn>,<password>"  -> LinkLevel1Status <rssi>, or CommandRejected for a wrong
  *                                  password (not checked in "diagnostic" power mode)
  *   ReadSystemInfo              -> SystemInfoAvailable <battery mV, 2 bytes> <rssi>
  *   ReadFile "<name>"           -> FileSizeAvailable <size, 4 bytes>: "parameters" (unit.tpf),
- *                                  "datalog" or "events" (log pages as records of a 2-byte page
+ *                                  "test,<bytes>" (a test file of bytes 0, 1, ... 255, 0, ...),
+ *                                  "datalog" (all entries), "datalog,unreported" (the entries after
+ *                                  the reported ones), "datalog,<from>,<to>" (the entries whose
+ *                                  field 2 of their layout, Unix seconds, lies in the range) or
+ *                                  "events"; the log as pages: records of a 2-byte page
  *                                  number and 256 bytes, an entry that would cross a page's end
  *                                  starting the next page, the rest padded with 0xFF)
  *   ReadFileData <offset, 4 bytes> <count, 2 bytes, at most 1032: four page records>
- *                               -> FileDataAvailable <bytes>
+ *                               -> FileDataAvailable <bytes>; reading the last byte of "datalog"
+ *                                  or "datalog,unreported" counts every entry reported
+ *   WriteFile "<name>,<size>"   -> WriteBufferReady: "parameters" (becomes unit.tpf once it is
+ *                                  whole and loads, else ParameterError) or "test"
+ *   WriteFileData <offset, 4 bytes> <at most 512 bytes> -> CommandAcknowledged, or
+ *                                  FileTransferComplete for the last bytes
+ *   ClientRequest <message type> <text> -> ServerResponse <message type> <text>:
+ *                                  AcquireNewGps -> CommandAccepted "<now>,<lat>,<lon>,<altitude>,
+ *                                  <horizontal error>,<PDOP>", or CommandRejected with no "gps";
+ *                                  SetBlackoutPeriod "<start>,<end>,<now>" -> BlackoutSetResults
+ *                                  "<start>,<end>" (end 0: start plus the TPF's blackoutDuration,
+ *                                  its number in hours, or days or minutes by the word after it)
  *   Ping <bytes>                -> CommandAcknowledged <the bytes, one bit flipped for each dB
  *                                  under -100> <rssi>
  *   MonitorCommand "password"   -> MonitorResponse <the unit's password> (diagnostic mode only)
@@ -343,6 +361,7 @@ typedef struct {
     int key_length, port_open;
     int sst_open, sst_diagnostic, rx_frequency;     /* the SST modem and the TGS receiver */
     char sst_ctn[64], sst_file[32];
+    int sst_write;                                  /* the bytes a WriteFile announced, 0 when reading */
     text sst_log;
 } session;
 
@@ -1251,8 +1270,24 @@ static int rssi_of(double dbm)
     return rssi < 0 ? 0 : rssi > 240 ? 240 : rssi;
 }
 
+/* A log entry's time: field 2 of the unit's log entry layout that matches it, -1 when none does. */
+static double entry_time(parameters *unit, const unsigned char *entry, int length)
+{
+    int inside;
+    for (int i = 0; i < unit->datalogs; i++) {
+        message_layout *m = &unit->datalog[i];
+        if (m->bytes > length || bits_of(entry, m->bytes, m->type_first, m->type_bits, &inside) != m->type_value || !inside) continue;
+        for (int j = 0; j < m->count; j++)
+            if (m->field[j].index == 2) {
+                uint64_t raw = bits_of(entry, m->bytes, m->field[j].first, m->field[j].bits, &inside);
+                return inside ? (double)raw * m->field[j].scale + m->field[j].offset : -1;
+            }
+    }
+    return -1;
+}
+
 /* A file of the unit as bytes; its length in *size. */
-static unsigned char *sst_read(session *s, const char *name, int *size)
+static unsigned char *sst_read(session *s, parameters *unit, const char *name, int *size)
 {
     const char *folder = getenv("ZENNETIA_TPP_UNIT");
     char path[1024];
@@ -1264,7 +1299,16 @@ static unsigned char *sst_read(session *s, const char *name, int *size)
         if (source) { *size = (int)strlen(source); bytes = (unsigned char *)source; }
         return bytes;
     }
-    int start = !strcmp(name, "datalog") ? DATA_START : !strcmp(name, "events") ? EVENTS_START : -1;
+    int asked;
+    if (sscanf(name, "test,%d", &asked) == 1 && asked >= 0 && asked <= 1 << 20) {
+        bytes = malloc(asked + 1);
+        for (int i = 0; i < asked; i++) bytes[i] = (unsigned char)i;
+        *size = asked;
+        return bytes;
+    }
+    double from = 0, to = -1;
+    int start = !strcmp(name, "datalog") || !strcmp(name, "datalog,unreported") || sscanf(name, "datalog,%lf,%lf", &from, &to) == 2 ? DATA_START
+        : !strcmp(name, "events") ? EVENTS_START : -1;
     if (start < 0) return NULL;
     region r;
     read_region(s, start == DATA_START ? "log" : "events", &r);
@@ -1272,11 +1316,15 @@ static unsigned char *sst_read(session *s, const char *name, int *size)
     int most = r.bytes / PAGE_SIZE + r.count + 1, at = 0;
     bytes = malloc(most * (PAGE_SIZE + 2));
     memset(bytes, 0xFF, most * (PAGE_SIZE + 2));
-    for (int i = 0; i < r.count; i++) {
-        int length = (int)strlen(r.entries[i]) / 2;
-        if (at % PAGE_SIZE && at % PAGE_SIZE + length > PAGE_SIZE) at += PAGE_SIZE - at % PAGE_SIZE;
-        for (const char *c = r.entries[i]; *c; c += 2, at++)
-            sscanf(c, "%2hhx", &bytes[at / PAGE_SIZE * (PAGE_SIZE + 2) + 2 + at % PAGE_SIZE]);
+    for (int i = strcmp(name, "datalog,unreported") ? 0 : (int)unit_number("reported", 0, 0); i < r.count; i++) {
+        int length = (int)strlen(r.entries[i]) / 2, place = at;
+        unsigned char *entry = malloc(length + 1);
+        for (int j = 0; j < length; j++) sscanf(r.entries[i] + 2 * j, "%2hhx", &entry[j]);
+        double time = to >= from ? entry_time(unit, entry, length) : from;
+        if (place % PAGE_SIZE && place % PAGE_SIZE + length > PAGE_SIZE) place += PAGE_SIZE - place % PAGE_SIZE;
+        if (time >= from && (to < from || time <= to))
+            for (int j = 0; j < length; j++, at = place + j) bytes[(place + j) / PAGE_SIZE * (PAGE_SIZE + 2) + 2 + (place + j) % PAGE_SIZE] = entry[j];
+        free(entry);
     }
     int pages = (at + PAGE_SIZE - 1) / PAGE_SIZE;
     for (int page = 0; page < pages; page++) {
@@ -1327,7 +1375,8 @@ EXPORT int32_t tppdll_sstPassthroughForward(const uint16_t *name, const uint16_t
     sst_note(s, "Sent", hex);
     free(hex);
     if (!s->sst_open || n == 0) { *response = to_bstr(""); return fail(s, "The modem is not started."); }
-    char ctn[64] = "";
+    char ctn[64] = "", file[32], path[1024];
+    int size;
     if (in[0] == 0x20) sscanf((char *)in + 1, "%63[^,]", ctn);
     else strcpy(ctn, s->sst_ctn);
     parameters *unit = sst_unit(ctn);
@@ -1352,21 +1401,78 @@ EXPORT int32_t tppdll_sstPassthroughForward(const uint16_t *name, const uint16_t
     }
     else if (in[0] == 0x24 && n > 1 && n < 33) {
         int size;
-        unsigned char *bytes = sst_read(s, (char *)in + 1, &size);
+        unsigned char *bytes = sst_read(s, unit, (char *)in + 1, &size);
         if (!bytes) out[m++] = 0x59;
         else {
             strcpy(s->sst_file, (char *)in + 1);
+            s->sst_write = 0;
             out[m++] = 0x53; out[m++] = (unsigned char)(size >> 24); out[m++] = (unsigned char)(size >> 16);
             out[m++] = (unsigned char)(size >> 8); out[m++] = (unsigned char)size;
         }
         free(bytes);
     }
-    else if (in[0] == 0x25 && n == 7 && s->sst_file[0]) {
+    else if (in[0] == 0x25 && n == 7 && s->sst_file[0] && !s->sst_write) {
         int size, offset = (in[1] << 24) | (in[2] << 16) | (in[3] << 8) | in[4], count = (in[5] << 8) | in[6];
-        unsigned char *bytes = sst_read(s, s->sst_file, &size);
+        unsigned char *bytes = sst_read(s, unit, s->sst_file, &size);
         if (!bytes || offset < 0 || count > 1032 || offset + count > size) out[m++] = 0x59;
         else { out[m++] = 0x54; memcpy(out + m, bytes + offset, count); m += count; }
+        if (bytes && offset + count == size && (!strcmp(s->sst_file, "datalog") || !strcmp(s->sst_file, "datalog,unreported")) && !unit_file(s, "reported", path, sizeof path)) {
+            region r;
+            FILE *f = fopen(path, "w");
+            read_region(s, "log", &r);
+            if (f) { fprintf(f, "%d\n", r.count); fclose(f); }
+            free_region(&r);
+        }
         free(bytes);
+    }
+    else if (in[0] == 0x22 && sscanf((char *)in + 1, "%31[^,],%d", file, &size) == 2) {
+        FILE *f = NULL;
+        if ((strcmp(file, "parameters") && strcmp(file, "test")) || size <= 0 || unit_file(s, "incoming", path, sizeof path) || !(f = fopen(path, "wb"))) out[m++] = 0x59;
+        else { strcpy(s->sst_file, file); s->sst_write = size; out[m++] = 0x52; }
+        if (f) fclose(f);
+    }
+    else if (in[0] == 0x23 && n > 5 && s->sst_write && !unit_file(s, "incoming", path, sizeof path)) {
+        int offset = (in[1] << 24) | (in[2] << 16) | (in[3] << 8) | in[4];
+        FILE *f = fopen(path, "ab");
+        long have = f && !fseek(f, 0, SEEK_END) ? ftell(f) : -1;
+        int fits = offset == have && have + n - 5 <= s->sst_write, tpf = !strcmp(s->sst_file, "parameters");
+        if (fits) fwrite(in + 5, 1, n - 5, f);
+        if (f) fclose(f);
+        if (!fits) out[m++] = 0x59;
+        else if (have + n - 5 < s->sst_write) out[m++] = 0x5A;
+        else {
+            char target[1024], *source = tpf ? read_file(path) : NULL, error[512];
+            parameters *p = source ? parse_parameters(source, error, sizeof error) : NULL;
+            if (tpf && !p) out[m++] = 0x59;
+            else { unit_file(s, tpf ? "unit.tpf" : "test", target, sizeof target); rename(path, target); out[m++] = 0x57; }
+            free(source);
+            free_parameters(p);
+            s->sst_write = 0;
+        }
+    }
+    else if (in[0] == 0x28 && n > 1) {
+        long start, end, now = (long)time(NULL);
+        double fix[5];
+        char *text = NULL;
+        out[m++] = 0x5E;
+        if (in[1] == 0x01 && !unit_file(s, "gps", path, sizeof path) && (text = read_file(path)) &&
+            sscanf(text, "%lf %lf %lf %lf %lf", &fix[0], &fix[1], &fix[2], &fix[3], &fix[4]) == 5) {
+            out[m++] = 0x80;
+            m += sprintf((char *)out + m, "%ld,%.5f,%.5f,%.0f,%.1f,%.1f", now, fix[0], fix[1], fix[2], fix[3], fix[4]);
+        }
+        else if (in[1] == 0x01) out[m++] = 0x81;
+        else if (in[1] == 0x02 && sscanf((char *)in + 2, "%ld,%ld,%ld", &start, &end, &now) == 3 && !unit_file(s, "blackout", path, sizeof path)) {
+            double amount = 0;
+            char word[16] = "";
+            sscanf(unit->blackout, "%lf %15s", &amount, word);
+            if (end == 0) end = start + (long)(amount * (word[0] == 'd' ? 86400 : word[0] == 'm' ? 60 : 3600));
+            FILE *f = fopen(path, "w");
+            if (f) { fprintf(f, "%ld %ld\n", start, end); fclose(f); }
+            out[m++] = 0x82;
+            m += sprintf((char *)out + m, "%ld,%ld", start, end);
+        }
+        else out[m++] = 0x83;
+        free(text);
     }
     else if (in[0] == 0x2D && n <= 513) {
         out[m++] = 0x5A;

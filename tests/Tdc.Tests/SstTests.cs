@@ -43,6 +43,66 @@ namespace Zennetia.Tdc.Tests
             Assert.True(done(), "No answer in time.");
         }
 
+        /// <summary>
+        /// Runs a session with the unit from the transfer window; the SST file it hands on.
+        /// </summary>
+        private static string Transfer()
+        {
+            string downloaded = null;
+            using (SstTransferForm form = new SstTransferForm(u => { }, () => true, active => { }, (window, file) => downloaded = file))
+            {
+                form.Show();
+                FormDriver.Find<ComboBox>(form, "unitCombo").SelectedItem = Ctn;
+                FormDriver.Click(form, "startButton");
+                WaitFor(() => FormDriver.Find<ListView>(form, "linkLogList").Items.Count > 0);
+                form.Close();
+            }
+            return downloaded;
+        }
+
+        [Fact]
+        public void Transfer_CarriesOutTheUnitsSessionSettings()
+        {
+            AppSettings.Init(false);
+            File.WriteAllText(Path.Combine(unit, "gps"), "45.12345 -75.54321 120 8.5 1.9\n");
+            File.AppendAllText(Path.Combine(unit, "unit.tpf"), "blackoutDuration=12 hours\n");
+            SpreadSpectrumUnit sstUnit = AppSettings.AllSpreadSpectrumUnits[Ctn] ?? AppSettings.AllSpreadSpectrumUnits.Add(Ctn);
+            sstUnit.Password = "secret1";
+            sstUnit.DownloadData = DownloadDataType.Unreported;
+            sstUnit.DownloadTestFile = DownloadTestFileType.Small;
+            sstUnit.AcquireNewPosition = true;
+            sstUnit.BlackoutPeriodEndTime = (uint)BlackoutPeriodType.Default;
+            sstUnit.ParametersTranfer = ParameterTranferType.Download;
+            AppSettings.SstDownloadFolder = unit;
+            string first = File.ReadAllText(Transfer()), second = File.ReadAllText(Transfer());
+            SessionResults results = sstUnit.Results;
+            sstUnit.Delete();
+
+            Assert.Contains("packedDatalogRecord,4096,18 65 53 F1", first);
+            Assert.DoesNotContain("packedDatalogRecord", second);
+            Assert.Equal(200, new FileInfo(results.TestFilePath).Length);
+            Assert.Equal(CurrentLocationFixStatusType.Fix, results.CurrentFixStatus);
+            Assert.Equal(45.12345, results.CurrentLatitude, 5);
+            Assert.Equal(TimeSpan.FromHours(12).Ticks, results.BlackoutEndTime - results.BlackoutStartTime);
+            Assert.Equal(File.ReadAllText(Path.Combine(unit, "unit.tpf")), File.ReadAllText(results.TransferTpfPath));
+        }
+
+        [Fact]
+        public void DateRangeDownload_TakesOnlyTheEntriesOfTheRange_AndAnUploadedTpfBecomesTheUnits()
+        {
+            File.WriteAllText(Path.Combine(unit, "log"), "186553F1001A640519C0\n18655A00001A640519C0\n");
+            string tsf = Path.Combine(unit, "range.tsf"), tpf = Path.Combine(unit, "new.tpf");
+            File.WriteAllText(tpf, File.ReadAllText(Path.Combine(unit, "unit.tpf")) + "blackoutDuration=2 days\n");
+            using (SstCommunicator communicator = new SstCommunicator(Ctn, "secret1"))
+            {
+                Assert.Equal(SstCommResult.Success, communicator.ConnectToUnit());
+                Assert.Equal(SstCommResult.Success, communicator.DownloadOrAcquireData(tsf, "1700000100,1800000000", false));
+                Assert.Equal(SstCommResult.Success, communicator.TransferParameters(tpf, true));
+            }
+            Assert.Contains("packedDatalogRecord,4096,18 65 5A 00 00 1A 64 05 19 C0 FF ", File.ReadAllText(tsf));
+            Assert.Equal(File.ReadAllText(tpf), File.ReadAllText(Path.Combine(unit, "unit.tpf")));
+        }
+
         [Fact]
         public void Transfer_WritesATsfTheRecordSetOpens_AndShowsTheLinkLog()
         {
@@ -51,15 +111,7 @@ namespace Zennetia.Tdc.Tests
             sstUnit.Password = "secret1";
             sstUnit.DownloadData = DownloadDataType.All;
             AppSettings.SstDownloadFolder = unit;
-            string downloaded = null;
-            using (SstTransferForm form = new SstTransferForm(u => { }, () => true, active => { }, (window, file) => downloaded = file))
-            {
-                form.Show();
-                FormDriver.Find<ComboBox>(form, "unitCombo").SelectedItem = Ctn;
-                FormDriver.Click(form, "startButton");
-                WaitFor(() => downloaded != null && FormDriver.Find<ListView>(form, "linkLogList").Items.Count > 0);
-                form.Close();
-            }
+            string downloaded = Transfer();
 
             Assert.Equal(unit, Path.GetDirectoryName(downloaded));
             Assert.Equal(DatalogConversionOption.AutoOnly, new DatalogRecordSet(downloaded).ConversionOption);
@@ -75,7 +127,7 @@ namespace Zennetia.Tdc.Tests
             using (SstCommunicator communicator = new SstCommunicator(Ctn, "secret1"))
             {
                 Assert.Equal(SstCommResult.Success, communicator.ConnectToUnit());
-                Assert.Equal(SstCommResult.Success, communicator.DownloadOrAcquireData(tsf, false));
+                Assert.Equal(SstCommResult.Success, communicator.DownloadOrAcquireData(tsf, string.Empty, false));
             }
 
             bool completed = false;

@@ -6,6 +6,7 @@ using System.IO;
 using System.Text;
 using System.Threading;
 using Zennetia.Tpp;
+using Zennetia.Utils;
 
 namespace Zennetia.Sst
 {
@@ -18,10 +19,12 @@ namespace Zennetia.Sst
     {
         private const int ResponseTimeout = 5000;
         private const int ChunkSize = 1032;
+        private const int WriteChunkSize = 512;
         private static int sessionCount;
         protected readonly string sessionName;
         protected bool connected;
         private bool disposed;
+        private SstPhaseType allPhases;
 
         public CommunicationErrorHandler HandleCommunicationError;
         public ProgressHandler HandleProgress;
@@ -83,17 +86,30 @@ namespace Zennetia.Sst
         }
 
         /// <summary>
-        /// Downloads the unit's parameters, its datalog and, if asked, its event log, and writes them
-        /// as an SST file (.tsf).
+        /// Reads a test file of the given size from the unit, or writes one to it, and keeps it as
+        /// testFile.
         /// </summary>
-        public SstCommResult DownloadOrAcquireData(string tsfFile, bool downloadSystemEvents)
+        public SstCommResult StartFileTestPhase(int size, bool write, string testFile)
         {
-            SstPhaseType allPhases = SstPhaseType.DownloadCurrentParameters | SstPhaseType.DownloadData | (downloadSystemEvents ? SstPhaseType.DownloadSystemEvents : SstPhaseType.None);
-            byte[] parameters, datalog, events = new byte[0];
-            SstCommResult result = ReadFile("parameters", SstPhaseType.DownloadCurrentParameters, allPhases, out parameters);
-            if (result == SstCommResult.Success) result = ReadFile("datalog", SstPhaseType.DownloadData, allPhases, out datalog);
-            else datalog = null;
-            if (result == SstCommResult.Success && downloadSystemEvents) result = ReadFile("events", SstPhaseType.DownloadSystemEvents, allPhases, out events);
+            byte[] data = new byte[size];
+            for (int i = 0; i < size; i++) data[i] = (byte)i;
+            SstCommResult result = write ? WriteFile("test", data, SstPhaseType.TestFileWrite)
+                                         : ReadFile("test," + size.ToString(CultureInfo.InvariantCulture), SstPhaseType.TestFile, out data);
+            return result == SstCommResult.Success ? SaveFile(testFile, data) : result;
+        }
+
+        /// <summary>
+        /// Downloads the unit's parameters, the datalog entries asked for and, if asked, its event
+        /// log, and writes them as an SST file (.tsf).
+        /// </summary>
+        /// <param name="dataRange">the datalog entries: null for none, "" for all, "unreported" for
+        /// those not yet reported, or "from,to" for those of that time range (Unix seconds).</param>
+        public SstCommResult DownloadOrAcquireData(string tsfFile, string dataRange, bool downloadSystemEvents)
+        {
+            byte[] parameters, datalog = new byte[0], events = new byte[0];
+            SstCommResult result = ReadFile("parameters", SstPhaseType.DownloadConversionParameters, out parameters);
+            if (result == SstCommResult.Success && dataRange != null) result = ReadFile(dataRange.Length == 0 ? "datalog" : "datalog," + dataRange, SstPhaseType.DownloadData, out datalog);
+            if (result == SstCommResult.Success && downloadSystemEvents) result = ReadFile("events", SstPhaseType.DownloadSystemEvents, out events);
             if (result != SstCommResult.Success) return result;
 
             StringBuilder tsf = new StringBuilder("ZTSF 1\n");
@@ -103,16 +119,61 @@ namespace Zennetia.Sst
             }
             foreach (uGPSI20Page page in uGPSI20Page.BytesToPages(uGPSI20Page.uGPSI20PageType.Datalog, datalog)) tsf.Append(page).Append('\n');
             foreach (uGPSI20Page page in uGPSI20Page.BytesToPages(uGPSI20Page.uGPSI20PageType.Eventlog, events)) tsf.Append(page).Append('\n');
+            return SaveFile(tsfFile, Encoding.UTF8.GetBytes(tsf.ToString()));
+        }
+
+        /// <summary>
+        /// Has the unit acquire a GPS fix now. The fix is its time (Unix seconds), latitude,
+        /// longitude, altitude, horizontal error and PDOP, or null when the unit got none.
+        /// </summary>
+        public SstCommResult AcquireGpsFix(out double[] fix)
+        {
+            fix = null;
+            string answer;
+            SstCommResult result = ClientRequest(uGPSI20MessageType.AcquireNewGps, string.Empty, uGPSI20MessageType.CommandAccepted, SstPhaseType.AcquireGPSFix, out answer);
+            if (result == SstCommResult.Success && answer != null) fix = Array.ConvertAll(answer.Split(','), value => double.Parse(value, CultureInfo.InvariantCulture));
+            return result;
+        }
+
+        /// <summary>
+        /// Sets the unit's blackout period (Unix seconds; an end of 0 takes the unit's default
+        /// duration, an end equal to the start cancels it) and gives the period the unit set.
+        /// </summary>
+        public SstCommResult SetBlackoutPeriod(uint start, uint end, out uint setStart, out uint setEnd)
+        {
+            setStart = setEnd = 0;
+            string answer;
+            uint now = UnixTime.ConvertDateTimeEx(DateTime.UtcNow);
+            SstCommResult result = ClientRequest(uGPSI20MessageType.SetBlackoutPeriod, string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", start, end, now), uGPSI20MessageType.BlackoutSetResults, SstPhaseType.None, out answer);
+            if (result == SstCommResult.Success && answer == null) result = SstCommResult.InvalidResponse;
+            if (result != SstCommResult.Success) return result;
+            string[] period = answer.Split(',');
+            setStart = uint.Parse(period[0], CultureInfo.InvariantCulture);
+            setEnd = uint.Parse(period[1], CultureInfo.InvariantCulture);
+            return result;
+        }
+
+        /// <summary>
+        /// Downloads the unit's current parameters into tpfFile, or uploads tpfFile to the unit.
+        /// </summary>
+        public SstCommResult TransferParameters(string tpfFile, bool upload)
+        {
+            byte[] data;
+            if (!upload)
+            {
+                SstCommResult result = ReadFile("parameters", SstPhaseType.DownloadCurrentParameters, out data);
+                return result == SstCommResult.Success ? SaveFile(tpfFile, data) : result;
+            }
             try
             {
-                File.WriteAllText(tsfFile, tsf.ToString());
+                data = File.ReadAllBytes(tpfFile);
             }
-            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is ArgumentException || e is NotSupportedException)
             {
-                if (HandleFileIOError != null) HandleFileIOError(this, tsfFile);
+                if (HandleFileIOError != null) HandleFileIOError(this, tpfFile);
                 return SstCommResult.FileIOError;
             }
-            return SstCommResult.Success;
+            return WriteFile("parameters", data, SstPhaseType.UploadParameters);
         }
 
         /// <summary>
@@ -133,9 +194,10 @@ namespace Zennetia.Sst
             TppHelper.DestroySession(sessionName);
         }
 
-        private SstCommResult ReadFile(string name, SstPhaseType phase, SstPhaseType allPhases, out byte[] data)
+        private SstCommResult ReadFile(string name, SstPhaseType phase, out byte[] data)
         {
             data = null;
+            allPhases |= phase;
             byte[] answer;
             SstCommResult result = Request(PacketType.ReadFile, Encoding.ASCII.GetBytes(name), PacketType.FileSizeAvailable, 5, out answer);
             if (result != SstCommResult.Success) return result;
@@ -149,11 +211,65 @@ namespace Zennetia.Sst
                 result = Request(PacketType.ReadFileData, request, PacketType.FileDataAvailable, count + 1, out answer);
                 if (result != SstCommResult.Success) return result;
                 for (int i = 1; i <= count; i++) bytes.Add(answer[i]);
-                double seconds = Math.Max(time.Elapsed.TotalSeconds, 0.001);
-                double kbps = bytes.Count * 8 / seconds / 1000;
-                if (HandleProgress != null) HandleProgress(this, phase, allPhases, bytes.Count, total, kbps, bytes.Count * 100 / total, (int)((total - bytes.Count) * 8 / 1000 / kbps), SstTimeRemainingType.EqualTo);
+                ReportProgress(phase, bytes.Count, total, time);
             }
             data = bytes.ToArray();
+            return SstCommResult.Success;
+        }
+
+        private SstCommResult WriteFile(string name, byte[] data, SstPhaseType phase)
+        {
+            allPhases |= phase;
+            byte[] answer;
+            SstCommResult result = Request(PacketType.WriteFile, Encoding.ASCII.GetBytes(name + "," + data.Length.ToString(CultureInfo.InvariantCulture)), PacketType.WriteBufferReady, 1, out answer);
+            Stopwatch time = Stopwatch.StartNew();
+            for (int sent = 0; result == SstCommResult.Success && sent < data.Length;)
+            {
+                int count = Math.Min(WriteChunkSize, data.Length - sent);
+                byte[] request = new byte[4 + count];
+                request[0] = (byte)(sent >> 24); request[1] = (byte)(sent >> 16); request[2] = (byte)(sent >> 8); request[3] = (byte)sent;
+                Array.Copy(data, sent, request, 4, count);
+                sent += count;
+                result = Request(PacketType.WriteFileData, request, sent < data.Length ? PacketType.CommandAcknowledged : PacketType.FileTransferComplete, 1, out answer);
+                if (result == SstCommResult.Success) ReportProgress(phase, sent, data.Length, time);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// A message to the unit's application; the text of its answer, or null when the answer is
+        /// not of the type expected (the unit refused).
+        /// </summary>
+        private SstCommResult ClientRequest(uGPSI20MessageType type, string text, uGPSI20MessageType expected, SstPhaseType phase, out string answerText)
+        {
+            answerText = null;
+            allPhases |= phase;
+            byte[] answer;
+            byte[] request = Encoding.ASCII.GetBytes(" " + text);
+            request[0] = (byte)type;
+            SstCommResult result = Request(PacketType.ClientRequest, request, PacketType.ServerResponse, 2, out answer);
+            if (result == SstCommResult.Success && answer[1] == (byte)expected) answerText = Encoding.ASCII.GetString(answer, 2, answer.Length - 2);
+            return result;
+        }
+
+        private void ReportProgress(SstPhaseType phase, int bytes, int total, Stopwatch time)
+        {
+            double seconds = Math.Max(time.Elapsed.TotalSeconds, 0.001);
+            double kbps = bytes * 8 / seconds / 1000;
+            if (HandleProgress != null) HandleProgress(this, phase, allPhases, bytes, total, kbps, bytes * 100 / total, (int)((total - bytes) * 8 / 1000 / kbps), SstTimeRemainingType.EqualTo);
+        }
+
+        private SstCommResult SaveFile(string file, byte[] data)
+        {
+            try
+            {
+                File.WriteAllBytes(file, data);
+            }
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
+            {
+                if (HandleFileIOError != null) HandleFileIOError(this, file);
+                return SstCommResult.FileIOError;
+            }
             return SstCommResult.Success;
         }
 
