@@ -143,6 +143,8 @@ namespace Zennetia.Tdc.Tests
             using (MySstUnits form = new MySstUnits())
             {
                 form.Show();
+                ListBox list = FormDriver.Find<ListBox>(form, "unitsListBox");
+                list.SelectedIndex = list.Items.Count - 1;
                 Type type = typeof(MySstUnits);
                 PropertyInfo state = type.GetProperty("CurrentState", BindingFlags.NonPublic | BindingFlags.Instance);
                 // What importButton_Click does once the file is chosen.
@@ -155,6 +157,43 @@ namespace Zennetia.Tdc.Tests
                 Assert.Equal(FrequencySetType.Set2, unit.FrequencySet);
                 Assert.True(unit.SstEndOnTime > DateTime.UtcNow.Ticks);
                 Assert.True(File.Exists(Path.Combine(TDC.TDC_SST_DATA, "123456.tpf")));
+                Assert.Equal("[Add new unit]", list.SelectedItem.ToString());
+                AppSettings.AllSpreadSpectrumUnits.CancelChanges();
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void UnitWithReedSolomonCoding_CanBeSelected()
+        {
+            SpreadSpectrumUnit unit = AppSettings.AllSpreadSpectrumUnits.Add("333333");
+            unit.Coding = CodingType.NRZReedSolomon;
+            using (MySstUnits form = new MySstUnits())
+            {
+                form.Show();
+                form.SelectUnit(unit);
+                Assert.Equal("Reed-Solomon", FormDriver.Find<ComboBox>(form, "bitCodingCB").Text);
+                Assert.Equal(CodingType.NRZReedSolomon, unit.Coding);
+                form.Close();
+            }
+            unit.Delete();
+        }
+
+        [Fact]
+        public void TypingACtnOnAddNewUnit_SelectsTheNewUnitForWhatIsTypedNext()
+        {
+            using (MySstUnits form = new MySstUnits())
+            {
+                form.Show();
+                ListBox list = FormDriver.Find<ListBox>(form, "unitsListBox");
+                foreach (string ctn in new[] { "111111", "222222" })
+                {
+                    list.SelectedIndex = list.Items.Count - 1;
+                    FormDriver.Find<TextBox>(form, "ctnTB").Text = ctn;
+                    FormDriver.Find<TextBox>(form, "commentTB").Text = "collar " + ctn;
+                }
+                Assert.Equal("collar 111111", AppSettings.AllSpreadSpectrumUnits["111111"].Comment);
+                Assert.Equal("collar 222222", AppSettings.AllSpreadSpectrumUnits["222222"].Comment);
                 AppSettings.AllSpreadSpectrumUnits.CancelChanges();
                 form.Close();
             }
