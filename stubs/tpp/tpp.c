@@ -45,6 +45,7 @@
  * encryption key set (hex bytes), the payload is first XORed with the key, repeated.
  *
  * Globalstar and Iridium programming info: the parameter bytes, base64, are a parameter file.
+ * Writing the parameters writes that file with the model, CTN, ESN and IMEI loaded with it.
  *
  * A connected unit: the folder named by ZENNETIA_TPP_UNIT answers on every port. It holds its
  * parameter file "unit.tpf"; its log memory, "log" for data and "events" for the event log, one
@@ -453,7 +454,14 @@ EXPORT int32_t tppdll_writeParameterFile(const uint16_t *name, const uint16_t *f
     if (need_parameters(s)) return 1;
     char *path = from_bstr(fileName);
     FILE *f = fopen(path, "wb");
-    int result = f && fputs(s->params->source, f) >= 0 ? succeed(s) : fail(s, "Cannot write the parameter file.");
+    parameters *p = s->params;
+    size_t n = strlen(p->source);
+    /* The model, CTN, ESN and IMEI loaded with programming info follow the file's lines; the last wins. */
+    int ok = f && fputs(p->source, f) >= 0 && (n == 0 || p->source[n - 1] == '\n' || fputc('\n', f) != EOF);
+    const char *key[] = { "model", "ctn", "esn", "imei" }, *value[] = { p->model, p->ctn, p->esn, p->imei };
+    for (int i = 0; ok && i < 4; i++)
+        if (value[i][0]) ok = fprintf(f, "%s=%s\n", key[i], value[i]) >= 0;
+    int result = ok ? succeed(s) : fail(s, "Cannot write the parameter file.");
     if (f) fclose(f);
     free(path);
     return result;
