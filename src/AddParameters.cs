@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using Zennetia.Tpp;
+using Zennetia.Utils;
 
 namespace Zennetia.Tdc
 {
@@ -115,6 +116,27 @@ namespace Zennetia.Tdc
                             unreadable++;
                             continue;
                         }
+                        if (type == TxParametersType.Globalstar || type == TxParametersType.Iridium)
+                        {
+                            // A Globalstar or Iridium parameter file programs its own unit, named by
+                            // its ESN or IMEI; a file without one is of another network.
+                            string id = tpp.GetObject(type == TxParametersType.Globalstar ? "esn" : "imei");
+                            if (id.Length > 0 && (ctn.Length == 0 || tpp.Ctn == ctn))
+                            {
+                                uint parameterTime;
+                                PttParameters p = NewParameters(tpp, new TppSession.ArgosUnitAttributes
+                                {
+                                    Ctn = tpp.Ctn,
+                                    DecimalId = type == TxParametersType.Globalstar ? id : string.Empty,
+                                    HexId = string.Empty,
+                                    ParameterTimestamp = uint.TryParse(tpp.GetObject("parameterTime"), NumberStyles.None, CultureInfo.InvariantCulture, out parameterTime)
+                                        ? UnixTime.ConvertUnixTimeEx(parameterTime) : DateTime.MinValue
+                                });
+                                p.Imei = type == TxParametersType.Iridium ? id : string.Empty;
+                                found.Add(p);
+                            }
+                            continue;
+                        }
                         foreach (string unitCtn in tpp.ArgosUnits.ToList())
                         {
                             if (ctn.Length == 0 || unitCtn == ctn)
@@ -146,7 +168,7 @@ namespace Zennetia.Tdc
             parametersView.BeginUpdate();
             foreach (PttParameters p in found)
             {
-                ListViewItem item = new ListViewItem(new[] { p.Ctn, p.DecimalId, p.Model, p.TpfName });
+                ListViewItem item = new ListViewItem(new[] { p.Ctn, type == TxParametersType.Iridium ? p.Imei : p.DecimalId, p.Model, p.TpfName });
                 item.Tag = p;
                 item.Checked = true;
                 parametersView.Items.Add(item);
@@ -158,7 +180,7 @@ namespace Zennetia.Tdc
         }
 
         /// <summary>
-        /// Parameters no collection keeps, for one Argos unit of the loaded parameter file.
+        /// Parameters no collection keeps, for one unit of the loaded parameter file.
         /// </summary>
         private PttParameters NewParameters(TppSession tpp, TppSession.ArgosUnitAttributes unit)
         {
@@ -202,6 +224,7 @@ namespace Zennetia.Tdc
             p.BeginUpdate();
             p.DecimalId = found.DecimalId;
             p.HexId = found.HexId;
+            p.Imei = found.Imei;
             p.Model = found.Model;
             p.Family = found.Family;
             p.ModelType = found.ModelType;
@@ -230,6 +253,7 @@ namespace Zennetia.Tdc
 
         private void AddParameters_Load(object sender, EventArgs e)
         {
+            idColumn.Text = type == TxParametersType.Globalstar ? "ESN" : type == TxParametersType.Iridium ? "IMEI" : idColumn.Text;
             Text = "Zennetia Data Converter - " + (FindParametersOnly ? "Find Parameters" : "Add Transmitters") + (ctn.Length > 0 ? " for CTN " + ctn : string.Empty);
         }
 

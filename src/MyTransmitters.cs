@@ -154,7 +154,7 @@ namespace Zennetia.Tdc
         {
             PttParameters p = (PttParameters)item.Tag;
             item.SubItems[ctnColumn.Index].Text = p.Ctn;
-            item.SubItems[idColumn.Index].Text = type == TxParametersType.Iridium ? p.Imei : type == TxParametersType.Argos ? p.DecimalId : string.Empty;
+            item.SubItems[idColumn.Index].Text = type == TxParametersType.Iridium ? p.Imei : type == TxParametersType.Argos || type == TxParametersType.Globalstar ? p.DecimalId : string.Empty;
             item.SubItems[commentColumn.Index].Text = AppSettings.TransmitterComments[p.Ctn];
             item.SubItems[modelColumn.Index].Text = p.Model;
             item.SubItems[tpfColumn.Index].Text = p.TpfName;

@@ -37,7 +37,7 @@ namespace Zennetia.Tdc
         }
 
         /// <summary>
-        /// The Argos ID in decimal.
+        /// The Argos ID in decimal; a Globalstar transmitter's ESN.
         /// </summary>
         public string DecimalId
         {

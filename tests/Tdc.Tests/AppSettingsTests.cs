@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Text;
+using Zennetia.Tpp;
 using Zennetia.Tdc.Reports;
 using Xunit;
 
@@ -96,6 +99,31 @@ namespace Zennetia.Tdc.Tests
             AppSettings.AllPttParameters.Add(TxParametersType.Iridium, "333333", "/tpf/c.tpf");
 
             Assert.Equal(new[] { active }, AppSettings.AllPttParameters.RetrieveAllActive(TxParametersType.Argos));
+        }
+
+        [Fact]
+        public void ParametersWrittenFromProgrammingInfo_AreAddedWithTheirIdOnTheirNetworkOnly()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            using (TppSession tpp = new TppSession())
+            {
+                Assert.True(tpp.LoadIridiumInfo("IR-1", "800001", "300234010000001", "", "", "", 1, Convert.ToBase64String(Encoding.UTF8.GetBytes("ZTPF 1\nproductType=2\n")), ""));
+                Assert.True(tpp.WriteParameters(Path.Combine(folder, "ir.tpf")));
+            }
+            File.WriteAllText(Path.Combine(folder, "gs.tpf"), "ZTPF 1\nmodel=GS-1\nproductType=64\nctn=700001\nesn=1234567\n");
+
+            foreach (TxParametersType type in new[] { TxParametersType.Iridium, TxParametersType.Globalstar })
+            {
+                using (AddParameters add = new AddParameters(type, null) { DirToSearch = folder, AutoAdd = AutoAddMode.AllFiles })
+                {
+                    add.ShowDialog();
+                }
+            }
+
+            PttParameters[] added = AppSettings.AllPttParameters.ToArray();
+            Assert.Equal(new[] { "800001", "700001" }, added.Select(p => p.Ctn));
+            Assert.Equal(new[] { "300234010000001", "" }, added.Select(p => p.Imei));
+            Assert.Equal(new[] { "", "1234567" }, added.Select(p => p.DecimalId));
         }
 
         [Fact]
