@@ -757,6 +757,12 @@ namespace Zennetia.Tdc
                 foreach (PttParameters p in selected)
                 {
                     string id = ids[p];
+                    if (id.Length == 0)
+                    {
+                        // Without its ESN or IMEI a transmitter has no messages to convert.
+                        SatelliteResult(view, ids, id, iridium ? "No IMEI: add the transmitter again." : "No ESN in the parameter file.", null);
+                        continue;
+                    }
                     MsgDecoder decoder = decoders.FirstOrDefault(d => string.Equals(d.TpfName, p.TpfName, StringComparison.OrdinalIgnoreCase));
                     if (decoder != null)
                     {
