@@ -791,7 +791,7 @@ namespace Zennetia.Tdc
             };
             iMessageRecordsCreator = iridium
                 ? new IMessageRecordsCreator(new IridiumDataSet(), files, this, null, created)
-                : new IMessageRecordsCreator(new GlobalstarDataSet(AppSettings.DecimalA1Mode), files, this, null, created);
+                : new IMessageRecordsCreator(new GlobalstarDataSet(false), files, this, null, created);
         }
 
         /// <summary>
