@@ -718,14 +718,30 @@ namespace Zennetia.Tdc
                 return;
             }
             bool iridium = emailWindow == downloadFromIridiumForm;
-            List<string> files = iridium ? iridiumFileList : globalstarFileList;
-            files.Clear();
-            files.AddRange(fileList.Select(file => Path.Combine(folder, file)));
             SourceDataType oldSourceType = sourceType;
-            sourceType = iridium ? SourceDataType.IridiumFiles : SourceDataType.GlobalstarFiles;
+            if (fileList.Length == 0)
+            {
+                // "Convert all files in the download folder" names the folder alone.
+                if (iridium) iridiumDir = folder;
+                else globalstarDir = folder;
+                sourceType = iridium ? SourceDataType.IridiumFolder : SourceDataType.GlobalstarFolder;
+            }
+            else
+            {
+                List<string> files = iridium ? iridiumFileList : globalstarFileList;
+                files.Clear();
+                files.AddRange(fileList.Select(file => Path.Combine(folder, file)));
+                sourceType = iridium ? SourceDataType.IridiumFiles : SourceDataType.GlobalstarFiles;
+            }
             AppSettings.LastDataSource = sourceType;
             sourceTabControl.SelectedTab = iridium ? iridiumTab : globalstarTab;
             OnSourceChanged(oldSourceType, false);
+            // The downloaded units (IMEIs, or ESNs as "m-nnnnnnn") are checked for conversion.
+            string[] units = unitList.Select(unit => iridium ? unit : DataFormat.ParseEsn(unit).ToString(CultureInfo.InvariantCulture)).ToArray();
+            foreach (ListViewItem item in (iridium ? iridiumListView : gsListView).Items)
+            {
+                if (units.Contains(SatelliteId((PttParameters)item.Tag, iridium))) item.Checked = true;
+            }
             WindowHelper.ActivateForm(this);
             convertButton.PerformClick();
         }

@@ -106,5 +106,31 @@ namespace Zennetia.Tdc.Tests
                 AppSettings.AllPttParameters.RetrieveArgosDecoding("123456").Delete();
             });
         }
+
+        [Fact]
+        public void ConvertingAllDownloadedGlobalstarFiles_ChecksTheUnitsAndSkipsATransmitterWithoutEsn()
+        {
+            string tpf = WriteFile("gs.tpf", "ZTPF 1\nmodel=GS-1\nproductType=64\nctn=700001\nesn=1234567\n");
+            string noEsn = WriteFile("old.tpf", "ZTPF 1\nmodel=GS-1\nproductType=64\nctn=700002\n");
+            WriteFile("0-1234567 20231114_221500.gdf", GlobalstarDataSet.GdfHeaderRow + "\na@example.org,1,0-1234567,2023.11.14 22:15:00,2023.11.14 22:15:00,9,1B 2A 9F 89 E0 D3 20 28 CE\n");
+            Run(string.Empty, form =>
+            {
+                PttParameters unit = AppSettings.AllPttParameters.Add(TxParametersType.Globalstar, "700001", tpf);
+                unit.DecodingStatus = DecodingState.ActiveNoDecode;
+                PttParameters old = AppSettings.AllPttParameters.Add(TxParametersType.Globalstar, "700002", noEsn);
+                MethodInfo convert = typeof(MainForm).GetMethod("ConvertDownloadedEmailData", BindingFlags.NonPublic | BindingFlags.Instance);
+                using (DownloadFromEmailForm emailWindow = new DownloadFromEmailForm(TxParametersType.Globalstar, null))
+                {
+                    convert.Invoke(form, new object[] { emailWindow, folder, new string[0], new[] { "0-1234567" } });
+                }
+
+                ListView view = FormDriver.Find<GeneratedReportsListView>(form, "gsListView");
+                Func<PttParameters, string> result = p => view.Items.Cast<ListViewItem>().Single(item => item.Tag == p).SubItems[1].Text;
+                Pump(() => result(unit) == "Unauthorized model." && result(old) == "No ESN in the parameter file.");
+                Pump(() => FormDriver.Find<Button>(form, "convertButton").Visible);
+                unit.Delete();
+                old.Delete();
+            });
+        }
     }
 }
