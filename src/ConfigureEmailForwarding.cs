@@ -205,6 +205,10 @@ namespace Zennetia.Tdc
             limitedTypesRadio_CheckedChanged(this.limitedTypesRadio, EventArgs.Empty);
             listedTransmittersRadio_CheckedChanged(this.listedTransmittersRadio, EventArgs.Empty);
 
+            // The placeholder row starts as the current cell, so a rule added by typing is added
+            // ahead of it instead of becoming the current row with empty cells.
+            this.rulesDatagrid.CurrentCell = this.rulesDatagrid.Rows[this.rulesDatagrid.RowCount - 1].Cells[0];
+
             // The minimum keeps the type group fully visible, lets the transmitter grid shrink to
             // end at the right edge of listedTransmittersRadio, and leaves the rules grid room for
             // its header and one row. At designer sizes the width can drop by 699 - 644 = 55, and

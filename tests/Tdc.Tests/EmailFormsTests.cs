@@ -83,6 +83,20 @@ namespace Zennetia.Tdc.Tests
         }
 
         [Fact]
+        public void ConfigureEmailForwarding_FirstAddressTypedWithNoRules_StartsARule()
+        {
+            using (ConfigureEmailForwarding form = new ConfigureEmailForwarding())
+            {
+                form.Show();
+                FormDriver.Find<TextBox>(form, "recipientsListTextbox").Text = "o";
+                FormDriver.Find<TextBox>(form, "recipientsListTextbox").Text = "ops@example.org";
+                FormDriver.Find<Button>(form, "okButton").PerformClick();
+            }
+
+            Assert.Equal(new[] { "ops@example.org" }, AppSettings.AllForwardEmailGroups.Cast<ForwardEmailGroup>().Single().DestinationAddresses);
+        }
+
+        [Fact]
         public void ConfigureEmail_RefusesAMissingAddressAndStoresAValidAccount()
         {
             using (ConfigureEmailForm form = new ConfigureEmailForm(TxParametersType.Globalstar))
