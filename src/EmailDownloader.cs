@@ -116,7 +116,7 @@ namespace Zennetia.Tdc
         public static EmailDownloader CreateGmailImapDownloader(TxParametersType txType, string folder, string address, string password, bool newDataOnly, long lastUid)
         {
             EmailDownloader d = new EmailDownloader(txType, AccountKind.Imap, folder, address, password, newDataOnly);
-            d.SetServer(AppSettings.GmailImapServer, 993);
+            SplitServer(AppSettings.GmailImapServer, 993, out d.server, out d.port);
             d.LastUidDownloaded = lastUid;
             return d;
         }
@@ -195,8 +195,10 @@ namespace Zennetia.Tdc
 
         public void SetSendEmailAccountGmail(string address, string password)
         {
-            SetServer(AppSettings.GmailSmtpServer, 587);
-            SetSendEmailAccount(server, port, address, password, true);
+            string gmailServer;
+            int gmailPort;
+            SplitServer(AppSettings.GmailSmtpServer, 587, out gmailServer, out gmailPort);
+            SetSendEmailAccount(gmailServer, gmailPort, address, password, true);
         }
 
         public void SetSendEmailAccount(string server, int port, string user, string password, bool ssl)
@@ -322,7 +324,7 @@ namespace Zennetia.Tdc
 
         #region Mail accounts
 
-        private void SetServer(string hostAndPort, int defaultPort)
+        private static void SplitServer(string hostAndPort, int defaultPort, out string server, out int port)
         {
             // A setting may name the port after the host, e.g. "127.0.0.1:1143".
             int colon = hostAndPort.LastIndexOf(':');

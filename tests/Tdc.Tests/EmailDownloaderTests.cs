@@ -144,6 +144,18 @@ namespace Zennetia.Tdc.Tests
         }
 
         [Fact]
+        public void GmailSender_LeavesTheReceivingServer()
+        {
+            AppSettings.GmailSmtpServer = "127.0.0.1:" + smtp;
+            AppSettings.AllForwardEmailGroups.Add().DestinationAddresses = new[] { "ops@example.org" };
+            EmailDownloader downloader = Pop(TxParametersType.Iridium, "secret");
+            downloader.SetSendEmailAccountGmail("collars@example.org", "secret");
+            downloader.SetForwardEmailGroups(AppSettings.AllForwardEmailGroups);
+
+            Assert.Null(Run(downloader, out GeneratedFile[] files));
+        }
+
+        [Fact]
         public void WrongPassword_EndsInDownloadError()
         {
             Assert.Equal("Authentication failed.", Run(Pop(TxParametersType.Globalstar, "guess"), out GeneratedFile[] files));
