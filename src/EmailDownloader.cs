@@ -86,7 +86,7 @@ namespace Zennetia.Tdc
         private string server, imapFolder = "Inbox";
         private int port;
 
-        private string smtpServer, smtpUser, smtpPassword;
+        private string smtpServer, smtpUser, smtpPassword, smtpFrom;
         private int smtpPort;
         private bool smtpSsl, smtpDefaultCredentials;
         private List<Rule> rules = new List<Rule>();
@@ -199,6 +199,7 @@ namespace Zennetia.Tdc
             int gmailPort;
             SplitServer(AppSettings.GmailSmtpServer, 587, out gmailServer, out gmailPort);
             SetSendEmailAccount(gmailServer, gmailPort, address, password, true);
+            smtpFrom = address;
         }
 
         public void SetSendEmailAccount(string server, int port, string user, string password, bool ssl)
@@ -208,6 +209,7 @@ namespace Zennetia.Tdc
             smtpUser = user;
             smtpPassword = password;
             smtpSsl = ssl;
+            smtpFrom = AppSettings.IridiumSendEmailAddress;
         }
 
         public void SetSendEmailAccountWindowsDefaultCredentials(string server, int port, bool ssl)
@@ -565,7 +567,8 @@ namespace Zennetia.Tdc
                         Rule rule = sends[i].Item1;
                         SpecialMessage s = sends[i].Item2;
                         MimeMessage mail = new MimeMessage();
-                        mail.From.Add(MailboxAddress.Parse(smtpUser.Contains("@") ? smtpUser : "tdc@" + smtpServer));
+                        // The sender address of the e-mail configuration; without one, the user's.
+                        mail.From.Add(MailboxAddress.Parse(smtpFrom.Trim().Length > 0 ? smtpFrom.Trim() : smtpUser.Contains("@") ? smtpUser : "tdc@" + smtpServer));
                         mail.To.AddRange(rule.Addresses.Select(MailboxAddress.Parse));
                         // An SMS rule gets the subject line alone as its text.
                         mail.Subject = rule.SubjectFlag ? s.MessageSubject : string.Empty;

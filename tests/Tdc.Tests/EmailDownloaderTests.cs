@@ -130,6 +130,7 @@ namespace Zennetia.Tdc.Tests
             rule.AddTransmitter("123456A");
             Mail("1.eml", "Tue, 1 Oct 2024 10:00:00 +0000", "Content-Type: multipart/mixed; boundary=b\r\n\r\n--b\r\nContent-Type: text/plain\r\n\r\nTime of Session (UTC): Tue Oct  1 09:59:00 2024\r\n--b\r\n" +
                 "Content-Type: application/octet-stream; name=300234010000001_000012.sbd\r\nContent-Disposition: attachment; filename=300234010000001_000012.sbd\r\nContent-Transfer-Encoding: base64\r\n\r\nIAE=\r\n--b--\r\n");
+            AppSettings.IridiumSendEmailAddress = "collars@example.org";
             EmailDownloader downloader = Pop(TxParametersType.Iridium, "secret");
             downloader.SetSendEmailAccount("127.0.0.1", smtp, "field", "secret", false);
             downloader.SetForwardEmailGroups(AppSettings.AllForwardEmailGroups);
@@ -141,6 +142,7 @@ namespace Zennetia.Tdc.Tests
             string sent = File.ReadAllText(Directory.GetFiles(sink).Single());
             Assert.StartsWith("To: ops@example.org", sent);
             Assert.Contains("Subject: Mortality: 123456A", sent);
+            Assert.Contains("From: collars@example.org", sent);
         }
 
         [Fact]
