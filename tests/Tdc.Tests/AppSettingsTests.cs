@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Text;
-using Zennetia.Tpp;
 using Zennetia.Tdc.Reports;
 using Xunit;
 
@@ -102,14 +100,10 @@ namespace Zennetia.Tdc.Tests
         }
 
         [Fact]
-        public void ParametersWrittenFromProgrammingInfo_AreAddedWithTheirIdOnTheirNetworkOnly()
+        public void GlobalstarAndIridiumParameterFiles_AreAddedWithTheirIdOnTheirNetworkOnly()
         {
             string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
-            using (TppSession tpp = new TppSession())
-            {
-                Assert.True(tpp.LoadIridiumInfo("IR-1", "800001", "300234010000001", "", "", "", 1, Convert.ToBase64String(Encoding.UTF8.GetBytes("ZTPF 1\nproductType=2\n")), ""));
-                Assert.True(tpp.WriteParameters(Path.Combine(folder, "ir.tpf")));
-            }
+            File.WriteAllText(Path.Combine(folder, "ir.tpf"), "ZTPF 1\nmodel=IR-1\nproductType=2\nctn=800001\nimei=300234010000001\n");
             File.WriteAllText(Path.Combine(folder, "gs.tpf"), "ZTPF 1\nmodel=GS-1\nproductType=64\nctn=700001\nesn=1234567\n");
 
             foreach (TxParametersType type in new[] { TxParametersType.Iridium, TxParametersType.Globalstar })

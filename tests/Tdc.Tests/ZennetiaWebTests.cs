@@ -182,6 +182,8 @@ namespace Zennetia.Tdc.Tests
                 {
                     Assert.True(session.LoadParameterFile(tpf));
                     Assert.Equal("TIR-1", session.Model);
+                    Assert.Equal("223456A", session.Ctn);
+                    Assert.Equal("300234010000001", session.GetObject("imei"));
                 }
             }
         }
