@@ -867,10 +867,14 @@ static int32_t load_programming_info(const uint16_t *name, const uint16_t *model
     char *b64 = from_bstr(parameterBytesBase64), *source = from_base64(b64);
     int result = source ? load(s, source) : fail(s, "The parameter bytes are not base64.");
     if (!result) {
-        char *m = from_bstr(model), *c = from_bstr(ctn), *i = from_bstr(id);
+        char *m = from_bstr(model), *c = from_bstr(ctn), *i = from_bstr(id), extra, number[16];
+        unsigned maker, serial;
         copy_value(s->params->model, sizeof s->params->model, m);
         copy_value(s->params->ctn, sizeof s->params->ctn, c);
-        copy_value(esn ? s->params->esn : s->params->imei, 64, i);
+        /* An ESN given as "m-nnnnnnn" is kept in decimal, as parameter files hold it. */
+        int dashed = esn && sscanf(i, "%u-%u%c", &maker, &serial, &extra) == 2;
+        if (dashed) snprintf(number, sizeof number, "%u", (maker << 23) | serial);
+        copy_value(esn ? s->params->esn : s->params->imei, 64, dashed ? number : i);
         free(m); free(c); free(i);
     }
     free(source);
