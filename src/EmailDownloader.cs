@@ -86,7 +86,7 @@ namespace Zennetia.Tdc
         private string server, imapFolder = "Inbox";
         private int port;
 
-        private string smtpServer, smtpUser, smtpPassword;
+        private string smtpServer, smtpUser, smtpPassword, smtpFrom;
         private int smtpPort;
         private bool smtpSsl, smtpDefaultCredentials;
         private List<Rule> rules = new List<Rule>();
@@ -116,7 +116,7 @@ namespace Zennetia.Tdc
         public static EmailDownloader CreateGmailImapDownloader(TxParametersType txType, string folder, string address, string password, bool newDataOnly, long lastUid)
         {
             EmailDownloader d = new EmailDownloader(txType, AccountKind.Imap, folder, address, password, newDataOnly);
-            d.SetServer(AppSettings.GmailImapServer, 993);
+            SplitServer(AppSettings.GmailImapServer, 993, out d.server, out d.port);
             d.LastUidDownloaded = lastUid;
             return d;
         }
@@ -195,8 +195,11 @@ namespace Zennetia.Tdc
 
         public void SetSendEmailAccountGmail(string address, string password)
         {
-            SetServer(AppSettings.GmailSmtpServer, 587);
-            SetSendEmailAccount(server, port, address, password, true);
+            string gmailServer;
+            int gmailPort;
+            SplitServer(AppSettings.GmailSmtpServer, 587, out gmailServer, out gmailPort);
+            SetSendEmailAccount(gmailServer, gmailPort, address, password, true);
+            smtpFrom = address;
         }
 
         public void SetSendEmailAccount(string server, int port, string user, string password, bool ssl)
@@ -206,6 +209,7 @@ namespace Zennetia.Tdc
             smtpUser = user;
             smtpPassword = password;
             smtpSsl = ssl;
+            smtpFrom = AppSettings.IridiumSendEmailAddress;
         }
 
         public void SetSendEmailAccountWindowsDefaultCredentials(string server, int port, bool ssl)
@@ -322,7 +326,7 @@ namespace Zennetia.Tdc
 
         #region Mail accounts
 
-        private void SetServer(string hostAndPort, int defaultPort)
+        private static void SplitServer(string hostAndPort, int defaultPort, out string server, out int port)
         {
             // A setting may name the port after the host, e.g. "127.0.0.1:1143".
             int colon = hostAndPort.LastIndexOf(':');
@@ -563,7 +567,8 @@ namespace Zennetia.Tdc
                         Rule rule = sends[i].Item1;
                         SpecialMessage s = sends[i].Item2;
                         MimeMessage mail = new MimeMessage();
-                        mail.From.Add(MailboxAddress.Parse(smtpUser.Contains("@") ? smtpUser : "tdc@" + smtpServer));
+                        // The sender address of the e-mail configuration; without one, the user's.
+                        mail.From.Add(MailboxAddress.Parse(smtpFrom.Trim().Length > 0 ? smtpFrom.Trim() : smtpUser.Contains("@") ? smtpUser : "tdc@" + smtpServer));
                         mail.To.AddRange(rule.Addresses.Select(MailboxAddress.Parse));
                         // An SMS rule gets the subject line alone as its text.
                         mail.Subject = rule.SubjectFlag ? s.MessageSubject : string.Empty;

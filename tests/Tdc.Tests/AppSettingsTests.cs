@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Zennetia.Tdc.Reports;
 using Xunit;
 
@@ -96,6 +97,27 @@ namespace Zennetia.Tdc.Tests
             AppSettings.AllPttParameters.Add(TxParametersType.Iridium, "333333", "/tpf/c.tpf");
 
             Assert.Equal(new[] { active }, AppSettings.AllPttParameters.RetrieveAllActive(TxParametersType.Argos));
+        }
+
+        [Fact]
+        public void GlobalstarAndIridiumParameterFiles_AreAddedWithTheirIdOnTheirNetworkOnly()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            File.WriteAllText(Path.Combine(folder, "ir.tpf"), "ZTPF 1\nmodel=IR-1\nproductType=2\nctn=800001\nimei=300234010000001\n");
+            File.WriteAllText(Path.Combine(folder, "gs.tpf"), "ZTPF 1\nmodel=GS-1\nproductType=64\nctn=700001\nesn=1234567\n");
+
+            foreach (TxParametersType type in new[] { TxParametersType.Iridium, TxParametersType.Globalstar })
+            {
+                using (AddParameters add = new AddParameters(type, null) { DirToSearch = folder, AutoAdd = AutoAddMode.AllFiles })
+                {
+                    add.ShowDialog();
+                }
+            }
+
+            PttParameters[] added = AppSettings.AllPttParameters.ToArray();
+            Assert.Equal(new[] { "800001", "700001" }, added.Select(p => p.Ctn));
+            Assert.Equal(new[] { "300234010000001", "" }, added.Select(p => p.Imei));
+            Assert.Equal(new[] { "", "1234567" }, added.Select(p => p.DecimalId));
         }
 
         [Fact]
