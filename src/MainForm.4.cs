@@ -369,6 +369,8 @@ namespace Zennetia.Tdc
       {
         this.iMessageRecordsCreator.Dispose();
         this.iMessageRecordsCreator = null;
+        // The records are made: from here the decoders keep the window busy.
+        this.preparingToConvertFlag = false;
         
         // Note the status of each processed file for possible relocation when the 
         // current data converting process is complete.

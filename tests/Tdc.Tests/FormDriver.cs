@@ -60,7 +60,8 @@ namespace Zennetia.Tdc.Tests
     }
 
     /// <summary>
-    /// Closes every message box that opens while it lives, and counts them.
+    /// Closes every message box, and cancels every file or folder dialog, that opens while it
+    /// lives, and keeps their titles.
     /// </summary>
     internal sealed class MessageBoxCloser : IDisposable
     {
@@ -72,10 +73,11 @@ namespace Zennetia.Tdc.Tests
             {
                 foreach (Form open in Application.OpenForms)
                 {
-                    if (open.Visible && open.GetType().Name.Contains("MessageBox"))
+                    if (open.Visible && (open.GetType().Name.Contains("MessageBox") || open.GetType().Name == "DialogForm"))
                     {
                         open.Close();
                         Closed++;
+                        Titles.Add(open.Text);
                         return;
                     }
                 }
@@ -84,6 +86,8 @@ namespace Zennetia.Tdc.Tests
         }
 
         public int Closed { get; private set; }
+
+        public System.Collections.Generic.List<string> Titles { get; } = new System.Collections.Generic.List<string>();
 
         public void Dispose()
         {

@@ -1,20 +1,26 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using Xunit;
 
 namespace Zennetia.Tdc.Tests
 {
     /// <summary>
-    /// The main window as the program starts it: the file it starts with, a dropped folder, and
-    /// Convert.
+    /// The main window as the program starts it: the file it starts with, dropped files and
+    /// folders, Convert, the update check and the help file.
     /// </summary>
     public class MainWindowTests
     {
+        private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
         private readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        private MessageBoxCloser messageBoxes;
 
         public MainWindowTests()
         {
@@ -39,19 +45,27 @@ namespace Zennetia.Tdc.Tests
             Assert.True(done(), "No answer in time.");
         }
 
+        private static void Drop(MainForm form, params string[] paths)
+        {
+            DataObject data = new DataObject(DataFormats.FileDrop, paths);
+            typeof(MainForm).GetMethod("MainForm_DragDrop", Private)
+                .Invoke(form, new object[] { form, new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy) });
+        }
+
         /// <summary>
         /// On a thread of its own, as the window names the thread it starts on.
         /// </summary>
-        private static void Run(string file, Action<MainForm> act)
+        private void Run(string file, Action<MainForm> act)
         {
             Exception failure = null;
             System.Threading.Thread thread = new System.Threading.Thread(() =>
             {
                 try
                 {
-                    using (new MessageBoxCloser())
+                    using (MessageBoxCloser closer = new MessageBoxCloser())
                     using (MainForm form = new MainForm(file))
                     {
+                        messageBoxes = closer;
                         form.Show();
                         Application.DoEvents();
                         act(form);
@@ -93,16 +107,22 @@ namespace Zennetia.Tdc.Tests
             Run(string.Empty, form =>
             {
                 AppSettings.AllPttParameters.Add(TxParametersType.Argos, "654321", tpf).DecimalId = "123456";
-                MethodInfo drop = typeof(MainForm).GetMethod("MainForm_DragDrop", BindingFlags.NonPublic | BindingFlags.Instance);
-                DataObject data = new DataObject(DataFormats.FileDrop, new[] { folder });
-                drop.Invoke(form, new object[] { form, new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy) });
-                Assert.Equal("argosAndUplinkTab", FormDriver.Find<TabControl>(form, "sourceTabControl").SelectedTab.Name);
+                Drop(form, folder);
+                TabControl tabs = FormDriver.Find<TabControl>(form, "sourceTabControl");
+                Assert.Equal("argosAndUplinkTab", tabs.SelectedTab.Name);
                 Assert.EndsWith(Path.GetFileName(folder), FormDriver.Find<TextBox>(form, "sourceBox").Text);
 
                 FormDriver.Find<Button>(form, "convertButton").PerformClick();
                 ListView ptts = FormDriver.Find<GeneratedReportsListView>(form, "pttsView");
                 Pump(() => ptts.Items.Cast<ListViewItem>().Any(item => ((PttParameters)item.Tag).Ctn == "654321" && item.SubItems[1].Text == "Unauthorized model."));
                 Pump(() => FormDriver.Find<Button>(form, "convertButton").Visible);
+
+                // Once it has ended, Convert runs again and the source can change.
+                FormDriver.Find<Button>(form, "convertButton").PerformClick();
+                Assert.False(FormDriver.Find<Button>(form, "convertButton").Visible);
+                Pump(() => FormDriver.Find<Button>(form, "convertButton").Visible);
+                tabs.SelectedTab = FormDriver.Find<TabPage>(form, "datalogTab");
+                Assert.Equal("datalogTab", tabs.SelectedTab.Name);
                 AppSettings.AllPttParameters.RetrieveArgosDecoding("123456").Delete();
             });
         }
