@@ -247,6 +247,8 @@ namespace Zennetia.Tdc
                 gsSourceTB.Text = SOURCENAME_GLOBALSTAR_FOLDER + ShellHelper.CompactPath(globalstarDir, gsSourceTB, SOURCENAME_GLOBALSTAR_FOLDER);
             else if (sourceType == SourceDataType.GlobalstarFiles && globalstarFileList.Count == 1)
                 gsSourceTB.Text = SOURCENAME_GLOBALSTAR_FILE + ShellHelper.CompactPath(globalstarFileList[0], gsSourceTB, SOURCENAME_GLOBALSTAR_FILE);
+            else if (sourceType == SourceDataType.GlobalstarFiles && globalstarFileList.Count > 1)
+                gsSourceTB.Text = SourceFilesText(SOURCENAME_GLOBALSTAR_FILE, globalstarFileList, gsSourceTB);
         }
 
         private void iridiumSourceTB_SizeChanged(object sender, EventArgs e)
@@ -255,6 +257,8 @@ namespace Zennetia.Tdc
                 iridiumSourceTB.Text = SOURCENAME_IRIDIUM_FOLDER + ShellHelper.CompactPath(iridiumDir, iridiumSourceTB, SOURCENAME_IRIDIUM_FOLDER);
             else if (sourceType == SourceDataType.IridiumFiles && iridiumFileList.Count == 1)
                 iridiumSourceTB.Text = SOURCENAME_IRIDIUM_FILE + ShellHelper.CompactPath(iridiumFileList[0], iridiumSourceTB, SOURCENAME_IRIDIUM_FILE);
+            else if (sourceType == SourceDataType.IridiumFiles && iridiumFileList.Count > 1)
+                iridiumSourceTB.Text = SourceFilesText(SOURCENAME_IRIDIUM_FILE, iridiumFileList, iridiumSourceTB);
         }
 
         private void OnInaccessibleSourceFiles(string[] files)

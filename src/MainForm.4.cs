@@ -20,14 +20,28 @@ namespace Zennetia.Tdc
     //--------------------------------------------------------------------------
     private void sourceBox_SizeChanged(object sender, EventArgs e)
     {
-      // Only a folder or a single file is shown as a path. It is re-compacted to the new width
-      // with its prefix counted.
+      // A folder or a single file is shown as a path, several files by their names. It is
+      // re-compacted to the new width with its prefix counted.
       if (sourceType == SourceDataType.ArgosFolder)
         sourceBox.Text = SOURCENAME_ARGOS_FOLDER + ShellHelper.CompactPath(argosDir, sourceBox, SOURCENAME_ARGOS_FOLDER);
       else if (sourceType == SourceDataType.ArgosFromFiles && argosFileList.Count == 1)
         sourceBox.Text = SOURCENAME_ARGOS_FILE + ShellHelper.CompactPath(argosFileList[0], sourceBox, SOURCENAME_ARGOS_FILE);
       else if (sourceType == SourceDataType.UplinkFromFiles && uplinkFileList.Count == 1)
         sourceBox.Text = SOURCENAME_UPLINK_FILE + ShellHelper.CompactPath(uplinkFileList[0], sourceBox, SOURCENAME_UPLINK_FILE);
+      else if (sourceType == SourceDataType.ArgosFromFiles && argosFileList.Count > 1)
+        sourceBox.Text = SourceFilesText(SOURCENAME_ARGOS_FILE, argosFileList, sourceBox);
+      else if (sourceType == SourceDataType.UplinkFromFiles && uplinkFileList.Count > 1)
+        sourceBox.Text = SourceFilesText(SOURCENAME_UPLINK_FILE, uplinkFileList, sourceBox);
+    }
+
+    //--------------------------------------------------------------------------
+    /// <summary>
+    /// Several files are named after their count: "2 Argos files: a.ds, b.ds".
+    /// </summary>
+    private static string SourceFilesText(string sourceName, List<string> files, Control box)
+    {
+      string text = files.Count + " " + sourceName.Trim() + "s: ";
+      return text + ShellHelper.CompactString(string.Join(", ", files.ConvertAll(Path.GetFileName)), box, text);
     }
 
     //--------------------------------------------------------------------------

@@ -126,5 +126,17 @@ namespace Zennetia.Tdc.Tests
                 AppSettings.AllPttParameters.RetrieveArgosDecoding("123456").Delete();
             });
         }
+
+        [Fact]
+        public void DroppingTwoArgosFiles_NamesThemInTheSourceBox()
+        {
+            string first = WriteFile("a.ds", string.Empty);
+            string second = WriteFile("b.ds", string.Empty);
+            Run(string.Empty, form =>
+            {
+                Drop(form, first, second);
+                Assert.Equal("2 Argos files: a.ds, b.ds", FormDriver.Find<TextBox>(form, "sourceBox").Text);
+            });
+        }
     }
 }
