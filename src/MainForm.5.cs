@@ -705,7 +705,6 @@ namespace Zennetia.Tdc
 
         private void tpfCombo_SelectionChangeCommitted(object sender, EventArgs e)
         {
-            EnableDisableConvertButton();
             if (tpfCombo.SelectedIndex < 0 || tpfCombo.SelectedIndex >= tpfCombo.Items.Count)
                 return;
 
@@ -729,6 +728,8 @@ namespace Zennetia.Tdc
                 UpdateTpfComboItems();
                 UpdateTpfComboText();
             }
+            // Read after datalogTpf is set, as Convert depends on it.
+            EnableDisableConvertButton();
         }
 
         private void tpfCombo_DropDown(object sender, EventArgs e)

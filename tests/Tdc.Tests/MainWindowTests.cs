@@ -138,5 +138,28 @@ namespace Zennetia.Tdc.Tests
                 Assert.Equal("2 Argos files: a.ds, b.ds", FormDriver.Find<TextBox>(form, "sourceBox").Text);
             });
         }
+
+        [Fact]
+        public void DatalogWithoutItsParameters_ConvertsWithTheChosenTpf()
+        {
+            string tpf = WriteFile("argos.tpf", "ZTPF 1\nmodel=TGW-4400\nfamily=GPS Argos\nproductType=2\nunit=654321,123456\n");
+            string tdf = WriteFile("unit.tdf", "ZTDF 1\nL 4096 186553F1001A640519C0\n");
+            Run(tdf, form =>
+            {
+                // What "Find additional TPFs for this unit..." adds once the TPF is found.
+                ((List<PttParameters>)typeof(MainForm).GetField("datalogParameters", Private).GetValue(form)).Add(new PttParameters(new XElement("Ptt"), null) { TpfName = tpf });
+                ComboBox tpfs = FormDriver.Find<ComboBox>(form, "tpfCombo");
+                typeof(MainForm).GetMethod("tpfCombo_DropDown", Private).Invoke(form, new object[] { tpfs, EventArgs.Empty });
+                tpfs.SelectedIndex = 1;
+                typeof(MainForm).GetMethod("tpfCombo_SelectionChangeCommitted", Private).Invoke(form, new object[] { tpfs, EventArgs.Empty });
+
+                Button convert = FormDriver.Find<Button>(form, "convertButton");
+                Assert.True(convert.Enabled);
+                convert.PerformClick();
+                Pump(() => convert.Visible);
+                // The chosen TPF's model is refused: no authorization code.
+                Assert.Contains("Zennetia Data Converter - Unauthorized Model", messageBoxes.Titles);
+            });
+        }
     }
 }
