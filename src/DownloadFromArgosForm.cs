@@ -13,9 +13,9 @@ using ServiceReference;
 namespace Zennetia.Tdc
 {
     /// <summary>
-    /// Called on the UI thread when a download from the Argos web service has saved its files:
-    /// the folder they are in, the files (one per program with data) and the Argos platform IDs
-    /// that had data.
+    /// Called on the UI thread when a download from the Argos web service has saved its files,
+    /// with what the user chose to convert: the download folder (and no files), or the files
+    /// (one per program with data; the folder empty); and the Argos platform IDs that had data.
     /// </summary>
     public delegate void ArgosDataDownloadedHandler(DownloadFromArgosForm window, string folder, string[] files, string[] argosIds);
 
@@ -240,7 +240,7 @@ namespace Zennetia.Tdc
 
         /// <summary>
         /// Runs on the UI thread when every program's data is saved: lists the files and hands
-        /// them to the callback.
+        /// them, or their folder, to the callback as the user chooses; Cancel hands on nothing.
         /// </summary>
         private void DownloadCompleted(string folder, string[] files, string[] argosIds, DateTime newDataStart)
         {
@@ -259,7 +259,18 @@ namespace Zennetia.Tdc
             {
                 AddResult(file);
             }
-            dataDownloaded?.Invoke(this, folder, files, argosIds);
+            // The user chooses what to convert, as the e-mail download does: the files, or the
+            // whole download folder.
+            switch (ConvertFilesForm.ShowDialog(this, files, TxParametersType.Argos))
+            {
+                case ConvertFilesForm.ConvertFilesSelection.SelectedFile:
+                case ConvertFilesForm.ConvertFilesSelection.AllNewDataInFolder:
+                    dataDownloaded?.Invoke(this, string.Empty, files, argosIds);
+                    break;
+                case ConvertFilesForm.ConvertFilesSelection.AllDownloadedFiles:
+                    dataDownloaded?.Invoke(this, folder, new string[0], argosIds);
+                    break;
+            }
         }
 
         /// <summary>

@@ -110,20 +110,27 @@ namespace Zennetia.Tdc.Tests
         }
 
         [Fact]
-        public void Download_SavesEachProgramsDataAndHandsTheFilesToTheCallback()
+        public void Download_SavesEachProgramsDataAndHandsTheFilesChosenToTheCallback()
         {
             string folder = null;
             string[] files = null;
             string[] ids = null;
             List<string> events = new List<string>();
+            Directory.CreateDirectory(downloads);
+            File.WriteAllText(Path.Combine(downloads, "older.ds"), string.Empty);
             using (DownloadFromArgosForm form = new DownloadFromArgosForm((window, f, fl, il) => { folder = f; files = fl; ids = il; }))
             {
                 form.LoginChanged += (sender, e) => events.Add("login " + e.Login);
                 form.DownloadUnitChanged += (sender, e) => events.Add("program " + e.ProgramNumber + " " + string.Join(",", e.ArgosIds));
-                ListBox results = Download(form, "s3cret");
-                WaitFor(() => files != null);
+                ListBox results = null;
+                // Asked what to convert: the downloaded files, not the whole folder.
+                FormDriver.WhenOpen<ConvertFilesForm>(open => FormDriver.Click(FormDriver.Find<LinkLabel>(open, "convertDownloadedFilesLink")), () =>
+                {
+                    results = Download(form, "s3cret");
+                    WaitFor(() => files != null);
+                });
 
-                Assert.Equal(downloads, folder);
+                Assert.Equal(string.Empty, folder);
                 Assert.Equal(new[] { "1234", "5678" }, files.Select(file => Path.GetFileName(file).Split(' ')[0]).ToArray());
                 Assert.All(files, file => Assert.Matches(@"^\d{4} \d{8}_\d{6}\.aws$", Path.GetFileName(file)));
                 Assert.Equal(new[] { "12345", "67890" }, ids);
