@@ -606,7 +606,7 @@ namespace Zennetia.Tdc {
                     MessageBox.Show(this, "Unable to check for updates at this time.", "Zennetia Data Converter - Error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 }
             }
-            else if (updateText[0].Length != currentVersion.Length || updateText[0].CompareTo(currentVersion) > 0) {
+            else if (Version.TryParse(updateText[0], out Version offered) && offered > Version.Parse(currentVersion)) {
                 // A manual check always prompts. At startup, a version the user declined is
                 // offered again only after a month has passed since declining.
                 if (!startupFlag || AppSettings.DeclinedUpdateVersionString != newVersion ||

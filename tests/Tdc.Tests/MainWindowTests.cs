@@ -161,5 +161,23 @@ namespace Zennetia.Tdc.Tests
                 Assert.Contains("Zennetia Data Converter - Unauthorized Model", messageBoxes.Titles);
             });
         }
+
+        [Fact]
+        public void UpdateCheck_OffersOnlyANewerVersion()
+        {
+            Version running = TDC.Assembly.GetName().Version;
+            Run(string.Empty, form =>
+            {
+                MethodInfo check = typeof(MainForm).GetMethod("UpdateDownloadSuccessful", Private);
+                int before = messageBoxes.Titles.Count;
+                foreach (int build in new[] { running.Build, running.Build + 1 })
+                {
+                    check.Invoke(form, new object[] { string.Format(CultureInfo.InvariantCulture, "{0}.{1:00}.{2},http://127.0.0.1/TdcSetup.exe",
+                        running.Major, running.Minor, build), false });
+                }
+                Assert.Equal(new[] { "Zennetia Data Converter - No Updates Available", "Zennetia Data Converter - New Version Available" },
+                    messageBoxes.Titles.Skip(before));
+            });
+        }
     }
 }
