@@ -1051,6 +1051,16 @@ namespace Zennetia.Tdc
             Help.ShowHelp(this, TDC.HELP_FILENAME, HelpNavigator.Topic, "USB Driver Installation.htm");
         }
 
+        private void helpTscConnectionChoice_Click(object sender, EventArgs e)
+        {
+            Help.ShowHelp(this, TDC.HELP_FILENAME, HelpNavigator.Topic, "TSC Connection.htm");
+        }
+
+        private void helpLicenseChoice_Click(object sender, EventArgs e)
+        {
+            Help.ShowHelp(this, TDC.HELP_FILENAME, HelpNavigator.Topic, "License.htm");
+        }
+
         private void helpAboutChoice_Click(object sender, EventArgs e)
         {
             using (AboutForm about = new AboutForm())

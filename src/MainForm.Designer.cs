@@ -412,6 +412,7 @@ namespace Zennetia.Tdc
             // 
             this.viewCableConnectChoice.Name = "viewCableConnectChoice";
             this.viewCableConnectChoice.Text = "&View Cable Connection...";
+            this.viewCableConnectChoice.Visible = false;
             // 
             // transferChoice
             // 
@@ -462,11 +463,13 @@ namespace Zennetia.Tdc
             // helpTscConnectionChoice
             // 
             this.helpTscConnectionChoice.Name = "helpTscConnectionChoice";
+            this.helpTscConnectionChoice.Click += new EventHandler(this.helpTscConnectionChoice_Click);
             this.helpTscConnectionChoice.Text = "&TSC Connection";
             // 
             // helpLicenseChoice
             // 
             this.helpLicenseChoice.Name = "helpLicenseChoice";
+            this.helpLicenseChoice.Click += new EventHandler(this.helpLicenseChoice_Click);
             this.helpLicenseChoice.Text = "&License";
             // 
             // updateNowToolStripMenuItem

@@ -179,5 +179,18 @@ namespace Zennetia.Tdc.Tests
                     messageBoxes.Titles.Skip(before));
             });
         }
+
+        [Fact]
+        public void HelpFile_HoldsAPageForEachTopicAndItsContentsAndIndex()
+        {
+            string chm = Path.Combine(Path.GetDirectoryName(typeof(MainWindowTests).Assembly.Location),
+                "..", "..", "..", "..", "..", "src", "bin", "Debug", "net48", Path.GetFileName(TDC.HELP_FILENAME));
+            string names = Encoding.UTF8.GetString(File.ReadAllBytes(chm));
+            foreach (string topic in new[] { "TSC Connection.htm", "License.htm", "USB Driver Installation.htm", "Program Windows - Download Datalog.htm",
+                "Zennetia Data Converter.hhc", "Zennetia Data Converter.hhk" })
+            {
+                Assert.Contains("/" + topic, names);
+            }
+        }
     }
 }
