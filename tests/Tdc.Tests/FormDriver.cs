@@ -61,8 +61,8 @@ namespace Zennetia.Tdc.Tests
     }
 
     /// <summary>
-    /// Closes every message box that opens while it lives, with the button of the given text
-    /// where it has one, and counts them.
+    /// Closes every message box, with the button of the given text where it has one, and cancels
+    /// every file or folder dialog, that opens while it lives; counts them and keeps their titles.
     /// </summary>
     internal sealed class MessageBoxCloser : IDisposable
     {
@@ -74,11 +74,12 @@ namespace Zennetia.Tdc.Tests
             {
                 foreach (Form open in Application.OpenForms)
                 {
-                    if (open.Visible && open.GetType().Name.Contains("MessageBox"))
+                    if (open.Visible && (open.GetType().Name.Contains("MessageBox") || open.GetType().Name == "DialogForm"))
                     {
                         Button answer = open.Controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", string.Empty) == button);
                         if (answer != null) answer.PerformClick(); else open.Close();
                         Closed++;
+                        Titles.Add(open.Text);
                         return;
                     }
                 }
@@ -87,6 +88,8 @@ namespace Zennetia.Tdc.Tests
         }
 
         public int Closed { get; private set; }
+
+        public System.Collections.Generic.List<string> Titles { get; } = new System.Collections.Generic.List<string>();
 
         public void Dispose()
         {
