@@ -96,6 +96,11 @@ namespace Zennetia.Tdc
 
         private GeneratedFile LinkAt(Point location)
         {
+            // A point outside the client area holds no link (Mono's HitTest throws for one).
+            if (!ClientRectangle.Contains(location))
+            {
+                return null;
+            }
             ListViewHitTestInfo hit = HitTest(location);
             if (hit.Item == null || hit.SubItem == null || !(hit.SubItem.Tag is GeneratedFile[]))
             {

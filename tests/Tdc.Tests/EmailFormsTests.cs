@@ -54,6 +54,20 @@ namespace Zennetia.Tdc.Tests
         }
 
         [Fact]
+        public void DownloadResultsList_PointerLeftOfIt_HoldsNoLink()
+        {
+            using (DownloadFromEmailForm form = new DownloadFromEmailForm(TxParametersType.Globalstar, null))
+            {
+                form.Show();
+                GeneratedReportsListView results = FormDriver.Find<GeneratedReportsListView>(form, "resultsView");
+                // What the list gets when the window collapses it under the resting pointer.
+                typeof(GeneratedReportsListView).GetMethod("OnMouseMove", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(results, new object[] { new MouseEventArgs(MouseButtons.None, 0, -210, 5, 0) });
+                Assert.Equal(Cursors.Default, results.Cursor);
+            }
+        }
+
+        [Fact]
         public void ConfigureEmailForwarding_Ok_StoresTheGridRules()
         {
             ForwardEmailGroup rule = AppSettings.AllForwardEmailGroups.Add();
