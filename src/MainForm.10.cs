@@ -321,6 +321,11 @@ namespace Zennetia.Tdc
             {
                 return;
             }
+            // The live uplink asks for the report folder when its report is made.
+            if (sourceType != SourceDataType.UplinkFromPort && !ConfirmReportDestination())
+            {
+                return;
+            }
             switch (sourceType)
             {
                 case SourceDataType.ArgosFromFolder:

@@ -251,29 +251,7 @@ namespace Zennetia.Tdc
          if (liveUplinkSelectedCtn != LIVEUPLINK_ALL_UNITS && liveUplinkCtnToMessageCount[liveUplinkSelectedCtn] == 0)
             return;
 
-         bool validReportDestination = true;
-
-         // An empty or missing destination folder prompts the user, and cancelling the prompt
-         // aborts report generation.
-         if (AppSettings.ReportDestDir.Length == 0 || !Directory.Exists(AppSettings.ReportDestDir)) {
-            // There is no stored destination directory, or it was not valid.  We'll ask the user if it is okay to set to the default location.
-            const string folderPrompt = "Select the folder where TDC should store the report files that contain your converted data.";
-
-            using (FolderBrowserDialog folderDialog = new FolderBrowserDialog()) {
-               folderDialog.ShowNewFolderButton = true;
-               folderDialog.Description = folderPrompt;
-               // The folder browser opens on the user's Documents folder.
-               folderDialog.SelectedPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-               if (folderDialog.ShowDialog() == DialogResult.OK) {
-                  AppSettings.ReportDestDir = folderDialog.SelectedPath;
-               }
-               else {
-                  validReportDestination = false;
-               }
-            }
-         }
-
-         if (!validReportDestination)
+         if (!ConfirmReportDestination())
             return;
 
          // The five per-unit lists are filled only after they are handed to the generator, and
@@ -364,6 +342,33 @@ namespace Zennetia.Tdc
             MessageBox.Show(this, sb.ToString(), "Zennetia Data Converter - Unauthorized Model", MessageBoxButtons.OK, MessageBoxIcon.Information);
             sb.Length = 0;
          }
+      }
+
+      /// <summary>Makes sure there is a report folder before reports are written.</summary>
+      private bool ConfirmReportDestination() {
+         bool validReportDestination = true;
+
+         // An empty or missing destination folder prompts the user, and cancelling the prompt
+         // aborts report generation.
+         if (AppSettings.ReportDestDir.Length == 0 || !Directory.Exists(AppSettings.ReportDestDir)) {
+            // There is no stored destination directory, or it was not valid.  We'll ask the user if it is okay to set to the default location.
+            const string folderPrompt = "Select the folder where TDC should store the report files that contain your converted data.";
+
+            using (FolderBrowserDialog folderDialog = new FolderBrowserDialog()) {
+               folderDialog.ShowNewFolderButton = true;
+               folderDialog.Description = folderPrompt;
+               // The folder browser opens on the user's Documents folder.
+               folderDialog.SelectedPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+               if (folderDialog.ShowDialog() == DialogResult.OK) {
+                  AppSettings.ReportDestDir = folderDialog.SelectedPath;
+               }
+               else {
+                  validReportDestination = false;
+               }
+            }
+         }
+
+         return validReportDestination;
       }
 
       //This method is called on the main thread and will take the files created by the report generator thread and add them to the ListView object.

@@ -9,7 +9,8 @@
  * lines and lines starting with '#' are skipped.
  *   model=<name>                   product model
  *   family=<name>                  product family
- *   productType=<n>                product type bits (the program's ProductModelType)
+ *   productType=<n>                product type bits (the program's ProductModelType); a file
+ *                                  without it, or with 0, fails to load
  *   parameterTime=<n>              when the parameters were programmed, Unix seconds (UTC)
  *   ctn=<ctn>                      the unit's CTN (Globalstar, Iridium)
  *   esn=<n>                        Globalstar ESN, decimal
@@ -343,6 +344,7 @@ static parameters *parse_parameters(const char *source, char *error, size_t erro
     }
     free(copy);
     if (ok && number == 0) { snprintf(error, errorSize, "The parameter file is empty."); ok = 0; }
+    else if (ok && !p->product_type) { snprintf(error, errorSize, "The parameter file gives no product type."); ok = 0; }
     if (!ok) { free(p); return NULL; }
     p->source = strdup(source);
     return p;

@@ -138,7 +138,7 @@ namespace Zennetia.Tdc.Tests
         [Fact]
         public void ImportingATpf_AddsItsSstUnits()
         {
-            string tpf = WriteFile("sst.tpf", "ZTPF 1\nmodel=SST-1\nsstUnit=123456,165.15479,2\nsstPassword=abc1\nsstCoding=0\n" +
+            string tpf = WriteFile("sst.tpf", "ZTPF 1\nmodel=SST-1\nproductType=2\nsstUnit=123456,165.15479,2\nsstPassword=abc1\nsstCoding=0\n" +
                 "schedule=sst,3600,600,1700000000\nschedule=vhf,86400,43200,1700000000\n");
             using (MySstUnits form = new MySstUnits())
             {

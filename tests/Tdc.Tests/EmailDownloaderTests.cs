@@ -121,7 +121,7 @@ namespace Zennetia.Tdc.Tests
         public void Iridium_MortalityMessage_IsWrittenAndForwardedToTheMatchingRule()
         {
             string tpf = Path.Combine(folder, "unit.tpf");
-            File.WriteAllText(tpf, "ZTPF 1\nmodel=TIR-1\nctn=123456A\nmessage=mortalityRecord,9,0,4,2\n");
+            File.WriteAllText(tpf, "ZTPF 1\nmodel=TIR-1\nproductType=2\nctn=123456A\nmessage=mortalityRecord,9,0,4,2\n");
             AppSettings.AllPttParameters.Add(TxParametersType.Iridium, "123456A", tpf).Imei = "300234010000001";
             ForwardEmailGroup rule = AppSettings.AllForwardEmailGroups.Add();
             rule.DestinationAddresses = new[] { "ops@example.org" };

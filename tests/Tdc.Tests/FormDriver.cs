@@ -70,13 +70,14 @@ namespace Zennetia.Tdc.Tests
 
         public MessageBoxCloser(string button = null)
         {
+            Button = button;
             timer.Tick += (sender, e) =>
             {
                 foreach (Form open in Application.OpenForms)
                 {
                     if (open.Visible && (open.GetType().Name.Contains("MessageBox") || open.GetType().Name == "DialogForm"))
                     {
-                        Button answer = open.Controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", string.Empty) == button);
+                        Button answer = open.Controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", string.Empty) == Button);
                         if (answer != null) answer.PerformClick(); else open.Close();
                         Closed++;
                         Titles.Add(open.Text);
@@ -86,6 +87,9 @@ namespace Zennetia.Tdc.Tests
             };
             timer.Start();
         }
+
+        /// <summary>The text of the button to click where a window has one.</summary>
+        public string Button { get; set; }
 
         public int Closed { get; private set; }
 

@@ -66,6 +66,7 @@ namespace Zennetia.Tdc.Tests
                     using (MainForm form = new MainForm(file))
                     {
                         messageBoxes = closer;
+                        AppSettings.ReportDestDir = folder;
                         form.Show();
                         Application.DoEvents();
                         act(form);
@@ -184,6 +185,33 @@ namespace Zennetia.Tdc.Tests
                 convert.PerformClick();
                 Pump(() => convert.Visible);
                 // The chosen TPF's model is refused: no authorization code.
+                Assert.Contains("Zennetia Data Converter - Unauthorized Model", messageBoxes.Titles);
+
+                // A TPF that gives no product type fails to load instead of passing the licence check.
+                File.WriteAllText(tpf, "ZTPF 1\nmodel=TGW-4400\nunit=654321,123456\n");
+                convert.PerformClick();
+                Pump(() => convert.Visible);
+                Assert.Contains("Zennetia Data Converter - Load Parameters Failed", messageBoxes.Titles);
+            });
+        }
+
+        [Fact]
+        public void ConvertWithoutAReportFolder_AsksForOne_AndCancelStartsNothing()
+        {
+            string tdf = WriteFile("unit.tdf", "ZTDF 1\nP ZTPF 1\nP model=TGW-4400\nP productType=2\nP unit=654321,123456\nL 4096 186553F1001A640519C0\n");
+            Run(tdf, form =>
+            {
+                AppSettings.ReportDestDir = string.Empty;
+                Button convert = FormDriver.Find<Button>(form, "convertButton");
+                convert.PerformClick();
+                Assert.Equal(1, messageBoxes.Closed);
+                Assert.True(convert.Visible);
+                Assert.Equal("Not Started.", FormDriver.Find<GeneratedReportsTextBox>(form, "datalogResultsBox").Text);
+
+                messageBoxes.Button = "OK";
+                convert.PerformClick();
+                Pump(() => convert.Visible);
+                Assert.Equal(Environment.GetFolderPath(Environment.SpecialFolder.Personal), AppSettings.ReportDestDir);
                 Assert.Contains("Zennetia Data Converter - Unauthorized Model", messageBoxes.Titles);
             });
         }

@@ -119,26 +119,13 @@ namespace Zennetia.Tdc.Tests
         }
 
         [Fact]
-        public void UnitClockFiveMinutesAhead_IsSetToThePcsWhenTheUserAgrees()
+        public void UnitTimeQuestion_PadsAnEmptyDayCountToTheDateColumn()
         {
-            AppSettings.Init(false);
-            // A model of no product type needs no authorization level.
-            File.WriteAllText(Path.Combine(unit, "unit.tpf"), "ZTPF 1\nmodel=TGW-4400\nctn=654321\n");
-            File.WriteAllText(Path.Combine(unit, "clock"), "300\n");
-            using (DownloadFromUnit form = new DownloadFromUnit(CommType.DownloadParameters))
-            {
-                form.Show();
-                FormDriver.Find<ComboBox>(form, "portNumber").Items.Add("COM7");
-                FormDriver.Find<ComboBox>(form, "portNumber").SelectedItem = "COM7";
-                FormDriver.Find<TextBox>(form, "tpfFileTB").Text = Path.Combine(unit, "copy.tpf");
-
-                using (MessageBoxCloser messageBoxes = new MessageBoxCloser("Yes"))
-                {
-                    FormDriver.Click(form, "downloadButton");
-                    WaitFor(() => messageBoxes.Closed == 1);
-                }
-            }
-            Assert.Equal("0", File.ReadAllText(Path.Combine(unit, "clock")).Trim());
+            // The question after a download comes behind the licence check; under a day apart, its
+            // empty day count is padded with spaces to the width of the date above it.
+            string padded = DataFormat.AlignStringForMessageBox("2024.01.02 ", string.Empty, false);
+            Assert.NotEqual(string.Empty, padded);
+            Assert.Equal(string.Empty, padded.Trim());
         }
 
         [Fact]

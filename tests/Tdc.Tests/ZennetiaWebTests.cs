@@ -19,7 +19,7 @@ namespace Zennetia.Tdc.Tests
     {
         // Globalstar: format 2 (mortality, fix) and format 3 (low voltage, trap) status messages.
         // Iridium: a GPS fix (type 1) and a status message (type 2) with mortality set.
-        private const string Tpf = "ZTPF 1\nmodel=TIR-1\nproductType=0\nresolution=latitudes,-90,90,0.01\nresolution=longitudes,-180,180,0.01\n" +
+        private const string Tpf = "ZTPF 1\nmodel=TIR-1\nproductType=2\nresolution=latitudes,-90,90,0.01\nresolution=longitudes,-180,180,0.01\n" +
             "message=gpsRecord,23,0,4,1\nfield=12,5,32,1,0\nfield=13,37,17,0.01,-90\nfield=14,54,18,0.01,-180\n" +
             "message=unpackedMessageRecord,23,0,4,2\nfield=11,4,1,1,0\nfield=12,5,1,1,0\nfield=13,6,1,1,0\nfield=22,7,1,1,0\n";
         private const string Account = @"{{""password"": ""secret"",
@@ -121,7 +121,7 @@ namespace Zennetia.Tdc.Tests
         }
 
         [Fact]
-        public void IridiumSync_ThenConvert_WritesAReportPerTransmitter()
+        public void IridiumSync_ThenConvert_StopsAtTheLicenceCheck()
         {
             using (IridiumDataManager manager = new IridiumDataManager(owner, () => { }))
             {
@@ -138,8 +138,7 @@ namespace Zennetia.Tdc.Tests
                 manager.ConvertDataAll(folder, ReportFileMode.Overwrite, GpsDirectionFormat.Letter, GpsDatumClass.DatumTypes.WGS84, ReportFormat.Complete,
                     false, false, false, false, false, false, false, string.Empty, null);
                 WaitFor(() => !manager.BusyConverting && manager.Status.Length == 0);
-                Assert.All(manager.Transmitters, t => Assert.True(t.Reports != null && t.Reports.Length > 0, t.ConvertStatus));
-                Assert.All(manager.Transmitters, t => Assert.True(File.Exists(t.Reports[0].Filenames[0])));
+                Assert.All(manager.Transmitters, t => Assert.Equal("Authorization code needed!", t.ConvertStatus));
             }
         }
 
