@@ -631,6 +631,10 @@ namespace Zennetia.Tdc
 				{
 					this.OnPortReadError(this.selectedPort);
 				}
+				catch (IOException)
+				{
+					this.OnPortReadError(this.selectedPort);
+				}
 			}
 			return result;
 		}
@@ -915,7 +919,10 @@ namespace Zennetia.Tdc
 				catch (Exception)
 				{
 				}
-				this.receiverThread.Join();
+				if ((this.receiverThread.ThreadState & ThreadState.Unstarted) == 0)
+				{
+					this.receiverThread.Join();
+				}
 				lock (this.synchronousFunctionLockObject)
 				{
 					if (!this.eventsClosedFlag)
