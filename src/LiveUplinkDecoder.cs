@@ -287,6 +287,8 @@ namespace Zennetia.Tdc
                             {
                                 mapDecimalIdToTppSession.Add(tagParameters.DecimalId, tppSession);
                                 mapDecimalIdToLiveUplinkReport.Add(tagParameters.DecimalId, uplinkReport);
+                                if (DataFormat.TransmitsQfpData(uplinkReport.ResoulutionAndRange))
+                                    gpsProductDecimalIds.Add(tagParameters.DecimalId);
                                 OnNewUnitSupported(tagParameters, uplinkReport.ResoulutionAndRange, tppSession.ModelType);
                             }
                             else
