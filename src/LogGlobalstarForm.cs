@@ -59,8 +59,14 @@ namespace Zennetia.Tdc
 		protected override void Dispose(bool disposing)
 		{
 			if (disposing)
+			{
 				if (components != null)
 					components.Dispose();
+				this.detector7.DeviceChanged -= detector_DeviceChanged;
+				this.detectorA.DeviceChanged -= detector_DeviceChanged;
+				this.detectorB.DeviceChanged -= detector_DeviceChanged;
+				this.detectorC.DeviceChanged -= detector_DeviceChanged;
+			}
 			base.Dispose(disposing);
 		}
 
@@ -709,7 +715,15 @@ namespace Zennetia.Tdc
 
 		private void sp_DataReceived(object sender, SerialDataReceivedEventArgs e)
 		{
-			string readString = this.sp.ReadExisting();
+			string readString;
+			try
+			{
+				readString = ((SerialPort)sender).ReadExisting();
+			}
+			catch (InvalidOperationException)
+			{
+				return;
+			}
 			this.OnStringRead(readString);
 		}
 
