@@ -528,7 +528,7 @@ namespace Zennetia.Tdc {
                 // For Argos with a numeric argument, a fixed prefix of the data is skipped: 21
                 // characters when the argument exceeds 32767, otherwise 18. An argument of 40000
                 // skips 21.
-                messageHexData = messageHexData.Substring(argumentValue > 32767 ? 21 : 18);
+                messageHexData = messageHexData.Substring(Math.Min(messageHexData.Length, argumentValue > 32767 ? 21 : 18));
               }
             }
             // Counts groups of three characters, where the last group may lack its third: 8
@@ -580,7 +580,14 @@ namespace Zennetia.Tdc {
     }
 
     private void sp_DataReceived(object sender, System.IO.Ports.SerialDataReceivedEventArgs e) {
-      OnStringRead(sp.ReadExisting());
+      string readString;
+      try {
+        readString = ((System.IO.Ports.SerialPort)sender).ReadExisting();
+      }
+      catch(InvalidOperationException) {
+        return;
+      }
+      OnStringRead(readString);
     }
 
     private void stopButton_Click(object sender, System.EventArgs e) {

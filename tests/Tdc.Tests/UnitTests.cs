@@ -146,5 +146,26 @@ namespace Zennetia.Tdc.Tests
                 Assert.NotEqual(string.Empty, FormDriver.Find<TextBox>(form, "unitTimeTB").Text);
             }
         }
+
+        [Fact]
+        public void TxLog_ListsAnArgosMessageShorterThanItsPrefix()
+        {
+            File.WriteAllText(Path.Combine(unit, "received"), "08/06/2012 18:12:34,1,0,123456,2FD79338CE\n");
+            File.WriteAllText(Path.Combine(unit, "devices.txt"), "1d97 000d AB12 " + Path.Combine(unit, "received") + "\n");
+            Environment.SetEnvironmentVariable("SILABS_USB_DEVICES", Path.Combine(unit, "devices.txt"));
+            using (LogTx1PinForm form = new LogTx1PinForm())
+            {
+                form.Show();
+                Assert.Equal("TSC-7A USB Cable", FormDriver.Find<ComboBox>(form, "portNumber").Text);
+                FormDriver.Find<TextBox>(form, "outputFileTB").Text = Path.Combine(unit, "tx.log");
+                FormDriver.Click(form, "startButton");
+                ListView messages = FormDriver.Find<ListView>(form, "messageListView");
+                WaitFor(() => messages.Items.Count == 1);
+                FormDriver.Click(form, "stopButton");
+
+                Assert.Equal(new[] { "08/06/2012 18:12:34 1", "123456", "Argos", "0", "" }, messages.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(item => item.Text));
+                form.Close();
+            }
+        }
     }
 }
