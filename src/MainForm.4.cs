@@ -849,7 +849,7 @@ namespace Zennetia.Tdc
                 if (AppSettings.AllPttParameters.RetrieveArgosDecoding(attr.DecimalId) != null)
                 {
                   ps.DecodingStatus = DecodingState.Inactive;
-                  newSelectedIds.Remove(attr.DecimalId);
+                  newSelectedIds.Remove(origId);
                   d.SelectedIDs = newSelectedIds.ToArray();
                   ReportChangedArgosIdTrouble(attr, ps.DecimalId, tpp.CurrentFileInfo);
                 }
