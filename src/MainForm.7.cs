@@ -41,6 +41,7 @@ namespace Zennetia.Tdc
             powerLevelTB.Text = string.Empty;
             powerLevelTB.Visible = false;
             dataViewSplitter.Panel1Collapsed = true;
+            liveUplinkDisplayedDataType = LiveUplinkDisplayedDataType.None;
          }
          else {
             index--;  // The total message count is 1 more than the last index because the record selected value is indexed at 1 instead of 0.
