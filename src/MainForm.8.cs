@@ -157,7 +157,7 @@ namespace Zennetia.Tdc
                                 @"        </Data>{0}" +
                                 @"      </ExtendedData>{0}" +
                                 @"    </Placemark>{0}", Environment.NewLine,
-                                tx.Ctn, tx.Esn, AppSettings.TransmitterComments[tx.Ctn],
+                                tx.Ctn, tx.Esn, System.Security.SecurityElement.Escape(AppSettings.TransmitterComments[tx.Ctn]),
                                 tx.NewestFixTime.ToString("yyyy.MM.dd HH:mm:ss", CultureInfo.InvariantCulture),
                                 lat, lon,
                                 tx.NewestMessageTime.ToString("yyyy.MM.dd HH:mm:ss", CultureInfo.InvariantCulture),
@@ -703,7 +703,7 @@ namespace Zennetia.Tdc
             }
             catch (InvalidOperationException) { }
 
-            sstReport = null;
+            if (report == sstReport) sstReport = null;
         }
 
         private void OnSstReportAddRecordsCompleted(Report report, IAsyncResult asyncResult)
