@@ -782,7 +782,7 @@ namespace Zennetia.Tdc.Reports {
             // Uplink, receive time and hit count apply to every source that is not read directly
             // from the datalog.
             if (dataSourceName != "Datalog" && dataSourceName != "SST") {
-                columns.Add(DataColumn.SatelliteUplink);
+                if (!columns.Contains(DataColumn.SatelliteUplink)) columns.Add(DataColumn.SatelliteUplink);
                 columns.Add(DataColumn.ReceiveTime);
                 if (dataSourceName == "Argos") {
                     columns.Add(DataColumn.SatelliteName);
