@@ -1199,9 +1199,10 @@ namespace Zennetia.Tdc.Reports
             // fail if for some reason we had both the above file,
             // and the files below -- then, the information in
             // 'fileList' will be missing.
-            int         ofLocation = fn.IndexOf(" of ",
+            int         nameStart = fn.Length - Path.GetFileName(fn).Length;
+            int         ofLocation = fn.IndexOf(" of ", nameStart,
                             StringComparison.OrdinalIgnoreCase);
-            int         closeLocation = fn.IndexOf(')');
+            int         closeLocation = fn.IndexOf(')', nameStart);
 
             if ((ofLocation >= 0) &&
               (closeLocation > (ofLocation + " of ".Length)))

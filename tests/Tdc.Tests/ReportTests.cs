@@ -20,10 +20,10 @@ namespace Zennetia.Tdc.Tests
             return string.Format("gpsRecord,{0},123456,,A,1,,,0,{1},1,{2},{3},{4},{5},512,,,,,,0,", received, start, fix - start, fix, latitude, longitude);
         }
 
-        private static Report NewReport(ReportFormat format)
+        private static Report NewReport(ReportFormat format, bool limitRows65k = false)
         {
             Report report = Report.CreateArgosReport("654321", "123456", "Elk 7", "/tpf/elk.tpf", new DateTime(2023, 11, 1), new DateTime(2023, 10, 30),
-                GpsDirectionFormat.Letter, GpsDatumClass.DatumTypes.WGS84, format, false, false, false, false, true, true, false, null);
+                GpsDirectionFormat.Letter, GpsDatumClass.DatumTypes.WGS84, format, false, false, false, limitRows65k, true, true, false, null);
             report.AddResolutionAndRange(Resolution);
             return report;
         }
@@ -90,6 +90,22 @@ namespace Zennetia.Tdc.Tests
             Assert.Equal(2, rows.Length);
             Assert.Contains("45.12345N", rows[0]);
             Assert.Contains("46.00000N", rows[1]);
+        }
+
+        [Fact]
+        public void AppendMode_PagesInAFolderNamedWithParentheses_AreAppendedTo()
+        {
+            string folder = Path.Combine(NewFolder(), "Reports (2023)");
+            Directory.CreateDirectory(folder);
+            Report first = NewReport(ReportFormat.Complete, true);
+            first.AddRecordSet(string.Join("\n", Enumerable.Range(0, 65001).Select(i => Gps(1600000000 + (uint)i * 60, 1600000030 + (uint)i * 60, "45.12345", "-75.54321"))));
+            Assert.Equal(Report.WriteResult.Ok, first.WriteToDisk(folder, ReportFileMode.AppendDataToFile));
+
+            Report second = NewReport(ReportFormat.Complete, true);
+            second.AddRecordSet(Gps(1700090000, 1700090030, "46.00000", "-76.00000"));
+            Assert.Equal(Report.WriteResult.Ok, second.WriteToDisk(folder, ReportFileMode.AppendDataToFile));
+
+            Assert.Equal(65002, Directory.GetFiles(folder, "654321 (* of 2) Complete.csv").Sum(file => DataLines(file).Length));
         }
 
         [Fact]
