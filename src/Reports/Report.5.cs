@@ -572,6 +572,8 @@ namespace Zennetia.Tdc.Reports
             this.messageRows.Add(row);
             // An empty ESN is passed, so the Globalstar ESN column is never set for these rows.
             this.ImportMessageReceiveInfo(fields, row, string.Empty);
+            // Field [7] holds the longitude in this layout, so the IMEI column is left empty.
+            row.SetField(string.Empty, DataColumn.IridiumImei);
             if (fields[6].Length > 0)
             {
                 row.SetField(FormatLatOrLon(fields[6], "N", "S"), DataColumn.ArgosLatitude);
