@@ -571,7 +571,7 @@ namespace Zennetia.Tdc.Reports
                     row.SetField("1", DataColumn.HitCount);
                     row.SetField(fields[17], DataColumn.ActivityCount);
 
-                    row.SetField(DataFormat.FormatYesNoFlag("1"), DataColumn.PredeploymentFlag);
+                    row.SetField(DataFormat.FormatYesNoFlag(fields[6] == "0" || fields[31] == "1" ? "1" : "0"), DataColumn.PredeploymentFlag);
 
                     row.SetField(errStr, DataColumn.Error);
                 }
