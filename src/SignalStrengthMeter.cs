@@ -493,11 +493,11 @@ namespace Zennetia.Tdc
                     // Determine bar height dynamically.
                     int barHeight;
                     // Heights grow linearly with the index. With the defaults (min 1, max 10, 10
-                    // bars), bar 0 is 10 / 9 = 1.1, rounded to 1, and bar 9 is 91 / 9 = 10.1,
-                    // rounded to 10. Convert.ToInt16 rounds to the nearest value and throws
+                    // bars), bar 0 is 9 / 9 = 1 and bar 9 is 90 / 9 = 10.
+                    // Convert.ToInt16 rounds to the nearest value and throws
                     // OverflowException above Int16 range.
                     if (barCount > 1)
-                        barHeight = Convert.ToInt16((minimumBarHeight * barCount + (maximumBarHeight - minimumBarHeight) * barIndex) / (barCount - 1));
+                        barHeight = Convert.ToInt16((minimumBarHeight * (barCount - 1) + (maximumBarHeight - minimumBarHeight) * barIndex) / (barCount - 1));
                     else
                         barHeight = (int)(maximumBarHeight + minimumBarHeight) / 2;
 
