@@ -126,6 +126,9 @@ namespace Zennetia.Tdc
                                     }
                                 } // end if (thisFile.Length > 0)
 
+                                oldFile = thisFile;
+                                oldFileDate = newFileDate;
+
                                 // Right after loading, send up the listview items and request another file.
                                 if (listViewItems.Length > 0)
                                     OnSuccessfulRead(listViewItems);
@@ -139,9 +142,10 @@ namespace Zennetia.Tdc
                             {
                                 OnUnableToAccessFile(thisFile, "Unable to access file.");
                             }
-
-                            oldFile = thisFile;
-                            oldFileDate = newFileDate;
+                            catch (ArgumentException)
+                            {
+                                OnUnableToAccessFile(thisFile, "Unable to access file.");
+                            }
 
                             break; // end case
                         case 1: break;
