@@ -82,7 +82,7 @@ namespace Zennetia.Tdc
         private object obj;
         public override bool Equals(object obj)
         {
-            return this.obj.Equals(obj);
+            return obj is TemporaryForwardEmailGroup && this.obj.Equals(((TemporaryForwardEmailGroup)obj).obj);
         }
 
         public override int GetHashCode()
