@@ -32,62 +32,58 @@ namespace Zennetia.Tdc
 		/// </summary>
 		public static void LLtoUTM(GpsDatumClass.DatumTypes datumType, double latitude, double longitude, out int utmNorthing, out int utmEasting, out string utmZone)
 		{
-			double equatorialRadiusForType = (double)GpsDatumClass.GetEquatorialRadiusForType(datumType);
+			double equatorialRadiusForType = GpsDatumClass.GetEquatorialRadiusForType(datumType);
 			double eccentricitySquaredForType = GpsDatumClass.GetEccentricitySquaredForType(datumType);
 			// UTM central-meridian scale factor.
-			double num = 0.9996;
+			double scaleFactor = 0.9996;
 			// Wraps longitudes past +180 back into range. For example, 190 gives -170, while 10
 			// stays 10.
-			double num2 = longitude + 180 - (int)((longitude + 180) / 360) * 360 - 180;
-			double num3 = latitude * 0.017453292519943295;
-			double num4 = num2 * 0.017453292519943295;
+			double wrappedLongitude = longitude + 180 - (int)((longitude + 180) / 360) * 360 - 180;
+			double latitudeRadians = latitude * DEGREES_TO_RADIANS;
+			double longitudeRadians = wrappedLongitude * DEGREES_TO_RADIANS;
 			// Standard 6-degree zones counted from -180. For example, longitude 10 gives (190 / 6)
 			// + 1 = zone 32.
-			int num5 = (int)((num2 + 180) / 6) + 1;
+			int zoneNumber = (int)((wrappedLongitude + 180) / 6) + 1;
 			// Standard UTM exceptions: zone 32 is widened over southwest Norway, and the Svalbard
 			// band uses only the odd zones 31 to 37.
-			if (latitude >= 56 && latitude < 64 && num2 >= 3 && num2 < 12)
+			if (latitude >= 56 && latitude < 64 && wrappedLongitude >= 3 && wrappedLongitude < 12)
 			{
-				num5 = 32;
+				zoneNumber = 32;
 			}
 			if (latitude >= 72 && latitude < 84)
 			{
-				if (num2 >= 0 && num2 < 9)
+				if (wrappedLongitude >= 0 && wrappedLongitude < 9)
 				{
-					num5 = 31;
+					zoneNumber = 31;
 				}
-				else if (num2 >= 9 && num2 < 21)
+				else if (wrappedLongitude >= 9 && wrappedLongitude < 21)
 				{
-					num5 = 33;
+					zoneNumber = 33;
 				}
-				else if (num2 >= 21 && num2 < 33)
+				else if (wrappedLongitude >= 21 && wrappedLongitude < 33)
 				{
-					num5 = 35;
+					zoneNumber = 35;
 				}
-				else if (num2 >= 33 && num2 < 42)
+				else if (wrappedLongitude >= 33 && wrappedLongitude < 42)
 				{
-					num5 = 37;
+					zoneNumber = 37;
 				}
 			}
 			// Central meridian of the zone in radians. For example, zone 32 gives 31 * 6 - 180 + 3
 			// = 9 degrees.
-			double num6 = (double)((num5 - 1) * 6 - 180 + 3) * 0.017453292519943295;
-			utmZone = string.Format(CultureInfo.InvariantCulture, "{0}{1}", new object[]
-			{
-				num5,
-				LatLonToUTMConverter.UTMLetterDesignator(latitude)
-			});
+			double centralMeridianRadians = ((zoneNumber - 1) * 6 - 180 + 3) * DEGREES_TO_RADIANS;
+			utmZone = string.Format(CultureInfo.InvariantCulture, "{0}{1}", zoneNumber, UTMLetterDesignator(latitude));
 			// Series terms: second eccentricity squared, prime-vertical radius, tan squared, the C
 			// term, the scaled longitude offset, and the meridian arc from the equator.
-			double num7 = eccentricitySquaredForType / (1 - eccentricitySquaredForType);
-			double num8 = equatorialRadiusForType / Math.Sqrt(1 - eccentricitySquaredForType * Math.Pow(Math.Sin(num3), 2));
-			double num9 = Math.Pow(Math.Tan(num3), 2);
-			double num10 = num7 * Math.Pow(Math.Cos(num3), 2);
-			double num11 = Math.Cos(num3) * (num4 - num6);
-			double num12 = equatorialRadiusForType * ((1 - eccentricitySquaredForType / 4 - 3 * Math.Pow(eccentricitySquaredForType, 2) / 64 - 5 * Math.Pow(eccentricitySquaredForType, 3) / 256) * num3 - (3 * eccentricitySquaredForType / 8 + 3 * Math.Pow(eccentricitySquaredForType, 2) / 32 + 45 * Math.Pow(eccentricitySquaredForType, 3) / 1024) * Math.Sin(2 * num3) + (15 * Math.Pow(eccentricitySquaredForType, 2) / 256 + 45 * Math.Pow(eccentricitySquaredForType, 3) / 1024) * Math.Sin(4 * num3) - 35 * Math.Pow(eccentricitySquaredForType, 3) / 3072 * Math.Sin(6 * num3));
+			double eccentricityPrimeSquared = eccentricitySquaredForType / (1 - eccentricitySquaredForType);
+			double primeVerticalRadius = equatorialRadiusForType / Math.Sqrt(1 - eccentricitySquaredForType * Math.Pow(Math.Sin(latitudeRadians), 2));
+			double tangentSquared = Math.Pow(Math.Tan(latitudeRadians), 2);
+			double cosineTerm = eccentricityPrimeSquared * Math.Pow(Math.Cos(latitudeRadians), 2);
+			double scaledLongitudeOffset = Math.Cos(latitudeRadians) * (longitudeRadians - centralMeridianRadians);
+			double meridianArc = equatorialRadiusForType * ((1 - eccentricitySquaredForType / 4 - 3 * Math.Pow(eccentricitySquaredForType, 2) / 64 - 5 * Math.Pow(eccentricitySquaredForType, 3) / 256) * latitudeRadians - (3 * eccentricitySquaredForType / 8 + 3 * Math.Pow(eccentricitySquaredForType, 2) / 32 + 45 * Math.Pow(eccentricitySquaredForType, 3) / 1024) * Math.Sin(2 * latitudeRadians) + (15 * Math.Pow(eccentricitySquaredForType, 2) / 256 + 45 * Math.Pow(eccentricitySquaredForType, 3) / 1024) * Math.Sin(4 * latitudeRadians) - 35 * Math.Pow(eccentricitySquaredForType, 3) / 3072 * Math.Sin(6 * latitudeRadians));
 			// A false easting of 500,000 m keeps eastings positive west of the central meridian.
-			utmEasting = (int)Math.Round(num * num8 * (num11 + (1 - num9 + num10) * Math.Pow(num11, 3) / 6 + (5 - 18 * num9 + Math.Pow(num9, 2) + 72 * num10 - 58 * num7) * Math.Pow(num11, 5) / 120) + 500000);
-			utmNorthing = (int)Math.Round(num * (num12 + num8 * Math.Tan(num3) * (Math.Pow(num11, 2) / 2 + (5 - num9 + 9 * num10 + 4 * Math.Pow(num10, 2)) * Math.Pow(num11, 4) / 24 + (61 - 58 * num9 + Math.Pow(num9, 2) + 600 * num10 - 330 * num7) * Math.Pow(num11, 6) / 720)));
+			utmEasting = (int)Math.Round(scaleFactor * primeVerticalRadius * (scaledLongitudeOffset + (1 - tangentSquared + cosineTerm) * Math.Pow(scaledLongitudeOffset, 3) / 6 + (5 - 18 * tangentSquared + Math.Pow(tangentSquared, 2) + 72 * cosineTerm - 58 * eccentricityPrimeSquared) * Math.Pow(scaledLongitudeOffset, 5) / 120) + 500000);
+			utmNorthing = (int)Math.Round(scaleFactor * (meridianArc + primeVerticalRadius * Math.Tan(latitudeRadians) * (Math.Pow(scaledLongitudeOffset, 2) / 2 + (5 - tangentSquared + 9 * cosineTerm + 4 * Math.Pow(cosineTerm, 2)) * Math.Pow(scaledLongitudeOffset, 4) / 24 + (61 - 58 * tangentSquared + Math.Pow(tangentSquared, 2) + 600 * cosineTerm - 330 * eccentricityPrimeSquared) * Math.Pow(scaledLongitudeOffset, 6) / 720)));
 			// Southern latitudes get a 10,000,000 m false northing so that northings stay
 			// positive.
 			if (latitude < 0)
