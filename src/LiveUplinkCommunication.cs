@@ -234,11 +234,11 @@ namespace Zennetia.Tdc
 			this.dataBuffer = new byte[10000];
 			this.readPointer = 0;
 			this.writePointer = 0;
-			bool flag = false;
+			bool linkActive = false;
 			UsbSession tsc5aUsbSession = null;
 			SerialPort serialPort = null;
 			SerialPortWatcher serialPortWatcher = null;
-			string text = string.Empty;
+			string serialPortName = string.Empty;
 			// If the cable is chosen but has no native session, this looks up the COM port the
 			// cable exposes; any other name is used as given. An empty port name means native USB
 			// mode, and that test recurs throughout.
@@ -246,18 +246,14 @@ namespace Zennetia.Tdc
 			{
 				try
 				{
-					string arg = string.Format(CultureInfo.InvariantCulture, "USB\\VID_{0}&PID_{1}", new object[]
-					{
-						"1d97",
-						"0005"
-					});
+					string deviceIdPrefix = string.Format(CultureInfo.InvariantCulture, "USB\\VID_{0}&PID_{1}", "1d97", "0005");
 					ManagementObjectSearcher managementObjectSearcher = new ManagementObjectSearcher("SELECT * FROM Win32_SerialPort");
-					foreach (ManagementObject current in managementObjectSearcher.Get())
+					foreach (ManagementObject port in managementObjectSearcher.Get())
 					{
-						string a = current.GetPropertyValue("PNPDeviceID").ToString();
-						if (a.StartsWith(arg, StringComparison.OrdinalIgnoreCase))
+						string pnpDeviceId = port.GetPropertyValue("PNPDeviceID").ToString();
+						if (pnpDeviceId.StartsWith(deviceIdPrefix, StringComparison.OrdinalIgnoreCase))
 						{
-							text = current.GetPropertyValue("DeviceID").ToString();
+							serialPortName = port.GetPropertyValue("DeviceID").ToString();
 						}
 					}
 				}
@@ -267,11 +263,11 @@ namespace Zennetia.Tdc
 			}
 			else if (this.selectedPort != "TSC-5A USB Cable")
 			{
-				text = this.selectedPort;
+				serialPortName = this.selectedPort;
 			}
-			if (text.Length > 0)
+			if (serialPortName.Length > 0)
 			{
-				serialPort = new SerialPort(text, 9600, Parity.None, 8, StopBits.One);
+				serialPort = new SerialPort(serialPortName, 9600, Parity.None, 8, StopBits.One);
 				serialPort.Handshake = Handshake.None;
 				serialPort.RtsEnable = true;
 				serialPort.DataReceived += new SerialDataReceivedEventHandler(this.serialPort_DataReceived);
@@ -294,8 +290,7 @@ namespace Zennetia.Tdc
 			};
 			while (!this.aborted)
 			{
-				int num = WaitHandle.WaitAny(waitHandles);
-				switch (num)
+				switch (WaitHandle.WaitAny(waitHandles))
 				{
 				case 1:
 					// Cleared first so that any exception leaves the request reported as failed.
@@ -306,11 +301,11 @@ namespace Zennetia.Tdc
 					case LiveUplinkCommunication.ActionType.ChangeActiveStatus:
 						try
 						{
-							if (this.activeStatus != flag)
+							if (this.activeStatus != linkActive)
 							{
 								if (this.activeStatus)
 								{
-									if (text.Length == 0)
+									if (serialPortName.Length == 0)
 									{
 										if (tsc5aUsbSession == null)
 										{
@@ -321,7 +316,7 @@ namespace Zennetia.Tdc
 									{
 										serialPort.Open();
 									}
-									flag = true;
+									linkActive = true;
 									this.requestSuccesful = true;
 									// Cleared so that the next recognized message announces the
 									// connection again.
@@ -329,8 +324,8 @@ namespace Zennetia.Tdc
 								}
 								else
 								{
-									flag = false;
-									if (text.Length == 0)
+									linkActive = false;
+									if (serialPortName.Length == 0)
 									{
 										if (tsc5aUsbSession != null)
 										{
@@ -419,48 +414,48 @@ namespace Zennetia.Tdc
 				{
 					// One data signal may cover several messages, so lines are drained until none
 					// is complete.
-					while (flag && !this.aborted)
+					while (linkActive && !this.aborted)
 					{
-						string text2;
-						if (text.Length == 0)
+						string line;
+						if (serialPortName.Length == 0)
 						{
-							text2 = string.Empty;
+							line = string.Empty;
 							StringBuilder stringBuilder = new StringBuilder(this.dataBuffer.Length);
 							// Scans from readPointer up to writePointer for CR (13). Without a CR
-							// the text stays empty and readPointer is unchanged, so a partial
+							// the line stays empty and readPointer is unchanged, so a partial
 							// message is kept for later. Each byte becomes one char.
 							for (int i = 0; i < this.dataBuffer.Length; i++)
 							{
-								int num2 = this.readPointer + i;
-								if (num2 >= this.dataBuffer.Length)
+								int bufferIndex = this.readPointer + i;
+								if (bufferIndex >= this.dataBuffer.Length)
 								{
-									num2 -= this.dataBuffer.Length;
+									bufferIndex -= this.dataBuffer.Length;
 								}
-								if (num2 == this.writePointer)
+								if (bufferIndex == this.writePointer)
 								{
 									break;
 								}
-								if (this.dataBuffer[num2] == 13)
+								if (this.dataBuffer[bufferIndex] == 13)
 								{
-									text2 = stringBuilder.ToString();
-									this.readPointer = (num2 + 1) % this.dataBuffer.Length;
+									line = stringBuilder.ToString();
+									this.readPointer = (bufferIndex + 1) % this.dataBuffer.Length;
 									break;
 								}
-								stringBuilder.Append((char)this.dataBuffer[num2]);
+								stringBuilder.Append((char)this.dataBuffer[bufferIndex]);
 							}
 						}
 						else
 						{
-							text2 = this.ReadLine(serialPort);
+							line = this.ReadLine(serialPort);
 						}
-						if (text2.Length != 0)
+						if (line.Length != 0)
 						{
-							UplinkMessageSetFormat uplinkMessageSetFormat = UplinkMessageSet.DetermineFormat(text2);
+							UplinkMessageSetFormat uplinkMessageSetFormat = UplinkMessageSet.DetermineFormat(line);
 							// Time is replaced only for tsur400Normal and tsur400Diag, and before
 							// logging, so the log holds the replaced time.
 							if (this.usePcTime && (uplinkMessageSetFormat == UplinkMessageSetFormat.tsur400Normal || uplinkMessageSetFormat == UplinkMessageSetFormat.tsur400Diag))
 							{
-								text2 = UplinkMessageSet.ReplaceTsur400TimeWithPCTime(text2, uplinkMessageSetFormat);
+								line = UplinkMessageSet.ReplaceTsur400TimeWithPCTime(line, uplinkMessageSetFormat);
 							}
 							// Every non-empty line is logged, recognized or not. A write failure
 							// closes the log and reports a log error, but reception continues.
@@ -468,7 +463,7 @@ namespace Zennetia.Tdc
 							{
 								try
 								{
-									streamWriter.Write(text2 + "\r");
+									streamWriter.Write(line + "\r");
 								}
 								catch (Exception)
 								{
@@ -492,7 +487,7 @@ namespace Zennetia.Tdc
 									this.reportedUplinkConnected = true;
 									this.OnUplinkConnected(this.selectedPort);
 								}
-								this.OnRawMessageReceived(text2, uplinkMessageSetFormat);
+								this.OnRawMessageReceived(line, uplinkMessageSetFormat);
 							}
 						}
 						else
@@ -505,9 +500,9 @@ namespace Zennetia.Tdc
 				case 3:
 					// In serial mode, a disconnect signal counts only when the link is active and
 					// this port's name is no longer listed.
-					if (text.Length == 0)
+					if (serialPortName.Length == 0)
 					{
-						flag = false;
+						linkActive = false;
 						if (tsc5aUsbSession != null)
 						{
 							tsc5aUsbSession.Dispose();
@@ -515,9 +510,9 @@ namespace Zennetia.Tdc
 						}
 						this.OnPortReadError(this.selectedPort);
 					}
-					else if (flag && Array.IndexOf<string>(SerialPort.GetPortNames(), text) < 0)
+					else if (linkActive && Array.IndexOf<string>(SerialPort.GetPortNames(), serialPortName) < 0)
 					{
-						flag = false;
+						linkActive = false;
 						try
 						{
 							if (serialPort.IsOpen)
@@ -539,7 +534,7 @@ namespace Zennetia.Tdc
 				serialPortWatcher.Dispose();
 				serialPortWatcher = null;
 			}
-			if (text.Length == 0)
+			if (serialPortName.Length == 0)
 			{
 				if (tsc5aUsbSession != null)
 				{
@@ -576,22 +571,22 @@ namespace Zennetia.Tdc
 
 		private void usbSession_BytesReceived(SiLabsUSB.BytesReceivedEventArgs args)
 		{
-			int num;
+			int firstPartLength;
 			// Copies the block into the ring, splitting it at the end. For example, writePointer
 			// 9990 and 25 bytes put 10 at the end and 15 at the start, and writePointer becomes
 			// 15.
 			if (this.dataBuffer.Length >= this.writePointer + args.ReceivedBytes.Length)
 			{
-				num = args.ReceivedBytes.Length;
+				firstPartLength = args.ReceivedBytes.Length;
 			}
 			else
 			{
-				num = this.dataBuffer.Length - this.writePointer;
+				firstPartLength = this.dataBuffer.Length - this.writePointer;
 			}
-			Array.Copy(args.ReceivedBytes, 0, this.dataBuffer, this.writePointer, num);
-			if (num < args.ReceivedBytes.Length)
+			Array.Copy(args.ReceivedBytes, 0, this.dataBuffer, this.writePointer, firstPartLength);
+			if (firstPartLength < args.ReceivedBytes.Length)
 			{
-				Array.Copy(args.ReceivedBytes, num, this.dataBuffer, 0, args.ReceivedBytes.Length - num);
+				Array.Copy(args.ReceivedBytes, firstPartLength, this.dataBuffer, 0, args.ReceivedBytes.Length - firstPartLength);
 			}
 			this.writePointer = (this.writePointer + args.ReceivedBytes.Length) % this.dataBuffer.Length;
 			this.dataAvailableEvent.Set();
