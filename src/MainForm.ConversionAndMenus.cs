@@ -743,6 +743,8 @@ namespace Zennetia.Tdc
                 sourceType = iridium ? SourceDataType.IridiumFiles : SourceDataType.GlobalstarFiles;
             }
             AppSettings.LastDataSource = sourceType;
+            // The tab restores its last source when it is selected, so that is the new one too.
+            if (iridium) lastIridiumSourceType = sourceType; else lastGlobalstarSourceType = sourceType;
             sourceTabControl.SelectedTab = iridium ? iridiumTab : globalstarTab;
             OnSourceChanged(oldSourceType, false);
             // The downloaded units (IMEIs, or ESNs as "m-nnnnnnn") are checked for conversion.

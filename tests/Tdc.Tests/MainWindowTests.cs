@@ -34,7 +34,7 @@ namespace Zennetia.Tdc.Tests
             return path;
         }
 
-        private static void Pump(Func<bool> done)
+        internal static void Pump(Func<bool> done)
         {
             Stopwatch time = Stopwatch.StartNew();
             while (!done() && time.Elapsed < TimeSpan.FromSeconds(10))
@@ -151,6 +151,22 @@ namespace Zennetia.Tdc.Tests
                 Pump(() => FormDriver.Find<Button>(form, "convertButton").Visible);
                 unit.Delete();
                 old.Delete();
+            });
+        }
+
+        [Fact]
+        public void ConvertingOnlyTheDownloadedGlobalstarFiles_MakesThemTheSource()
+        {
+            string gdf = WriteFile("0-1234567 20231114_221500.gdf", GlobalstarDataSet.GdfHeaderRow + "\na@example.org,1,0-1234567,2023.11.14 22:15:00,2023.11.14 22:15:00,9,1B 2A 9F 89 E0 D3 20 28 CE\n");
+            Run(string.Empty, form =>
+            {
+                using (DownloadFromEmailForm emailWindow = new DownloadFromEmailForm(TxParametersType.Globalstar, null))
+                {
+                    typeof(MainForm).GetMethod("ConvertDownloadedEmailData", Private).Invoke(form, new object[] { emailWindow, string.Empty, new[] { gdf }, new[] { "0-1234567" } });
+                }
+
+                Assert.EndsWith(Path.GetFileName(gdf), FormDriver.Find<TextBox>(form, "gsSourceTB").Text);
+                Pump(() => FormDriver.Find<Button>(form, "convertButton").Visible);
             });
         }
 
