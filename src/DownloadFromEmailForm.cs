@@ -1228,9 +1228,12 @@ namespace Zennetia.Tdc
 					this.statusAndResultsSplitter.Panel1Collapsed = true;
 				}
 
-				this.resultsView.Items.Add("An error occurred @ " + DateTime.UtcNow.ToString("yyyy.MM.dd HH:mm:ss", CultureInfo.InvariantCulture) + ":");
+				// As with the other results, continuous mode lists the error at the top, where the
+				// trim to 500 lines keeps it; a single download lists it at the end.
+				int resultsIndex = (continuousRadio.Checked == true) ? 0 : this.resultsView.Items.Count;
+				this.resultsView.Items.Insert(resultsIndex++, "An error occurred @ " + DateTime.UtcNow.ToString("yyyy.MM.dd HH:mm:ss", CultureInfo.InvariantCulture) + ":");
 				foreach (string line in errorMessage.Split(new string[]{ Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries))
-					this.resultsView.Items.Add(line);
+					this.resultsView.Items.Insert(resultsIndex++, line);
 
 				// A single download ends here with a message box. In continuous mode the error is
 				// only listed and logged, and attempts continue.

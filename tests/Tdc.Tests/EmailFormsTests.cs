@@ -68,6 +68,36 @@ namespace Zennetia.Tdc.Tests
         }
 
         [Fact]
+        public void ContinuousDownload_ErrorWithAFullResultsList_IsListedAtTheTop()
+        {
+            System.Net.Sockets.TcpListener closed = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            closed.Start();
+            AppSettings.GsEmailPort = ((System.Net.IPEndPoint)closed.LocalEndpoint).Port;
+            closed.Stop();
+            AppSettings.GsEmailAccountType = EmailType.CustomPop;
+            AppSettings.GsEmailAddress = "collars@example.org";
+            AppSettings.GsEmailPassword = "secret";
+            AppSettings.GsEmailServer = "127.0.0.1";
+            AppSettings.GsEmailUseDefaultPort = false;
+
+            using (DownloadFromEmailForm form = new DownloadFromEmailForm(TxParametersType.Globalstar, null))
+            using (new MessageBoxCloser())
+            {
+                form.Show();
+                FormDriver.Find<TextBox>(form, "downloadFolderTB").Text = Path.GetTempPath();
+                FormDriver.Find<RadioButton>(form, "continuousRadio").Checked = true;
+                FormDriver.Click(form, "downloadButton");
+                ListView results = FormDriver.Find<GeneratedReportsListView>(form, "resultsView");
+                // What earlier attempts leave behind.
+                for (int i = 0; i < 500; i++) results.Items.Add("earlier attempt");
+
+                MainWindowTests.Pump(() => results.Items[0].Text.StartsWith("An error occurred"));
+                Assert.Equal(500, results.Items.Count);
+                FormDriver.Click(form, "stopButton");
+            }
+        }
+
+        [Fact]
         public void ConfigureEmailForwarding_Ok_StoresTheGridRules()
         {
             ForwardEmailGroup rule = AppSettings.AllForwardEmailGroups.Add();
