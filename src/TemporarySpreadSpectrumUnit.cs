@@ -312,7 +312,7 @@ namespace Zennetia.Tdc
 
         public override int GetHashCode()
         {
-            return ctn.GetHashCode();
+            return (ctn == null) ? 0 : ctn.GetHashCode();
         }
 
         /// <summary>

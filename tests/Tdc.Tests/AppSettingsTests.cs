@@ -121,6 +121,12 @@ namespace Zennetia.Tdc.Tests
         }
 
         [Fact]
+        public void NewTemporarySstUnitWithoutACtn_GoesIntoASet()
+        {
+            Assert.Single(new System.Collections.Generic.HashSet<SpreadSpectrumUnit> { new TemporarySpreadSpectrumUnit() });
+        }
+
+        [Fact]
         public void CancelChanges_UndoesAddDeleteAndEditOfSstUnits()
         {
             AppSettings.AllSpreadSpectrumUnits.Add("100001").Comment = "kept";
